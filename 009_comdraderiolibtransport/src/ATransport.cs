@@ -209,6 +209,11 @@ namespace com.draderio.lib.transport
 		/// Setting the same state again does nothing and notifies nobody, so listeners only see
 		/// real transitions. The field is updated even when no listener is set.
 		/// </summary>
+		public void setState(ConnectState state)
+		{
+			setState(state, null);
+		}
+
 		public void setState(ConnectState state, object objs)
 		{
 			if (mState == state)

@@ -35,12 +35,12 @@ namespace com.draderio.lib.transport
 		public ATransportBluetooth()
 		{
 			// Both constructors throw, so no instance can be built through them.
-			throw new ATException(ResultCode.E_NOT_SUPPORTED);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public ATransportBluetooth(DeviceType type, string name, string address) : base(type, name, address)
 		{
-			throw new ATException(ResultCode.E_NOT_SUPPORTED);
+			throw new ATException(ResultCode.NotSupported);
 		}
 		
 		// ******************************************************************************

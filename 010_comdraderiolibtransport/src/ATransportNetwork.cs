@@ -266,6 +266,15 @@ namespace com.draderio.lib.transport
 			return length;
 		}
 
+		public override void listen()
+		{
+		}
+
+		public override Int32 write(byte[] data, Int32 offset, Int32 length, Int32 timeout)
+		{
+			return write(data, offset, length);
+		}
+
 		public override Int32 available()
 		{
 			return mQueue.getSize();

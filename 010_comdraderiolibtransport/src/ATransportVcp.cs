@@ -1,8 +1,6 @@
-using com.draderio.lib.transport.discovery;
 using com.draderio.lib.transport.types;
 using com.draderio.lib.transport.util;
 using com.draderio.lib.types;
-using com.draderio.lib.uwp.diagnostics;
 using com.draderio.lib.util;
 using com.draderio.lib.util.diagnotics;
 using System;
@@ -502,8 +500,7 @@ namespace com.draderio.lib.transport.util
             bool bIs = false;
             switch (type)
             {
-                case DeviceType.AM3000_200L:
-                case DeviceType.AM3000_305R:
+                case DeviceType.RFPrisma:
                     bIs = true;
                     break;
                 default:

@@ -19,7 +19,7 @@ namespace com.draderio.lib.util
         /// are compared against the full version; the others are compared against the low 24 bits
         /// only.
         /// </summary>
-        public static readonly int V_5_2_2_28 = 0x5020f9c;
+        public static readonly int V_5_2_2_28 = 0x0502021C;
         public static readonly int V_6_0_0_00 = 0x6000000;
         public static readonly int V_X_2_2_1 = 0x20201;
         public static readonly int V_X_2_2_5 = 0x20205;
@@ -30,8 +30,8 @@ namespace com.draderio.lib.util
         public static readonly int V_7_2_5_13 = 0x702050d;
         public static readonly int ATS_V_4_1_0_9 = 0x4010009;
         public static readonly int UT_V_4_1_1_9 = 0x4010109;
-        public static readonly int ATS_V_5_1_1_10 = 0x5010a0a;
-        public static readonly int ATS2_V_5_1_2_00 = 0x5010b00;
+        public static readonly int ATS_V_5_1_1_10 = 0x0501010A;
+        public static readonly int ATS2_V_5_1_2_00 = 0x05010200;
         public static readonly int BD_V_2_2_1_7 = 0x2020107;
         /// <summary>
         /// The top byte holds the first dotted part of a four-part version. MASK keeps the
@@ -235,7 +235,7 @@ namespace com.draderio.lib.util
             else if (version.StartsWith(PREFIX_ATT739) || version.StartsWith(PREFIX_ATT739_v))
             {
                 mType = DeviceType.ATT739;
-                s = version.Replace(PREFIX_ATT739, "");
+                s = version.Substring(PREFIX_ATT739.Length);
             }
             else
             {

@@ -392,9 +392,10 @@ namespace com.draderio.lib.util.collections
 					return (-1);
 				}
 
-				// When wrapped, the scan end is extended by the array length and indices are taken
-				// modulo length, so the search runs past the array end into index 0.
-				int end = (mFront < mTail ? mTail : mTail + mData.Length);
+				// When wrapped and the start lies before the array end, the scan end is extended by
+				// the array length and indices are taken modulo length, so the search runs past the
+				// array end into index 0.
+				int end = (mFront < mTail || position % mData.Length < mTail ? mTail : mTail + mData.Length);
 				int copyPos = 0;
 
 				position = position % mData.Length;

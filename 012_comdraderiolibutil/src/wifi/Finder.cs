@@ -13,8 +13,8 @@ namespace com.draderio.lib.util.wifi
     public sealed class Finder
     {
         /// <summary>
-        /// Carries one discovered device. The constructor order is name, addr, port, mac, session,
-        /// and the parsers fill it in that positional order.
+        /// Carries one discovered device: name (USN root urn), addr and port and mac (EXT), and
+        /// session (USN device urn).
         /// </summary>
         public sealed class FindDeviceEventArgs : EventArgs
         {
@@ -473,7 +473,7 @@ namespace com.draderio.lib.util.wifi
                 if ( this.FindDevice != null ) 
                 {
                     // Fires on the parse thread, not on the caller's or UI thread.
-                    FindDevice( this, new FindDeviceEventArgs( strAddr, strMac, nPort, strRootURN, strDeviceURN ) );
+                    FindDevice( this, new FindDeviceEventArgs( strRootURN, strAddr, nPort, strMac, strDeviceURN ) );
                 }
             }
 
@@ -573,7 +573,7 @@ namespace com.draderio.lib.util.wifi
             {
                 if ( this.FindDevice != null ) 
                 {
-                    FindDevice( this, new FindDeviceEventArgs( strAddr, strMac, nPort, strRootURN, strDeviceURN ) );
+                    FindDevice( this, new FindDeviceEventArgs( strRootURN, strAddr, nPort, strMac, strDeviceURN ) );
                 }
             }
 

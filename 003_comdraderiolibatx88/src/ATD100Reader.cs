@@ -135,7 +135,7 @@ namespace com.draderio.lib.atx88
                 case ConnectState.Connected:
                     if (!connect())
                     {
-                        mLastError = ResultCode.FailedToReconnectReader;
+                        mLastError = ResultCode.ConnectFail;
                         ATLog.e(TAG, "ERROR. OnWakeUp() - Failed to reconnect");
                         return;
                     }
@@ -180,7 +180,7 @@ namespace com.draderio.lib.atx88
 
             lock (mDevice)
             {
-                if ((mLastError = ((ATDeviceATx88)mDevice).reset()) != ResultCode.Success)
+                if ((mLastError = ((ATDeviceATx88)mDevice).reset()) != ResultCode.NoError)
                 {
                     checkError();
                     ATLog.e(TAG, "ERROR. reset() - Failed to start reset");
@@ -190,7 +190,7 @@ namespace com.draderio.lib.atx88
                 resetError();
                 ATLog.i(TAG, LEVEL, "INFO. reset()");
 
-                return ResultCode.Success;
+                return ResultCode.NoError;
             }
         }
 
@@ -207,7 +207,7 @@ namespace com.draderio.lib.atx88
 
             lock (mDevice)
             {
-                if ((mLastError = ((ATDeviceATx88)mDevice).resetParams()) != ResultCode.Success)
+                if ((mLastError = ((ATDeviceATx88)mDevice).resetParams()) != ResultCode.NoError)
                 {
                     checkError();
                     ATLog.e(TAG, "ERROR. defaultParameter() - Failed to start default parameters");
@@ -217,28 +217,28 @@ namespace com.draderio.lib.atx88
                 resetError();
                 ATLog.i(TAG, LEVEL, "INFO. defaultParameter()");
 
-                return ResultCode.Success;
+                return ResultCode.NoError;
             }
         }
 
         public sealed override ResultCode loadStoredData()
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override ResultCode saveStoredData(StoredDataList datas)
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override ResultCode removeAllStoreadData()
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override BuzzerState getBuzzer()
         {
-            BuzzerState state = BuzzerState.NotSet;
+            BuzzerState state = BuzzerState.Off;
 
             assertAction();
 
@@ -246,7 +246,7 @@ namespace com.draderio.lib.atx88
             {
                 // Converts the device's raw int to BuzzerState. A failure is recorded in
                 // mLastError and then rethrown.
-                try { state = (BuzzerState)typeof(BuzzerState).valueOf(((ATDeviceATx88)mDevice).getBuzzer()); }
+                try { state = (BuzzerState)EnumExtension.valueOf(typeof(BuzzerState), ((ATDeviceATx88)mDevice).getBuzzer()); }
                 catch (ATException ex)
                 {
                     mLastError = ex.getCode();
@@ -285,12 +285,12 @@ namespace com.draderio.lib.atx88
 
         public sealed override bool getUseActionKey()
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override void setUseActionKey(bool enabled)
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         /// <summary>
@@ -334,12 +334,12 @@ namespace com.draderio.lib.atx88
 
         public int getDisplayOffTime()
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public void setDisplayOffTime(int time)
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override int getAutoOffTime()
@@ -348,7 +348,7 @@ namespace com.draderio.lib.atx88
             // auto-off setting, so both getAutoOffTime and setAutoOffTime refuse it before
             // touching the device.
             if (Version.getFullVersion() >> 24 == 1)
-                throw new ATException(ResultCode.NoSupported);
+                throw new ATException(ResultCode.NotSupported);
 
             int time = 0;
 
@@ -375,7 +375,7 @@ namespace com.draderio.lib.atx88
         public sealed override void setAutoOffTime(int time)
         {
             if (Version.getFullVersion() >> 24 == 1)
-                throw new ATException(ResultCode.NoSupported);
+                throw new ATException(ResultCode.NotSupported);
 
             assertAction();
 
@@ -409,17 +409,17 @@ namespace com.draderio.lib.atx88
 
         public sealed override void setOperationMode(OperationMode mode)
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override System.DateTime getTime()
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override void setTime(System.DateTime time)
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override string getSerialNo()
@@ -455,7 +455,7 @@ namespace com.draderio.lib.atx88
             if (!SERIAL_NO_PWD.Equals(password))
             {
                 ATLog.e(TAG, "ERROR. invalid password");
-                throw new ATException(ResultCode.WrongPasswordNumber);
+                throw new ATException(ResultCode.InvalidPassword);
             }
 
             lock (mDevice)
@@ -481,7 +481,7 @@ namespace com.draderio.lib.atx88
         /// <returns></returns>
         public sealed override int getStoredTagCount()
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
         /// <summary>
         /// 자동 기록 설정 상태
@@ -489,7 +489,7 @@ namespace com.draderio.lib.atx88
         /// <returns></returns>
         public bool getAutoSaveMode()
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
         /// <summary>
         /// 자동 기록 설정 상태 변경
@@ -497,7 +497,7 @@ namespace com.draderio.lib.atx88
         /// <param name="enabled"></param>
         public void setAutoSaveMode(bool enabled)
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
         /// <summary>
         /// 통합 모드 설정 상태
@@ -505,7 +505,7 @@ namespace com.draderio.lib.atx88
         /// <returns></returns>
         public sealed override bool getStoredMode()
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
         /// <summary>
         /// 통합 모드 설정 상태
@@ -513,7 +513,7 @@ namespace com.draderio.lib.atx88
         /// <param name="enabled"></param>
         public sealed override void setStoredMode(bool enabled)
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
         #endregion
 
@@ -542,7 +542,7 @@ namespace com.draderio.lib.atx88
                     // mAction is forced to Idle so assertAction accepts commands after a later
                     // reconnect, even if an action was running when the link dropped.
                     mDevice.stop();
-                    mAction = ActionState.Idle;
+                    mAction = ActionState.Stop;
                     break;
                 case ConnectState.Connected:
                     // The order matters. The module must be started before initReader can talk to
@@ -582,6 +582,7 @@ namespace com.draderio.lib.atx88
                         {
                             mKeepAliveThread = new Thread(BackgroundProc);
                             mKeepAliveThread.IsBackground = true;
+                            mIsThreadAlive = true;
                             mKeepAliveThread.Start();
                         }
                     }
@@ -614,16 +615,16 @@ namespace com.draderio.lib.atx88
 
             // When a change of operation mode ends, the UHF module is set up again on a pool
             // thread instead of inside this event callback.
-            if (mAction == ActionState.Idle && mLastAction == ActionState.OperationModeChanging)
+            if (mAction == ActionState.Stop && mLastAction.ToString() == "OperationModeChanging")
                 ThreadPool.QueueUserWorkItem(new WaitCallback(InitModuleProc));
 
             onReaderActionChanged(code, mAction, parameters);
 
             mLastAction = mAction;
 
-            // After a successful scan action, the scan is stopped on the UHF module if one exists,
+            // After a successful stop reply, the scan is stopped on the UHF module if one exists,
             // otherwise on the barcode module. Both are never stopped.
-            if (code == ResultCode.Success && action == ActionType.Scan)
+            if (code == ResultCode.NoError && action == ActionType.Stop)
             {
                 if (mRfidUhf != null)
                     mRfidUhf.stop();
@@ -810,8 +811,8 @@ namespace com.draderio.lib.atx88
                 try
                 {
                     method = new NotifyMethod(((ATDeviceATx88)mDevice).getAlertNotify());
-                    // Method index 1 is always reported as off, whatever the device returns.
-                    method.setMethods(1, false);                    
+                    // The BEEP bit is always reported as off, whatever the device returns.
+                    method.setMethods(NotifyMethod.BEEP, false);                    
                 }
                 catch (ATException ex)
                 {
@@ -830,12 +831,12 @@ namespace com.draderio.lib.atx88
 
         public sealed override NotifyMethod getButtonNotify()
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override NotifyTimeType getButtonNotifyTime()
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override void setAlertNotify(NotifyMethod method)
@@ -863,12 +864,12 @@ namespace com.draderio.lib.atx88
 
         public sealed override void setButtonNotify(NotifyMethod method)
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override void setButtonNotifyTime(NotifyTimeType time)
         {
-            throw new ATException(ResultCode.NoSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
         #endregion
 
@@ -884,22 +885,22 @@ namespace com.draderio.lib.atx88
             switch (value)
             {
                 case 1: // Impinj
-                    mRfidUhf = new ATRfidUhfATD(ModuleRfidUhfType.Impinj, this);
+                    mRfidUhf = new ATRfidUhfATD(ModuleRfidUhfType.I900MA, this);
                     break;
                 case 5:
                     mRfidUhf = null;
                     break;
                 case 2: // Alien
-                    mRfidUhf = new ATRfidUhfATD(ModuleRfidUhfType.Alien, this);
+                    mRfidUhf = new ATRfidUhfATD(ModuleRfidUhfType.I2000MI, this);
                     break;
                 case 3: // Impinj & Alien
-                    mRfidUhf = new ATRfidUhfATD(ModuleRfidUhfType.ImpinjAndAlien, this);
+                    mRfidUhf = new ATRfidUhfATD(ModuleRfidUhfType.AT6EM, this);
                     break;
                 case 4:
                     mRfidHf = null;
                     break;
                 case 6: // MODULE_TYPE_ULTRALOW
-                    mRfidUhf = new ATRfidUhfATD(ModuleRfidUhfType.UltralowPowerIP67, this);
+                    mRfidUhf = new ATRfidUhfATD(ModuleRfidUhfType.ATR2000S, this);
                     break;
                 default:
                     mRfidUhf = null;
@@ -948,9 +949,9 @@ namespace com.draderio.lib.atx88
                 throw new ATException(ResultCode.InvalidModule);
             }
 
-            if (mAction != ActionState.Idle)
+            if (mAction != ActionState.Stop)
             {
-                mLastError = ResultCode.NoSupportedActionKey;
+                mLastError = ResultCode.InOperation;
                 ATLog.e(TAG, "ERROR. assertAction() - Failed to in operation");
                 throw new ATException(mLastError);
             }
@@ -969,7 +970,6 @@ namespace com.draderio.lib.atx88
 
         private void BackgroundProc()
         {
-            mIsThreadAlive = true;
             // True until the first battery report from this thread. It is reset on each new thread
             // because each connect starts a new BackgroundProc.
             bool fwChange = true;
@@ -983,7 +983,7 @@ namespace com.draderio.lib.atx88
             // must not interleave with a scan.
             while (mIsThreadAlive)
             {
-                if (mAction == ActionState.Idle)
+                if (mAction == ActionState.Stop)
                 {
                     // Polls only after mCheckInterval milliseconds pass with no device event,
                     // since every event handler resets mLastTime. TickCount subtraction stays

@@ -21,6 +21,7 @@ using com.draderio.lib.transport.types;
 using com.draderio.lib.types;
 using com.draderio.lib.util;
 using com.draderio.lib.util.diagnotics;
+using Version = com.draderio.lib.util.Version;
 
 namespace com.draderio.lib.atx88 {
     public abstract class ATx88Reader : ATEAReader, ATDeviceATx88.IDeviceEventListener {
@@ -56,7 +57,7 @@ namespace com.draderio.lib.atx88 {
         /// </summary>
         public void destroy() {
             if (mDevice == null) {
-                mLastError = ResultCode.INVALID_OBJECT;
+                mLastError = ResultCode.InvalidModule;
                 ATLog.e(TAG, "ERROR. destroy() - Failed to invalid module object");
             } else {
                 disconnect();
@@ -91,18 +92,18 @@ namespace com.draderio.lib.atx88 {
 
         private void OnWakeUp() {
             if (mDevice == null) {
-                mLastError = ResultCode.INVALID_OBJECT;
+                mLastError = ResultCode.InvalidModule;
                 ATLog.e(TAG, "ERROR. OnWakeUp() - Failed to invalid module object");
             } else {
                 // On wake-up, the connection state from before sleep is restored: a listening
                 // reader listens again, and a connecting or connected reader reconnects. Any other
                 // state is left disconnected.
                 ConnectState backupState = getBackupState();
-                if (backupState == ConnectState.LISTEN) {
+                if (backupState == ConnectState.Listen) {
                     listen();
-                } else if (((backupState == ConnectState.CONNECTING || backupState == ConnectState.CONNECTED) &&
+                } else if (((backupState == ConnectState.Connecting || backupState == ConnectState.Connected) &&
                             !connect())) {
-                    mLastError = ResultCode.READER_CAN_NOT_OPEN_DEVICE;
+                    mLastError = ResultCode.ConnectFail;
                     ATLog.e(TAG, "ERROR. OnWakeUp() - Failed to reconnect");
                     return;
                 }
@@ -112,7 +113,7 @@ namespace com.draderio.lib.atx88 {
 
         private void OnSleep() {
             if (mDevice == null) {
-                mLastError = ResultCode.INVALID_OBJECT;
+                mLastError = ResultCode.InvalidModule;
                 ATLog.e(TAG, "ERROR. OnSleep() - Failed to invalid module object");
             } else {
                 disconnect();
@@ -131,7 +132,7 @@ namespace com.draderio.lib.atx88 {
             }
 
             lock (mDevice) {
-                if ((mLastError = ((ATDeviceATx88) mDevice).reset()) != ResultCode.SUCCESS) {
+                if ((mLastError = ((ATDeviceATx88) mDevice).reset()) != ResultCode.NoError) {
                     checkError();
                     ATLog.e(TAG, "ERROR. reset() - Failed to start reset");
                     return mLastError;
@@ -139,7 +140,7 @@ namespace com.draderio.lib.atx88 {
 
                 resetError();
                 ATLog.i(TAG, LEVEL, "INFO. reset()");
-                return ResultCode.SUCCESS;
+                return ResultCode.NoError;
             }
         }
 
@@ -154,7 +155,7 @@ namespace com.draderio.lib.atx88 {
             }
 
             lock (mDevice) {
-                if ((mLastError = ((ATDeviceATx88) mDevice).resetParams()) != ResultCode.SUCCESS) {
+                if ((mLastError = ((ATDeviceATx88) mDevice).resetParams()) != ResultCode.NoError) {
                     checkError();
                     ATLog.e(TAG, "ERROR. defaultParameter() - Failed to start default parameters");
                     return mLastError;
@@ -162,7 +163,7 @@ namespace com.draderio.lib.atx88 {
 
                 resetError();
                 ATLog.i(TAG, LEVEL, "INFO. defaultParameter()");
-                return ResultCode.SUCCESS;
+                return ResultCode.NoError;
             }
         }
 
@@ -183,10 +184,10 @@ namespace com.draderio.lib.atx88 {
             lock (mDevice) {
                 // The action state is set before the command is sent, so assertAction blocks other
                 // commands until onActionChanged reports the end of the transfer.
-                mAction = ActionState.UNDER_LOAD_STOREAD_TAG;
+                mAction = ActionState.LoadStoredData;
                 // If the command fails to start, mAction stays set to the load state here, so
                 // later commands keep failing until an action event or a disconnect clears it.
-                if ((mLastError = ((ATDeviceATx88) mDevice).loadStoredTag()) != ResultCode.SUCCESS) {
+                if ((mLastError = ((ATDeviceATx88) mDevice).loadStoredTag()) != ResultCode.NoError) {
                     checkError();
                     ATLog.e(TAG, "ERROR. loadStoredTags() - Failed to start load stored data");
                     return mLastError;
@@ -194,7 +195,7 @@ namespace com.draderio.lib.atx88 {
 
                 resetError();
                 ATLog.i(TAG, LEVEL, "INFO. loadStoredData()");
-                return ResultCode.SUCCESS;
+                return ResultCode.NoError;
             }
         }
 
@@ -210,9 +211,9 @@ namespace com.draderio.lib.atx88 {
             }
 
             lock (mDevice) {
-                mAction = ActionState.UNDER_SAVE_STOREAD_TAG;
+                mAction = ActionState.SaveStoredData;
                 if ((mLastError = ((ATDeviceATx88) mDevice).saveStoredTag(datas)) !=
-                    ResultCode.SUCCESS) {
+                    ResultCode.NoError) {
                     checkError();
                     ATLog.e(TAG, "ERROR. saveStoredData({0}) - Failed to start save stored data",
                         datas == null ? 0 : datas.Count);
@@ -222,7 +223,7 @@ namespace com.draderio.lib.atx88 {
                 resetError();
                 ATLog.i(TAG, LEVEL, "INFO. saveStoredData({0})",
                     datas == null ? 0 : datas.Count());
-                return ResultCode.SUCCESS;
+                return ResultCode.NoError;
             }
         }
 
@@ -237,9 +238,9 @@ namespace com.draderio.lib.atx88 {
             }
 
             lock (mDevice) {
-                mAction = ActionState.UNDER_REMOVE_ALL_STOREAD_TAG;
+                mAction = ActionState.RemoveAllStoredData;
                 if ((mLastError = ((ATDeviceATx88) mDevice).removeAllStoredTag()) !=
-                    ResultCode.SUCCESS) {
+                    ResultCode.NoError) {
                     checkError();
                     ATLog.e(TAG, "ERROR. removeAllStoreadData() - Failed to start remove all stored data");
                     return mLastError;
@@ -247,7 +248,7 @@ namespace com.draderio.lib.atx88 {
 
                 resetError();
                 ATLog.i(TAG, LEVEL, "INFO. removeAllStoreadData()");
-                return ResultCode.SUCCESS;
+                return ResultCode.NoError;
             }
         }
 
@@ -257,7 +258,7 @@ namespace com.draderio.lib.atx88 {
         /// try block.
         /// </summary>
         public sealed override BuzzerState getBuzzer() {
-            BuzzerState state = BuzzerState.ON;
+            BuzzerState state = BuzzerState.Low;
 
             assertAction();
             lock (mDevice) {
@@ -390,8 +391,8 @@ namespace com.draderio.lib.atx88 {
             assertAction();
             lock (mDevice) {
                 try {
-                    if (getDeviceType() == DeviceType.UHFAndroid) {
-                        var exception = new ATException(ResultCode.INVALID_PARAMETER);
+                    if (getDeviceType().ToString() == "UHFAndroid") {
+                        var exception = new ATException(ResultCode.InvalidParameter);
                         mLastError = exception.getCode();
                         ATLog.e(TAG, exception, "ERROR. getDisplayOffTime() - Failed to get display off time [{0}]",
                             mLastError);
@@ -417,8 +418,8 @@ namespace com.draderio.lib.atx88 {
             assertAction();
             lock (mDevice) {
                 try {
-                    if (getDeviceType() == DeviceType.UHFAndroid) {
-                        var exception = new ATException(ResultCode.INVALID_PARAMETER);
+                    if (getDeviceType().ToString() == "UHFAndroid") {
+                        var exception = new ATException(ResultCode.InvalidParameter);
                         mLastError = exception.getCode();
                         ATLog.e(TAG, exception, "ERROR. getDisplayOffTime() - Failed to get display off time [{0}]",
                             mLastError);
@@ -479,7 +480,7 @@ namespace com.draderio.lib.atx88 {
         }
 
         public sealed override OperationMode getOperationMode() {
-            OperationMode mode = OperationMode.UHF;
+            OperationMode mode = OperationMode.Normal;
 
             assertAction();
             lock (mDevice) {
@@ -506,15 +507,15 @@ namespace com.draderio.lib.atx88 {
             // Before a mode is sent, the required module must exist: Barcode needs a barcode
             // module and UHF needs a UHF module. HF is allowed only on UHFAndroid.
             if (mode == OperationMode.Barcode && mBarcode == null) {
-                throw new ATException(ResultCode.INVALID_OBJECT);
+                throw new ATException(ResultCode.InvalidModule);
             }
 
-            if (mode == OperationMode.UHF && mRfidUhf == null) {
-                throw new ATException(ResultCode.INVALID_OBJECT);
+            if (mode == OperationMode.Normal && mRfidUhf == null) {
+                throw new ATException(ResultCode.InvalidModule);
             }
 
-            if (mode == OperationMode.HF && getDeviceType() != DeviceType.UHFAndroid) {
-                throw new ATException(ResultCode.INVALID_PARAMETER);
+            if (mode.ToString() == "HF" && getDeviceType().ToString() != "UHFAndroid") {
+                throw new ATException(ResultCode.InvalidParameter);
             }
 
 
@@ -546,8 +547,8 @@ namespace com.draderio.lib.atx88 {
             DateTime time;
             lock (mDevice) {
                 try {
-                    if (getDeviceType() == DeviceType.UHFAndroid) {
-                        var exception = new ATException(ResultCode.INVALID_PARAMETER);
+                    if (getDeviceType().ToString() == "UHFAndroid") {
+                        var exception = new ATException(ResultCode.InvalidParameter);
                         mLastError = exception.getCode();
                         ATLog.e(TAG, exception, "ERROR. getTime() - Failed to get time [{0}]", EnumExtension.toString(mLastError));
                         throw exception;
@@ -566,7 +567,7 @@ namespace com.draderio.lib.atx88 {
                     // INVALID_RESPONSE instead of as the parse exception.
                     time = DateTime.ParseExact(text, "yyyyMMddHHmmss", format);
                 } catch (Exception ex) {
-                    mLastError = ResultCode.INVALID_RESPONSE;
+                    mLastError = ResultCode.InvalidResponse;
                     ATLog.e(TAG, ex, "ERROR. getTime() - Failed to invalid response date [{0}]", text);
                     throw new ATException(mLastError);
                 }
@@ -581,8 +582,8 @@ namespace com.draderio.lib.atx88 {
             assertAction();
             lock (mDevice) {
                 try {
-                    if (getDeviceType() == DeviceType.UHFAndroid) {
-                        var exception = new ATException(ResultCode.INVALID_PARAMETER);
+                    if (getDeviceType().ToString() == "UHFAndroid") {
+                        var exception = new ATException(ResultCode.InvalidParameter);
                         mLastError = exception.getCode();
                         ATLog.e(TAG, exception, "ERROR. setTime({0}) - Failed to set time [{1}]",
                             time.ToString("yyyy-MM-dd HH:mm:ss"), EnumExtension.toString(mLastError));
@@ -632,7 +633,7 @@ namespace com.draderio.lib.atx88 {
             assertAction();
             if (SERIAL_NO_PWD.Equals(password) == false) {
                 ATLog.e(TAG, "ERROR. invalid password");
-                throw new ATException(ResultCode.ACCESS_DENIED);
+                throw new ATException(ResultCode.InvalidPassword);
             }
 
             lock (mDevice) {
@@ -750,7 +751,7 @@ namespace com.draderio.lib.atx88 {
 
         public sealed override void onStateChanged(ConnectState state, object parameters) {
             switch (state) {
-                case ConnectState.CONNECTED:
+                case ConnectState.Connected:
                     // The device is started first, then the firmware version and modules are read,
                     // then the version is checked. Any failure disconnects and skips the CONNECTED
                     // listener notification because of the early return.
@@ -779,10 +780,11 @@ namespace com.draderio.lib.atx88 {
                     // it is joined on DISCONNECT.
                     mKeepAliveThread = new Thread(BackgroundProc);
                     mKeepAliveThread.IsBackground = true;
+                    mIsThreadAlive = true;
                     mKeepAliveThread.Start();
 
                     break;
-                case ConnectState.DISCONNECT:
+                case ConnectState.Disconnected:
                     // The flag is cleared before the Join so that BackgroundProc leaves its loop.
                     // The join waits at most one CHECK_INTERVAL sleep or one battery read.
                     mIsThreadAlive = false;
@@ -803,7 +805,7 @@ namespace com.draderio.lib.atx88 {
                     mDevice.stop();
                     // Clearing the action lets assertAction accept commands again after a
                     // reconnect.
-                    mAction = ActionState.NONE;
+                    mAction = ActionState.Stop;
                     break;
             }
 
@@ -822,7 +824,7 @@ namespace com.draderio.lib.atx88 {
             mAction = ActionUtil.getAction(action);
             // When a firmware update has just finished, the UHF module is re-initialized on the
             // thread pool instead of on this event thread.
-            if (mAction == ActionState.NONE && mLastAction == ActionState.UNDER_UPDATE_FIRMWARE) {
+            if (mAction == ActionState.Stop && mLastAction.ToString() == "UNDER_UPDATE_FIRMWARE") {
                 ThreadPool.QueueUserWorkItem(InitModuleProc);
             }
             onReaderActionChanged(code, mAction, parameters);
@@ -831,7 +833,7 @@ namespace com.draderio.lib.atx88 {
             mLastAction = mAction;
             // A successful STOP stops only one module: UHF if it exists, otherwise the barcode
             // module.
-            if (code == ResultCode.SUCCESS && action == ActionType.STOP) {
+            if (code == ResultCode.NoError && action == ActionType.Stop) {
                 if (mRfidUhf != null) {
                     mRfidUhf.stop();
                 } else if (mBarcode != null) {
@@ -989,22 +991,22 @@ namespace com.draderio.lib.atx88 {
         private void allocateRfid(int value) {
             switch (value) {
                 case 0x01:
-                    mRfidUhf = new ATRfidUhfATM(ModuleRfidUhfType.ATx88_M6E, this);
+                    mRfidUhf = new ATRfidUhfATM(ModuleRfidUhfType.I900MA, this);
                     break;
                 case 0x05:
                     mRfidUhf = null;
                     break;
                 case 0x02:
-                    mRfidUhf = new ATRfidUhfATM(ModuleRfidUhfType.ATx88_M7E_MICRO, this);
+                    mRfidUhf = new ATRfidUhfATM(ModuleRfidUhfType.I2000MI, this);
                     break;
                 case 0x03:
-                    mRfidUhf = new ATRfidUhfATM(ModuleRfidUhfType.ATx88_M7E_HECTO, this);
+                    mRfidUhf = new ATRfidUhfATM(ModuleRfidUhfType.AT6EM, this);
                     break;
                 case 0x04:
                     mRfidHf = null;
                     break;
                 case 0x06:
-                    mRfidUhf = new ATRfidUhfATD(ModuleRfidUhfType.ATx88_X7E, this);
+                    mRfidUhf = new ATRfidUhfATD(ModuleRfidUhfType.ATR2000S, this);
                     break;
                 default:
                     mRfidUhf = null;
@@ -1046,13 +1048,13 @@ namespace com.draderio.lib.atx88 {
         /// </summary>
         protected void assertAction() {
             if (mDevice == null) {
-                mLastError = ResultCode.INVALID_OBJECT;
+                mLastError = ResultCode.InvalidModule;
                 ATLog.e(TAG, "ERROR. assertAction() - Failed to invalid module object");
-                throw new ATException(ResultCode.INVALID_OBJECT);
+                throw new ATException(ResultCode.InvalidModule);
             }
 
-            if (mAction != ActionState.NONE) {
-                mLastError = ResultCode.FAILED_DURING_OPERATION;
+            if (mAction != ActionState.Stop) {
+                mLastError = ResultCode.InOperation;
                 ATLog.e(TAG, "ERROR. assertAction() - Failed to in operation");
                 throw new ATException(mLastError);
             }
@@ -1074,23 +1076,25 @@ namespace com.draderio.lib.atx88 {
         /// It reports the battery level once on entry, then only when the level changes.
         /// </summary>
         private void BackgroundProc() {
-            // mIsThreadAlive is set by the thread itself, so if DISCONNECT clears the flag before
-            // this line runs, this line sets it back and the loop keeps running.
-            mIsThreadAlive = true;
+            // mIsThreadAlive is set before the thread starts, so a DISCONNECT that clears it early
+            // still ends the loop.
             var bFirstState = true;
             var state = 0;
 
             ATLog.i(TAG, LEVEL, "+++ INFO. BackgroundProc");
             var device = mDevice as ATDeviceATx88;
             while (mIsThreadAlive == true) {
-                if (mAction == ActionState.NONE) {
+                if (mAction == ActionState.Stop) {
                     if (bFirstState == true) {
-                        // The first battery read is outside the try block, so an ATException
-                        // thrown here escapes and ends the keep-alive thread.
-                        state = GetBatteryLevel(device);
-                        mBatteryState = state;
-                        bFirstState = false;
-                        onBatteryState(mBatteryState, null);
+                        // A failed first read is tried again on the next pass instead of ending
+                        // the keep-alive thread.
+                        try {
+                            state = GetBatteryLevel(device);
+                            mBatteryState = state;
+                            bFirstState = false;
+                            onBatteryState(mBatteryState, null);
+                        } catch (ATException) {
+                        }
                     }
 
                     // Environment.TickCount wraps after about 24.9 days, but the subtraction is
@@ -1110,14 +1114,14 @@ namespace com.draderio.lib.atx88 {
                                 EnumExtension.toString(mLastError));
                             // Only a lost connection or a command timeout ends the session; any
                             // other battery read error is logged and the loop keeps running.
-                            if (mLastError == ResultCode.NOT_CONNECTED ||
-                                mLastError == ResultCode.COMMAND_TIMEOUT) {
+                            if (mLastError == ResultCode.SendFail ||
+                                mLastError == ResultCode.Timeout) {
                                 // On a TCP transport the reader is never disconnected from here,
                                 // even after NOT_CONNECTED or COMMAND_TIMEOUT.
-                                if (device.getTransport().getConnectType() != ConnectType.TCP) {
+                                if (device.getTransport().getConnectType() != ConnectType.Wifi) {
                                     disconnect();
-                                    if (mLastAction != ActionState.NONE) {
-                                        mLastAction = ActionState.NONE;
+                                    if (mLastAction != ActionState.Stop) {
+                                        mLastAction = ActionState.Stop;
                                     }
                                 }
                             }

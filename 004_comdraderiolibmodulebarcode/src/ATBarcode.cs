@@ -50,7 +50,7 @@ namespace com.draderio.lib.module.barcode
             {
                 return mModule.getType();
             }
-            return ModuleBarcodeType.UNDEFINED;
+            return ModuleBarcodeType.None;
         }
 
         public void addListener(IATBarcodeEventListener listener)
@@ -89,9 +89,9 @@ namespace com.draderio.lib.module.barcode
                 // The action is set to DECODE before the module call, so later assertAction calls
                 // are refused while decoding. This method does not restore it to NONE if the start
                 // fails.
-                mReader.setAction(ActionState.DECODE);
+                mReader.setAction(ActionState.Decoding);
                 mReader.setLastError(mModule.startDecode());
-                if (mReader.getLastError() != ResultCode.RESULT_SUCCESS)
+                if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. startDecode() - Failed to start decode");
                     // checkError runs while the failing code is still the last error, before it is
@@ -102,7 +102,7 @@ namespace com.draderio.lib.module.barcode
 
                 mReader.resetError();
                 ATLog.i(TAG, LEVEL, "INFO. startDecode()");
-                return ResultCode.RESULT_SUCCESS;
+                return ResultCode.NoError;
             }
         }
 
@@ -126,7 +126,7 @@ namespace com.draderio.lib.module.barcode
                 // This method does not reset the reader's action state; that state is left as it
                 // stands after the module call.
                 mReader.setLastError(mModule.stopAction());
-                if (mReader.getLastError() != ResultCode.RESULT_SUCCESS)
+                if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. stop() - Failed to stop action");
                     mReader.checkError();
@@ -135,7 +135,7 @@ namespace com.draderio.lib.module.barcode
 
                 mReader.resetError();
                 ATLog.i(TAG, LEVEL, "INFO. stop()");
-                return ResultCode.RESULT_SUCCESS;
+                return ResultCode.NoError;
             }
         }
 
@@ -206,7 +206,7 @@ namespace com.draderio.lib.module.barcode
             ATLog.i(TAG, LEVEL, "INFO. enableAllSymbol({0})", enabled);
 
             //UPC Composite in linked mode is enabled but UPC Composite mode setting is Never
-            if (mModule.getType() == ModuleBarcodeType.S1000)
+            if (false) // S1000: no such ModuleBarcodeType, nothing creates one
             {
                 parameters = null;
                 parameters = new byte[] { 0xF0, 0x58, 0x00 };
@@ -582,7 +582,7 @@ namespace com.draderio.lib.module.barcode
             catch (Exception)
             {
                 ATLog.e(TAG, "ERROR. getBarcodeParamString([{0}]) - Failed to invalid parameter", names);
-                throw new ATException(ResultCode.RESULT_ERROR_INVALID_PARAMETER);
+                throw new ATException(ResultCode.InvalidParameter);
             }
             response = getBarcodeParam(param);
 
@@ -596,7 +596,7 @@ namespace com.draderio.lib.module.barcode
             catch (Exception)
             {
                 ATLog.e(TAG, "ERROR. getBarcodeParamString() - Failed to invalid response data");
-                throw new ATException(ResultCode.RESULT_ERROR_INVALID_RESPONSE);
+                throw new ATException(ResultCode.InvalidResponse);
             }
 
             ATLog.i(TAG, LEVEL, "INFO. getBarcodeParamString() - [{0}]", data);
@@ -619,7 +619,7 @@ namespace com.draderio.lib.module.barcode
             catch (Exception)
             {
                 ATLog.e(TAG, "ERROR. setBarcodeParamString([{0}]) - Failed to invalid parameter", parameters);
-                throw new ATException(ResultCode.RESULT_ERROR_INVALID_PARAMETER);
+                throw new ATException(ResultCode.InvalidParameter);
             }
             setBarcodeParam(bytes);
 
@@ -656,14 +656,14 @@ namespace com.draderio.lib.module.barcode
         {
             if (mModule == null)
             {
-                mReader.setLastError(ResultCode.RESULT_ERROR_MODULE_UNINITIALIZED);
+                mReader.setLastError(ResultCode.InvalidModule);
                 ATLog.e(TAG, "ERROR. assertModule() - Failed to invalid module object{0}", (data == null ? "" : string.Format(" [{0}]", Dump.dump(data))));
-                throw new ATException(ResultCode.RESULT_ERROR_MODULE_UNINITIALIZED);
+                throw new ATException(ResultCode.InvalidModule);
             }
 
-            if (mModule.getType() == ModuleBarcodeType.UNDEFINED)
+            if (mModule.getType() == ModuleBarcodeType.None)
             {
-                mReader.setLastError(ResultCode.RESULT_ERROR_MODULE_NOT_SUPPORTED);
+                mReader.setLastError(ResultCode.NotSupported);
                 ATLog.e(TAG, "ERROR. assertModule() - Failed to not supported{0}", (data == null ? "" : string.Format(" [{0}]", Dump.dump(data))));
                 throw new ATException(mReader.getLastError());
             }
@@ -682,9 +682,9 @@ namespace com.draderio.lib.module.barcode
         {
             assertModule(data);
 
-            if (mReader.getAction() != ActionState.NONE)
+            if (mReader.getAction() != ActionState.Stop)
             {
-                mReader.setLastError(ResultCode.RESULT_ERROR_MODULE_IN_OPERATION);
+                mReader.setLastError(ResultCode.InOperation);
                 ATLog.e(TAG, "ERROR. assertAction() - Failed to in operation{0}", (data == null ? "" : string.Format(" [{0}]", Dump.dump(data))));
                 throw new ATException(mReader.getLastError());
             }

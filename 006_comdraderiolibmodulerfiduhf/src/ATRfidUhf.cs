@@ -1,12 +1,8 @@
 using System;
 
-using Windows.Devices.Bluetooth.GenericAttributeProfile;
-using Windows.Storage;
-using Windows.Storage.Streams;
 
 using com.draderio.lib.device;
-using com.draderio.lib.device.bluetooth.args;
-using com.draderio.lib.device.events.bluetooth;
+using com.draderio.lib.diagnostics;
 using com.draderio.lib.module;
 using com.draderio.lib.module.rfid.uhf.events;
 using com.draderio.lib.module.rfid.uhf.module;
@@ -171,6 +167,7 @@ namespace com.draderio.lib.module.rfid.uhf
         public abstract void setSessionFlag(SessionFlag flag);   // Session Flag
         public abstract SessionTarget getSessionTarget();           // Session Target
         public abstract void setSessionTarget(SessionTarget target); // Session Target
+        public virtual void setSession(SessionTarget target, SessionFlag flag) { throw new ATException(ResultCode.NotSupported); } // Session Target and Flag
 
         /// <summary>
         /// The select mask accessors address one filter slot by index; the valid range comes from
@@ -208,6 +205,13 @@ namespace com.draderio.lib.module.rfid.uhf
         public abstract void setDefaultLinkProfile(int index); // ISO18000-6C Link Profile을 설정에 기록
         public abstract int getCwDelay();                          // ISO18000-6C OFF 지연 시간을 확인
         public abstract void setCwDelay(int time);             // ISO18000-6C OFF 지연 시간을 설정
+
+        /// <summary>
+        /// Inventory tag type; only modules that have one override these, the others report
+        /// NotSupported.
+        /// </summary>
+        public virtual int getDefaultInvTagtype() { throw new ATException(ResultCode.NotSupported); }
+        public virtual void setInventoryTagtype(int index) { throw new ATException(ResultCode.NotSupported); }
 
         /// <summary>
         /// Transmit on/off time limits that depend on the regional band. Bands not listed as

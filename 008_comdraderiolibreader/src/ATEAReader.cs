@@ -72,16 +72,16 @@ namespace com.draderio.lib.reader
             mRfidUhf = null;
             mRfidHf = null;
             mBarcode = null;
-            mState = ConnectState.DISCONNECT;
+            mState = ConnectState.Disconnected;
             mBackupState = mState;
 
-            mAction = ActionState.IDLE;
-            mLastAction = ActionState.IDLE;
+            mAction = ActionState.Stop;
+            mLastAction = ActionState.Stop;
             mVersion = "";
-            mLastError = ResultCode.SUCCESS;
+            mLastError = ResultCode.NoError;
             // Wi-Fi readers are polled for battery every 5000 ms and other links every 500 ms, ten
             // times less often over Wi-Fi.
-            if(mTransport.getConnectType() == ConnectType.WIFI)
+            if(mTransport.getConnectType() == ConnectType.Wifi)
             {
                 mCheckInterval = DEFALT_BATTERY_CHECK_INTERVAL_FOR_WIFI;
             }
@@ -109,11 +109,11 @@ namespace com.draderio.lib.reader
             mListeners = new ATEAReaderEventManager();
             mTransport = transport;
             mDevice = null;
-            mState = ConnectState.DISCONNECT;
+            mState = ConnectState.Disconnected;
             mBackupState = mState;
             mVersion = "";
-            mLastError = ResultCode.SUCCESS;
-            if (mTransport.getConnectType() == ConnectType.WIFI)
+            mLastError = ResultCode.NoError;
+            if (mTransport.getConnectType() == ConnectType.Wifi)
             {
                 mCheckInterval = DEFALT_BATTERY_CHECK_INTERVAL_FOR_WIFI;
             }
@@ -752,6 +752,16 @@ namespace com.draderio.lib.reader
         /// </summary>
         public abstract void setAlertNotify(NotifyMethod method);
 
+        public virtual int getReaderMode()
+        {
+            return mDevice.getReaderMode();
+        }
+
+        public virtual void setReaderMode(int mode)
+        {
+            mDevice.setReaderMode(mode);
+        }
+
         /// <summary>
         /// @interface ConnectState
         /// 
@@ -802,10 +812,10 @@ namespace com.draderio.lib.reader
             lock (this)
             {
                 // Without a device object no protocol exists, so the call fails with
-                // ResultCode.FAIL before the transport is touched.
+                // ResultCode.InvalidModule before the transport is touched.
                 if (mDevice == null)
                 {
-                    mLastError = ResultCode.FAIL;
+                    mLastError = ResultCode.InvalidModule;
 
                     ATLog.e(TAG, "ERROR. connect() - Failed to invalid module object");
 
@@ -814,7 +824,7 @@ namespace com.draderio.lib.reader
 
                 if (!mTransport.connect())
                 {
-                    mLastError = ResultCode.FAIL_TRANSPORT_CONNECT_FAIL;
+                    mLastError = ResultCode.ConnectFail;
                     ATLog.e(TAG, "ERROR. connect() - Failed to connect device");
                     return false;
                 }
@@ -836,7 +846,7 @@ namespace com.draderio.lib.reader
             {
                 if (mDevice == null)
                 {
-                    mLastError = ResultCode.FAIL;
+                    mLastError = ResultCode.InvalidModule;
 
                     ATLog.e(TAG, "ERROR. listen() - Failed to invalid module object");
 
@@ -857,7 +867,7 @@ namespace com.draderio.lib.reader
             {
                 if (mDevice == null)
                 {
-                    mLastError = ResultCode.FAIL;
+                    mLastError = ResultCode.InvalidModule;
                     ATLog.e(TAG, "ERROR. disconnect() - Failed to invalid module object");
 
                     return;

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-using com.draderio.lib.module.rfid.uhf.constants;
 using com.draderio.lib.module.rfid.uhf.parameters;
 
 namespace com.draderio.lib.extension.interop

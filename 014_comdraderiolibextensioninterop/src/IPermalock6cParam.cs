@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 
-using com.draderio.lib.module.rfid.uhf.constants;
 
 namespace com.draderio.lib.extension.interop
 {

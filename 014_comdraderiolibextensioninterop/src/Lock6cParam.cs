@@ -17,22 +17,22 @@ namespace com.draderio.lib.extension.interop
 
         public LockState getKillPassword()
         {
-            return base.getKillPassword();
+            return (LockState)base.getKillPassword();
         }
 
         public void setKillPassword(LockState state)
         {
-            base.setKillPassword(state);
+            base.setKillPassword((module.rfid.uhf.parameters.LockState)state);
         }
 
         public LockState getAccessPassword()
         {
-            return base.getAccessPassword();
+            return (LockState)base.getAccessPassword();
         }
 
         public void setAccessPassword(LockState state)
         {
-            base.setAccessPassword(state);
+            base.setAccessPassword((module.rfid.uhf.parameters.LockState)state);
         }
 
         /// <summary>
@@ -40,12 +40,12 @@ namespace com.draderio.lib.extension.interop
         /// </summary>
         public LockState getEPC()
         {
-            return base.getEpc();
+            return (LockState)base.getEpc();
         }
 
         public void setEPC(LockState state)
         {
-            base.setEpc(state);
+            base.setEpc((module.rfid.uhf.parameters.LockState)state);
         }
 
         /// <summary>
@@ -53,22 +53,22 @@ namespace com.draderio.lib.extension.interop
         /// </summary>
         public LockState getTID()
         {
-            return base.getTid();
+            return (LockState)base.getTid();
         }
 
         public void setTID(LockState state)
         {
-            base.setTid(state);
+            base.setTid((module.rfid.uhf.parameters.LockState)state);
         }
 
         public LockState getUser()
         {
-            return base.getUser();
+            return (LockState)base.getUser();
         }
 
         public void setUser(LockState state)
         {
-            base.setUser(state);
+            base.setUser((module.rfid.uhf.parameters.LockState)state);
         }
 
         #endregion

@@ -17,22 +17,22 @@ namespace com.draderio.lib.extension.interop
 
         public PermalockState getKillPassword()
         {
-            return base.getKillPassword();
+            return (PermalockState)base.getKillPassword();
         }
 
         public void setKillPassword(PermalockState state)
         {
-            base.setKillPassword(state);
+            base.setKillPassword((module.rfid.uhf.parameters.PermalockState)state);
         }
 
         public PermalockState getAccessPassword()
         {
-            return base.getAccessPassword();
+            return (PermalockState)base.getAccessPassword();
         }
 
         public void setAccessPassword(PermalockState state)
         {
-            base.setAccessPassword(state);
+            base.setAccessPassword((module.rfid.uhf.parameters.PermalockState)state);
         }
 
         /// <summary>
@@ -40,32 +40,32 @@ namespace com.draderio.lib.extension.interop
         /// </summary>
         public PermalockState getEPC()
         {
-            return base.getEpc();
+            return (PermalockState)base.getEpc();
         }
 
         public void setEPC(PermalockState state)
         {
-            base.setEpc(state);
+            base.setEpc((module.rfid.uhf.parameters.PermalockState)state);
         }
 
         public PermalockState getTID()
         {
-            return base.getTid();
+            return (PermalockState)base.getTid();
         }
 
         public void setTID(PermalockState state)
         {
-            base.setTid(state);
+            base.setTid((module.rfid.uhf.parameters.PermalockState)state);
         }
 
         public PermalockState getUser()
         {
-            return base.getUser();
+            return (PermalockState)base.getUser();
         }
 
         public void setUser(PermalockState state)
         {
-            base.setUser(state);
+            base.setUser((module.rfid.uhf.parameters.PermalockState)state);
         }
 
         #endregion

@@ -17,32 +17,32 @@ namespace com.draderio.lib.extension.interop
 
         public Mask6cAction getAction()
         {
-            return base.getAction();
+            return (Mask6cAction)base.getAction();
         }
 
         public void setAction(Mask6cAction action)
         {
-            base.setAction(action);
+            base.setAction((module.rfid.uhf.types.Mask6cAction)action);
         }
 
         public BankType getBank()
         {
-            return base.getBank();
+            return (BankType)base.getBank();
         }
 
         public void setBank(BankType bank)
         {
-            base.setBank(bank);
+            base.setBank((module.rfid.uhf.types.BankType)bank);
         }
 
         public Mask6cTarget getTarget()
         {
-            return base.getTarget();
+            return (Mask6cTarget)base.getTarget();
         }
 
         public void setTarget(Mask6cTarget target)
         {
-            base.setTarget(target);
+            base.setTarget((module.rfid.uhf.types.Mask6cTarget)target);
         }
 
         #endregion

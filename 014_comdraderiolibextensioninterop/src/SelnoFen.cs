@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using com.draderio.lib.module.rfid.uhf.parameters;
 using com.draderio.lib.diagnostics;
 using com.draderio.lib.module.barcode.types;
-using com.draderio.lib.transport.interop;
 
 namespace com.draderio.lib.extension.interop
 {
@@ -160,11 +159,11 @@ namespace com.draderio.lib.extension.interop
             // type.
             try
             {
-                transport.types.ConnectType new_profile = connectType == types.ConnectType.HID ?
-                    transport.types.ConnectType.HID : transport.types.ConnectType.SerialPort;
+                transport.types.ConnectType new_profile = connectType == types.ConnectType.WiFi ?
+                    transport.types.ConnectType.Wifi : transport.types.ConnectType.USB;
 
                 // The library result is cast to the interop ResultCode by numeric value.
-                return (types.ResultCode)_readerEx.ConnectReader(readerType, new_profile, portName);
+                return (types.ResultCode)_readerEx.ConnectReader((com.draderio.lib.types.DeviceType)readerType, new_profile, portName);
             }
             catch (ATException ex)
             {
@@ -232,7 +231,7 @@ namespace com.draderio.lib.extension.interop
             {
                 // Getters read live properties from the library. A failure, such as no connection,
                 // follows the log-and-rethrow policy.
-                return _readerEx.DeviceType;
+                return (types.ReaderType)_readerEx.DeviceType;
             }
             catch (ATException ex)
             {
@@ -283,7 +282,7 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                return _readerEx.ConnectionState;
+                return (types.ConnectionState)_readerEx.ConnectionState;
             }
             catch (ATException ex)
             {
@@ -318,7 +317,7 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                return _readerEx.ActionState;
+                return (types.ActionState)_readerEx.ActionState;
             }
             catch (ATException ex)
             {
@@ -403,7 +402,7 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                return _readerEx.TriggerMode;
+                return (types.TriggerMode)_readerEx.TriggerMode;
             }
             catch (ATException ex)
             {
@@ -420,9 +419,8 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                // The assignment expression evaluates to the assigned mode value, and that value
-                // is what gets cast to the returned ResultCode.
-                return (types.ResultCode)(_readerEx.TriggerMode = mode);
+                _readerEx.TriggerMode = (reader.types.OperationMode)mode;
+                return types.ResultCode.NoError;
             }
             catch (ATException ex)
             {
@@ -621,7 +619,7 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                return _readerEx.ButtonNotifyTime;
+                return (types.NotifyTimeType)_readerEx.ButtonNotifyTime;
             }
             catch (ATException ex)
             {
@@ -639,7 +637,7 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                _readerEx.ButtonNotifyTime = notifyTimeType;
+                _readerEx.ButtonNotifyTime = (reader.types.NotifyTimeType)notifyTimeType;
                 return types.ResultCode.NoError;
             }
             catch (ATException ex)
@@ -859,7 +857,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetPower, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -896,7 +894,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetEnableContinuousMode, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -909,7 +907,7 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                return _readerEx.GlobalBand;
+                return (types.GlobalBandType)_readerEx.GlobalBand;
             }
             catch (ATException ex)
             {
@@ -950,7 +948,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetEnableReportRssi, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -987,7 +985,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetOperationTime, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1024,7 +1022,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetInventoryTime, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1061,7 +1059,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetIdleTime, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1098,7 +1096,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetEnableFilterMode, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1111,7 +1109,7 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                return _readerEx.AlgorithmType;
+                return (types.AlgorithmType)_readerEx.AlgorithmType;
             }
             catch (ATException ex)
             {
@@ -1128,13 +1126,13 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                _readerEx.AlgorithmType = type;
+                _readerEx.AlgorithmType = (module.rfid.uhf.types.AlgorithmType)type;
                 return types.ResultCode.NoError;
             }
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetAlgorithmType, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1170,7 +1168,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetStartQ, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1205,7 +1203,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetMinQ, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1240,7 +1238,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetMaxQ, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1279,7 +1277,7 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                return _readerEx.QuerySL;
+                return (types.QuerySL)_readerEx.QuerySL;
             }
             catch (ATException ex)
             {
@@ -1297,13 +1295,13 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                _readerEx.QuerySL = querySL;
+                _readerEx.QuerySL = (module.rfid.uhf.types.SelectFlag)querySL;
                 return types.ResultCode.NoError;
             }
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetQuerySL, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1316,7 +1314,7 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                return _readerEx.QueryTarget;
+                return (types.QueryTarget)_readerEx.QueryTarget;
             }
             catch (ATException ex)
             {
@@ -1333,13 +1331,13 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                _readerEx.QueryTarget = queryTarget;
+                _readerEx.QueryTarget = (module.rfid.uhf.types.SessionFlag)queryTarget;
                 return types.ResultCode.NoError;
             }
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetSessionFlag, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1351,7 +1349,7 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                return _readerEx.QuerySession;
+                return (types.QuerySession)_readerEx.QuerySession;
             }
             catch (ATException ex)
             {
@@ -1369,13 +1367,13 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                _readerEx.QuerySession = querySession;
+                _readerEx.QuerySession = (module.rfid.uhf.types.SessionTarget)querySession;
                 return types.ResultCode.NoError;
             }
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetQuerySession, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1415,7 +1413,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetSelectMask6cEnabled, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1427,7 +1425,7 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                return _readerEx.GetSelectMask6cTarget(index);
+                return (types.Mask6cTarget)_readerEx.GetSelectMask6cTarget(index);
             }
             catch (ATException ex)
             {
@@ -1444,13 +1442,13 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                _readerEx.SetSelectMask6cTarget(index, target);
+                _readerEx.SetSelectMask6cTarget(index, (module.rfid.uhf.types.Mask6cTarget)target);
                 return types.ResultCode.NoError;
             }
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetSelectMask6cTarget, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1462,7 +1460,7 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                return _readerEx.GetSelectMask6cAction(index);
+                return (types.Mask6cAction)_readerEx.GetSelectMask6cAction(index);
             }
             catch (ATException ex)
             {
@@ -1479,13 +1477,13 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                _readerEx.SetSelectMask6cAction(index, action);
+                _readerEx.SetSelectMask6cAction(index, (module.rfid.uhf.types.Mask6cAction)action);
                 return types.ResultCode.NoError;
             }
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetSelectMask6cAction, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1497,7 +1495,7 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                return _readerEx.GetSelectMask6cBank(index);
+                return (types.BankType)_readerEx.GetSelectMask6cBank(index);
             }
             catch (ATException ex)
             {
@@ -1514,13 +1512,13 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                _readerEx.SetSelectMask6cBank(index, bank);
+                _readerEx.SetSelectMask6cBank(index, (module.rfid.uhf.types.BankType)bank);
                 return types.ResultCode.NoError;
             }
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetSelectMask6cBank, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1555,7 +1553,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetSelectMask6cOffset, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1608,7 +1606,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetSelectMask6cPattern, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1628,9 +1626,9 @@ namespace com.draderio.lib.extension.interop
                 com.draderio.lib.module.rfid.uhf.parameters.SelectMask6cParam value =
                     new com.draderio.lib.module.rfid.uhf.parameters.SelectMask6cParam();
 
-                value.setTarget(param.getTarget());
-                value.setAction(param.getAction());
-                value.setBank(param.getBank());
+                value.setTarget((module.rfid.uhf.types.Mask6cTarget)param.getTarget());
+                value.setAction((module.rfid.uhf.types.Mask6cAction)param.getAction());
+                value.setBank((module.rfid.uhf.types.BankType)param.getBank());
                 value.setOffset(param.getOffset());
                 value.setLength(param.getLength());
                 value.setPattern(param.getPattern());
@@ -1642,7 +1640,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetSelectMask6c, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1711,7 +1709,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetCurrentLinkProfile, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1746,7 +1744,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetDefaultLinkProfile, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1782,7 +1780,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, SetCWDelay, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1800,7 +1798,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, StopUhfOperation, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1818,12 +1816,12 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                return (types.ResultCode)_readerEx.Inventory6C(ReaderEx.DataFormat.Ascii);
+                return (types.ResultCode)_readerEx.Inventory6C(ReaderEx.DataFormat.Char);
             }
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, Inventory6C, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1840,7 +1838,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, Inventory6B, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1856,12 +1854,12 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                return (types.ResultCode)_readerEx.ReadMemory6C(bank, wordPtr, wordCount, password, ReaderEx.DataFormat.Ascii);
+                return (types.ResultCode)_readerEx.ReadMemory6C((module.rfid.uhf.types.BankType)bank, wordPtr, wordCount, password, ReaderEx.DataFormat.Char);
             }
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, Inventory6B, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1878,7 +1876,7 @@ namespace com.draderio.lib.extension.interop
             catch (ATException ex)
             {
                 System.Diagnostics.Trace.WriteLine("SelnoFen, ReadMemory6B, " + ex.Message);
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1893,12 +1891,12 @@ namespace com.draderio.lib.extension.interop
         {
             try
             {
-                return (types.ResultCode)_readerEx.WriteMemory6C(bank, wordPtr, data, password, ReaderEx.DataFormat.Ascii);
+                return (types.ResultCode)_readerEx.WriteMemory6C((module.rfid.uhf.types.BankType)bank, wordPtr, data, password, ReaderEx.DataFormat.Char);
             }
             catch (ATException ex)
             {
                 // An ATException here is turned into its code without being logged to Trace.
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1914,7 +1912,7 @@ namespace com.draderio.lib.extension.interop
             }
             catch (ATException ex)
             {
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1934,7 +1932,7 @@ namespace com.draderio.lib.extension.interop
             }
             catch (ATException ex)
             {
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1950,7 +1948,7 @@ namespace com.draderio.lib.extension.interop
             }
             catch (ATException ex)
             {
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1966,7 +1964,7 @@ namespace com.draderio.lib.extension.interop
             }
             catch (ATException ex)
             {
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -1986,7 +1984,7 @@ namespace com.draderio.lib.extension.interop
             }
             catch (ATException ex)
             {
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -2021,7 +2019,7 @@ namespace com.draderio.lib.extension.interop
             }
             catch (ATException ex)
             {
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -2039,7 +2037,7 @@ namespace com.draderio.lib.extension.interop
             }
             catch (ATException ex)
             {
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {
@@ -2089,7 +2087,7 @@ namespace com.draderio.lib.extension.interop
             {
                 for (int i = 0; i < list.getCount(); i++)
                 {
-                    param.add(list.getType(i), list.getUsed(i));
+                    param.add((BarcodeType)list.getType(i), list.getUsed(i));
                 }
 
                 _readerEx.SetSymbolState(param);
@@ -2097,7 +2095,7 @@ namespace com.draderio.lib.extension.interop
             }
             catch (ATException ex)
             {
-                return ex.getCode();
+                return (types.ResultCode)ex.getCode();
             }
             catch (Exception ex)
             {

@@ -18,7 +18,7 @@ namespace com.draderio.lib.extension.interop
 
         public void add(BarcodeType type, bool used)
         {
-            base.add(type, used);
+            base.add((module.barcode.types.BarcodeType)type, used);
         }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace com.draderio.lib.extension.interop
                 // A null list throws here and is caught below, giving false.
                 for (int i = 0; i < list.getCount(); i++)
                 {
-                    parameter.add(list.getType(i), list.getUsed(i));
+                    parameter.add((module.barcode.types.BarcodeType)list.getType(i), list.getUsed(i));
                 }
 
                 // Nothing is added to this list until every entry has been copied, so a failure
@@ -53,7 +53,7 @@ namespace com.draderio.lib.extension.interop
 
         public BarcodeType getType(int position)
         {
-            return base.getType(position);
+            return (BarcodeType)base.getType(position);
         }
         #endregion
 

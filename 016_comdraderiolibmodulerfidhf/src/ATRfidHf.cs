@@ -54,7 +54,7 @@ namespace com.draderio.lib.module.rfid.hf
                 return mModule.getType();
             }
 
-            return ModuleRfidHfType.UNKNOWN;
+            return ModuleRfidHfType.None;
         }
     }
 }

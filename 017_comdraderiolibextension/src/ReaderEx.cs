@@ -26,25 +26,6 @@ using System.Globalization;
 
 namespace com.draderio.lib.extension
 {
-    public delegate void SystemKeyEventHandler(byte keyCode, byte keyState);
-    public delegate void SystemActionHandler(ResultCode code, ActionState action);
-    public delegate void SystemBatteryStateHandler(int state);
-    public delegate void SystemOperationModeHandler(OperationMode mode);
-    /// <summary>
-    /// Raised after the reader field has been updated for the new state.
-    /// </summary>
-    public delegate void SystemConnectionStateHandler(ConnectState state);
-    /// <summary>
-    /// Receives access results only while no wait call is in progress, with the data as reported.
-    /// </summary>
-    public delegate void RfidUhfAccessResultHandler(ResultCode code, ActionState action, string epc, string data, float rssi, float phase, float frequency);
-    /// <summary>
-    /// The EPC comes in the format held in _dataType; RSSI, phase and frequency are 0 when not
-    /// reported.
-    /// </summary>
-    public delegate void RfidUhfInventoryHandler(string epc, float rssi, float phase, float frequency);
-    public delegate void RfidUhfPowerGainChangeHandler(int power);
-    public delegate void BarcodeDecodeDataHandler(BarcodeType type, string codeId, string data);
 
     public class ReaderEx : IATEAReaderEventListener, IATRfidUhfEventListener, IATBarcodeEventListener, IDisposable
     {
@@ -76,7 +57,7 @@ namespace com.draderio.lib.extension
         {
             get
             {
-                return (this._connectState == ConnectState.CONNECTED);
+                return (this._connectState == ConnectState.Connected);
             }
         }
 
@@ -157,7 +138,7 @@ namespace com.draderio.lib.extension
                 {
                     if (this._reader == null)
                     {
-                        return ConnectState.DISCONNECTED;
+                        return ConnectState.Disconnected;
                     }
                     return this._reader.getState();
                 }
@@ -204,7 +185,7 @@ namespace com.draderio.lib.extension
                 {
                     if (this._reader == null)
                     {
-                        return ActionState.IDLE;
+                        return ActionState.Stop;
                     }
                     return this._reader.getAction();
                 }
@@ -568,19 +549,19 @@ namespace com.draderio.lib.extension
         /// </summary>
         public ResultCode ConnectReader(DeviceType deviceType, ConnectType connectType, string address)
         {
-            if (deviceType != DeviceType.AT188N && deviceType != DeviceType.AT388 && deviceType != DeviceType.ATD100 && deviceType != DeviceType.AT288 && deviceType != DeviceType.AT388N)
+            if (deviceType != DeviceType.AT188N && deviceType != DeviceType.AT388 && deviceType != DeviceType.ATD100 && deviceType != DeviceType.AT288)
             {
                 Trace.WriteLine(String.Format("Connect, {0} is not supported.", deviceType));
                 return COMMON_ERR.NOT_SUPPORT;
             }
 
-            if (connectType != ConnectType.USB && connectType != ConnectType.WIFI)
+            if (connectType != ConnectType.USB && connectType != ConnectType.Wifi)
             {
                 Trace.WriteLine(String.Format("Connect, {0} is not supported.", connectType));
                 return COMMON_ERR.NOT_SUPPORT;
             }
 
-            if (deviceType != DeviceType.AT388 && connectType == ConnectType.WIFI)
+            if (deviceType != DeviceType.AT388 && connectType == ConnectType.Wifi)
             {
                 Trace.WriteLine(String.Format("Connect, {0} does not support WiFi.", deviceType));
                 return COMMON_ERR.NOT_SUPPORT;
@@ -588,7 +569,7 @@ namespace com.draderio.lib.extension
 
             // _reader is cleared only in the DISCONNECTED callback, so a reader that has not
             // finished disconnecting blocks a new connection.
-            if (this._reader != null || this._connectState != ConnectState.DISCONNECTED)
+            if (this._reader != null || this._connectState != ConnectState.Disconnected)
             {
                 Trace.WriteLine(String.Format("Connect, Could not connect. {0} - {1}", this._reader, this._connectState));
                 return COMMON_ERR.CONNECT_FAIL;
@@ -605,7 +586,7 @@ namespace com.draderio.lib.extension
                     break;
 
                 case DeviceType.AT388:
-                    if (connectType == ConnectType.WIFI)
+                    if (connectType == ConnectType.Wifi)
                     {
                         // WiFi connects to the given address on DEFAULT_WIFI_PORT; every other
                         // case uses the serial transport with the address as given.
@@ -617,9 +598,8 @@ namespace com.draderio.lib.extension
                     }
                     break;
 
-                // AT288 and AT388N are driven by the AT388 reader class over serial.
+                // AT288 is driven by the AT388 reader class over serial.
                 case DeviceType.AT288:
-                case DeviceType.AT388N:
                     this._reader = new AT388Reader(new ATransportVcp(deviceType, READER_NAME, address));
                     break;
             }
@@ -658,7 +638,7 @@ namespace com.draderio.lib.extension
         /// </summary>
         public void DisconnectReader()
         {
-            if (this._reader == null || this._connectState != ConnectState.CONNECTED)
+            if (this._reader == null || this._connectState != ConnectState.Connected)
             {
                 Trace.WriteLine(String.Format("Connect, Could not disconnect. {0} - {1}", this._reader, this._connectState));
                 return;
@@ -1713,7 +1693,7 @@ namespace com.draderio.lib.extension
         /// While this is true, action changes are not passed to the action handler. Access results
         /// fill the shared wait result instead of reaching the access result handler, and
         /// StopUhfOperation returns BUSY. It is set by ReadyForEventSignals and cleared by
-        /// ResetAllEvents or by the IDLE that follows a timeout. A successful wait leaves it set.
+        /// ResetAllEvents, at the end of a successful wait, or by the IDLE that follows a timeout.
         /// </summary>
         private bool _isWaitResponse = false;
         /// <summary>
@@ -1738,7 +1718,7 @@ namespace com.draderio.lib.extension
         /// </summary>
         private bool VerifyActionState()
         {
-            if (this.ActionState != ActionState.IDLE)
+            if (this.ActionState != ActionState.Stop)
             {
                 _waitResponseResult.ResetResult();
                 _waitResponseResult.SetResultCode(COMMON_ERR.BUSY);
@@ -1758,7 +1738,7 @@ namespace com.draderio.lib.extension
             int tickCount = 0;
             bool ret = false;
             
-            if(this._reader.getAction() == ActionState.IDLE)
+            if(this._reader.getAction() == ActionState.Stop)
             {
                 ret = true;
 
@@ -1780,7 +1760,7 @@ namespace com.draderio.lib.extension
             // because the int subtraction wraps as well.
             while(Environment.TickCount - tickCount < 3000)
             {
-                if(this._reader.getAction() != ActionState.IDLE)
+                if(this._reader.getAction() != ActionState.Stop)
                 {
                     Thread.Sleep(10);
                 }
@@ -1858,6 +1838,10 @@ namespace com.draderio.lib.extension
                 this._reader?.getRfidUhf()?.stop();
                 this._waitResponseResult.SetResultCode(COMMON_ERR.TIMEOUT);
             }
+            else
+            {
+                this._isWaitResponse = false;
+            }
         }
 
         /// <summary>
@@ -1871,6 +1855,10 @@ namespace com.draderio.lib.extension
                 this._isAbortByManual = true;
                 this._reader?.getRfidUhf()?.stop();
                 this._waitResponseResult.SetResultCode(COMMON_ERR.TIMEOUT);
+            }
+            else
+            {
+                this._isWaitResponse = false;
             }
         }
 
@@ -2979,7 +2967,7 @@ namespace com.draderio.lib.extension
         {
             switch(state)
             {
-                case ConnectState.CONNECTED:
+                case ConnectState.Connected:
                     
                     if(this._reader.getRfidUhf() != null)
                     {
@@ -2994,7 +2982,7 @@ namespace com.draderio.lib.extension
                     this._evtConnect.Set();
                     break;
 
-                case ConnectState.DISCONNECTED:
+                case ConnectState.Disconnected:
 
                     if (this._reader.getRfidUhf() != null)
                     {
@@ -3034,14 +3022,15 @@ namespace com.draderio.lib.extension
                 this._systemActionHandler?.Invoke(code, action);
             }
 
-            // These four actions signal the access response event, which is the first handle both
+            // These actions signal the access response event, which is the first handle both
             // wait sets need.
             switch (action)
             {
-                case ActionState.READ_6C:
-                case ActionState.WRITE_6C:
-                case ActionState.LOCK_6C:
-                case ActionState.KILL_6C:
+                case ActionState.ReadMemory6c:
+                case ActionState.WriteMemory6c:
+                case ActionState.Lock:
+                case ActionState.PermaLock:
+                case ActionState.Kill:
                     this.SetAccessResponseEvent();
                     break;
             }
@@ -3049,7 +3038,7 @@ namespace com.draderio.lib.extension
             // IDLE signals the stop response event, the last handle of both wait sets. After a
             // timeout, this IDLE also ends the wait state, so later results go to the callbacks
             // again.
-            if (action == ActionState.IDLE)
+            if (action == ActionState.Stop)
                 {
                     this.SetStopResponseEvent();
 
@@ -3149,7 +3138,7 @@ namespace com.draderio.lib.extension
                     this._waitResponseResult.SetPhase(phase);
                     this._waitResponseResult.SetFrequency(frequency);
                     
-                    if(action == ActionState.READ_6C)
+                    if(action == ActionState.ReadMemory6c)
                     {
                         if(this._dataType == DataFormat.Hex)
                         {
@@ -3166,7 +3155,7 @@ namespace com.draderio.lib.extension
                 // after a READ_6C result. The read wait therefore needs a read result to finish.
                 this.SetAccessResultEvent();
 
-                if(action == ActionState.READ_6C)
+                if(action == ActionState.ReadMemory6c)
                 {
                     this.SetAccessDataEvent();
                 }
@@ -3218,8 +3207,9 @@ namespace com.draderio.lib.extension
         }
 
         /// <summary>
-        /// A second call returns at once. Only the managed path closes the access events and clears
-        /// the reader reference. The finalizer path only marks the object disposed.
+        /// A second call returns at once. Only the managed path closes the access events. The reader
+        /// reference is left for the Disconnected callback, which destroys and clears it. The
+        /// finalizer path only marks the object disposed.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -3242,7 +3232,6 @@ namespace com.draderio.lib.extension
                 this._evtAccessResult = null;
                 this._evtAccessData = null;
                 this._evtStopResponse = null;
-                this._reader = null;
             }
 
             this._disposed = true;

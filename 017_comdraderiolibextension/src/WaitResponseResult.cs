@@ -16,14 +16,14 @@ namespace com.draderio.lib.extension
         /// </summary>
         internal void ResetResult()
         {
-            ResultCode = ResultCode.UnDefined;
-            ActionState = ActionState.UnDefined;
+            ResultCode = ResultCode.Undefined;
+            ActionState = ActionState.Stop;
             EPC = string.Empty;
             Data = string.Empty;
             RSSI = 0.0f;
             Phase = 0.0f;
             Frequency = 0.0f;
-            BarcodeType = BarcodeType.NONE;
+            BarcodeType = BarcodeType.NoRead;
         }
 
         internal void SetResultCode(ResultCode value)
@@ -73,7 +73,7 @@ namespace com.draderio.lib.extension
         public float RSSI { get; private set; }
         public float Phase { get; private set; }
         public float Frequency { get; private set; }
-        public BarcodeType BarcodeType { get; private set; } = BarcodeType.NONE;
+        public BarcodeType BarcodeType { get; private set; } = BarcodeType.NoRead;
 
         public WaitResponseResult()
         {

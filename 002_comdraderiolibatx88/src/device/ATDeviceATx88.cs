@@ -15,6 +15,8 @@ using com.draderio.lib.util;
 using com.draderio.lib.util.converts;
 using com.draderio.lib.util.diagnotics;
 
+using Version = com.draderio.lib.util.Version;
+
 namespace com.draderio.lib.atx88.device
 {
 	/// <summary>
@@ -97,56 +99,56 @@ namespace com.draderio.lib.atx88.device
 		
 		public ResultCode loadStoredTag()
 		{
-			ResultCode code = ResultCode.SUCCESS;
+			ResultCode code = ResultCode.NoError;
 
 			// post does not wait for a response. SUCCESS here means only that the request went
 			// out. The device's outcome arrives later as a COMMAND response through procAction and
 			// onActionChanged.
-			if ((code = getProtocol().post((byte)'a', (byte)'L', null)) != ResultCode.SUCCESS)
+			if ((code = getProtocol().post((byte)'a', (byte)'L', null)) != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. loadStoredTag() - Failed to send action [{0}]", code);
 				return code;
 			}
 
             ATLog.i(TAG, LEVEL, "INFO. loadStoredTag()");
-			return ResultCode.SUCCESS;
+			return ResultCode.NoError;
 		}
 
         public ResultCode saveStoredTag(StoredDataList datas)
         {
-            ResultCode code = ResultCode.SUCCESS;
+            ResultCode code = ResultCode.NoError;
 
             // A null or empty list is rejected before anything is sent.
             if (datas == null || datas.Count == 0)
             {
-                ATLog.e(TAG, "ERROR. saveStoredTag({0}) - Failed to invalid parameter [{1}]", datas == null ? 0 : datas.Count, ResultCode.INVALID_PARAMETER);
-                return ResultCode.INVALID_PARAMETER;
+                ATLog.e(TAG, "ERROR. saveStoredTag({0}) - Failed to invalid parameter [{1}]", datas == null ? 0 : datas.Count, ResultCode.InvalidParameter);
+                return ResultCode.InvalidParameter;
             }
 
             // Only the count of datas is validated and logged. The payload posted is null, so the
             // list contents are not sent by this call.
-            if ((code = getProtocol().post((byte)'a', (byte)'T', null)) != ResultCode.SUCCESS)
+            if ((code = getProtocol().post((byte)'a', (byte)'T', null)) != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. saveStoredTag({0}) - Failed to send action [{1}]", datas.Count, code);
                 return code;
             }
 
             ATLog.i(TAG, LEVEL, "INFO. saveStoredTag({0})", datas.Count);
-            return ResultCode.SUCCESS;
+            return ResultCode.NoError;
         }
 
         public ResultCode removeAllStoredTag()
         {
-            ResultCode code = ResultCode.SUCCESS;
+            ResultCode code = ResultCode.NoError;
 
-            if ((code = getProtocol().post((byte)'a', (byte)'D', null)) != ResultCode.SUCCESS)
+            if ((code = getProtocol().post((byte)'a', (byte)'D', null)) != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. removeAllStoredTag() - Failed to send action [{0}]", code);
                 return code;
             }
 
             ATLog.i(TAG, LEVEL, "INFO. removeAllStoredTag()");
-            return ResultCode.SUCCESS;
+            return ResultCode.NoError;
         }
 
 		/// <summary>
@@ -154,16 +156,16 @@ namespace com.draderio.lib.atx88.device
 		/// </summary>
 		public ResultCode releaseHost()
 		{
-			ResultCode code = ResultCode.SUCCESS;
+			ResultCode code = ResultCode.NoError;
 
-			if ((code = getProtocol().post((byte)'a', (byte)'b', null)) != ResultCode.SUCCESS)
+			if ((code = getProtocol().post((byte)'a', (byte)'b', null)) != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. releaseHost() - Failed to send action [{0}]", code);
 				return code;
 			}
 
             ATLog.i(TAG, LEVEL, "INFO. releaseHost()");
-			return ResultCode.SUCCESS;
+			return ResultCode.NoError;
 		}
 
 		/// <summary>
@@ -171,16 +173,16 @@ namespace com.draderio.lib.atx88.device
 		/// </summary>
 		public ResultCode reset()
 		{
-			ResultCode code = ResultCode.SUCCESS;
+			ResultCode code = ResultCode.NoError;
 
-			if ((code = getProtocol().post((byte)'a', (byte)'h', null)) != ResultCode.SUCCESS)
+			if ((code = getProtocol().post((byte)'a', (byte)'h', null)) != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. reset() - Failed to send action [{0}]", code);
 				return code;
 			}
 
             ATLog.i(TAG, LEVEL, "INFO. reset()");
-			return ResultCode.SUCCESS;
+			return ResultCode.NoError;
 		}
 
 		/// <summary>
@@ -188,16 +190,26 @@ namespace com.draderio.lib.atx88.device
 		/// </summary>
 		public ResultCode resetParams()
 		{
-			ResultCode code = ResultCode.SUCCESS;
+			ResultCode code = ResultCode.NoError;
 
-			if ((code = getProtocol().post((byte)'a', (byte)'a', null)) != ResultCode.SUCCESS)
+			if ((code = getProtocol().post((byte)'a', (byte)'a', null)) != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. resetParams() - Failed to send action [{0}]", code);
 				return code;
 			}
 
             ATLog.i(TAG, LEVEL, "INFO. resetParams()");
-			return ResultCode.SUCCESS;
+			return ResultCode.NoError;
+		}
+
+		public override void setReaderMode(int mode)
+		{
+			throw new ATException(ResultCode.NotSupported);
+		}
+
+		public override int getReaderMode()
+		{
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public override String getVersion()
@@ -212,7 +224,7 @@ namespace com.draderio.lib.atx88.device
 			for (int i = 0; i < RETRY_COUNT; i++)
 			{
 				response = getProtocol().send(CommandType.REQUEST, ParamType.VERSION, null, mTimeout);
-				if (response.getCode() == ResultCode.SUCCESS)
+				if (response.getCode() == ResultCode.NoError)
 				{
 					result = BitConvert.toString(response.getData());
                     ATLog.i(TAG, LEVEL, "INFO. getVersion() - [{0}]", result);
@@ -232,7 +244,7 @@ namespace com.draderio.lib.atx88.device
 			// Integer settings are decoded with BitConvert.toInteger and sent with
 			// BitConvert.toBytes, so get and set use the same encoding.
 			Response response = getProtocol().send(CommandType.REQUEST, ParamType.BUZZER, null, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getBuzzer() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -247,7 +259,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			byte[] dataSet = BitConvert.toBytes(value);
 			Response response = getProtocol().send(CommandType.COMMAND, ParamType.BUZZER, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. setBuzzer({0}) - Failed to response [{1}]", value, response.getCode());
 				throw new ATException(response.getCode());
@@ -265,7 +277,7 @@ namespace com.draderio.lib.atx88.device
 			byte[] dataSet = BitConvert.toBytes("etIlogicF");
 			// CommandType.EXTENSION here, not REQUEST, unlike the other getters.
 			Response response = getProtocol().send(CommandType.EXTENSION, (byte)'g', dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getBleVersion() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -280,7 +292,7 @@ namespace com.draderio.lib.atx88.device
         {
             int result = 0;
             Response response = getProtocol().send(CommandType.REQUEST, ParamType.DISPLAY_OFF_TIME, null, mTimeout);
-            if (response.getCode() != ResultCode.SUCCESS)
+            if (response.getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. getDisplayOffTime() - Failed to response [{0}]", response.getCode());
                 throw new ATException(response.getCode());
@@ -295,7 +307,7 @@ namespace com.draderio.lib.atx88.device
         {
             byte[] dataSet = BitConvert.toBytes(value);
             Response response = getProtocol().send(CommandType.COMMAND, ParamType.DISPLAY_OFF_TIME, dataSet, mTimeout);
-            if (response.getCode() != ResultCode.SUCCESS)
+            if (response.getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. setDisplayOffTime({0}) - Failed to response [{1}]", value, response.getCode());
                 throw new ATException(response.getCode());
@@ -308,7 +320,7 @@ namespace com.draderio.lib.atx88.device
         {
             int result = 0;
             Response response = getProtocol().send(CommandType.REQUEST, ParamType.AUTO_OFF_TIME, null, mTimeout);
-            if (response.getCode() != ResultCode.SUCCESS)
+            if (response.getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. getAutoOffTime() - Failed to response [{0}]", response.getCode());
                 throw new ATException(response.getCode());
@@ -323,7 +335,7 @@ namespace com.draderio.lib.atx88.device
         {
             byte[] dataSet = BitConvert.toBytes(value);
             Response response = getProtocol().send(CommandType.COMMAND, ParamType.AUTO_OFF_TIME, dataSet, mTimeout);
-            if (response.getCode() != ResultCode.SUCCESS)
+            if (response.getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. setAutoOffTime({0}) - Failed to response [{1}]", value, response.getCode());
                 throw new ATException(response.getCode());
@@ -339,7 +351,7 @@ namespace com.draderio.lib.atx88.device
 			byte[] dataSet = BitConvert.toBytes("notmode");
 			int result = 0;
 			Response response = getProtocol().send(CommandType.REQUEST, ParamType.EXTENSION, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getNotifyTerm() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -354,7 +366,7 @@ namespace com.draderio.lib.atx88.device
 				if (!strs[0].Equals("notmode"))
 				{
 					ATLog.e(TAG, "ERROR. getNotifyTerm() - Failed to invalid response extend parameter [{0}]", response.getCode());
-					throw new ATException(ResultCode.INVALID_RESPONSE_EXTEND);
+					throw new ATException(ResultCode.InvalidResponseExParam);
 				}
 
 				result = Convert.ToInt32(strs[1]);
@@ -362,7 +374,7 @@ namespace com.draderio.lib.atx88.device
 			catch (Exception)
 			{
 				ATLog.e(TAG, "ERROR. getNotifyTerm() - Failed to invalid response data [{0}]", response.getCode());
-				throw new ATException(ResultCode.INVALID_RESPONSE_DATA);
+				throw new ATException(ResultCode.InvalidResponseData);
 			}
 
             ATLog.i(TAG, LEVEL, "INFO. getNotifyTerm() - [{0}]", result);
@@ -374,7 +386,7 @@ namespace com.draderio.lib.atx88.device
 			// Extension commands send "name,value", for example "notmode,3".
 			byte[] dataSet = BitConvert.toBytes(String.Format("{0},{1}", "notmode", value));
 			Response response = getProtocol().send(CommandType.COMMAND, ParamType.EXTENSION, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. setNotifyTerm({0}) - Failed to response [{1}]", value, response.getCode());
 				throw new ATException(response.getCode());
@@ -387,13 +399,13 @@ namespace com.draderio.lib.atx88.device
 				if (!BitConvert.toString(response.getData()).Equals("notmode"))
 				{
 					ATLog.e(TAG, "ERROR. setNotifyTerm({0}) - Failed to invalid response extend parameter [{1}]", value, response.getCode());
-					throw new ATException(ResultCode.INVALID_RESPONSE_EXTEND);
+					throw new ATException(ResultCode.InvalidResponseExParam);
 				}
 			}
 			catch (Exception)
 			{
 				ATLog.e(TAG, "ERROR. setNotifyTerm({0}) - Failed to invalid response [{1}]", value, response.getCode());
-				throw new ATException(ResultCode.INVALID_RESPONSE_DATA);
+				throw new ATException(ResultCode.InvalidResponseData);
 			}
 
             ATLog.i(TAG, LEVEL, "INFO. setNotifyTerm({0})", value);
@@ -404,7 +416,7 @@ namespace com.draderio.lib.atx88.device
 			byte[] dataSet = BitConvert.toBytes("buttonnot");
 			int result = 0;
 			Response response = getProtocol().send(CommandType.REQUEST, ParamType.EXTENSION, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getButtonNotify() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -417,7 +429,7 @@ namespace com.draderio.lib.atx88.device
 				if (!strs[0].Equals("buttonnot"))
 				{
 					ATLog.e(TAG, "ERROR. getButtonNotify() - Failed to invalid response extend parameter [{0}]", response.getCode());
-					throw new ATException(ResultCode.INVALID_RESPONSE_EXTEND);
+					throw new ATException(ResultCode.InvalidResponseExParam);
 				}
 
 				result = Convert.ToInt32(strs[1]);
@@ -425,7 +437,7 @@ namespace com.draderio.lib.atx88.device
 			catch (Exception)
 			{
 				ATLog.e(TAG, "ERROR. getButtonNotify() - Failed to invalid response data [{0}]", response.getCode());
-				throw new ATException(ResultCode.INVALID_RESPONSE_DATA);
+				throw new ATException(ResultCode.InvalidResponseData);
 			}
 
             ATLog.i(TAG, LEVEL, "INFO. getButtonNotify() - [{0}]", result);
@@ -436,7 +448,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			byte[] dataSet = BitConvert.toBytes(String.Format("{0},{1}", "buttonnot", value));
 			Response response = getProtocol().send(CommandType.COMMAND, ParamType.EXTENSION, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. setButtonNotify({0}) - Failed to response [{1}]", value, response.getCode());
 				throw new ATException(response.getCode());
@@ -449,13 +461,13 @@ namespace com.draderio.lib.atx88.device
 				if (!BitConvert.toString(response.getData()).Equals("buttonnot"))
 				{
 					ATLog.e(TAG, "ERROR. setButtonNotify({0}) - Failed to invalid response extend parameter [{1}]", value, response.getCode());
-					throw new ATException(ResultCode.INVALID_RESPONSE_EXTEND);
+					throw new ATException(ResultCode.InvalidResponseExParam);
 				}
 			}
 			catch (Exception)
 			{
 				ATLog.e(TAG, "ERROR. setButtonNotify({0}) - Failed to invalid response [{1}]", value, response.getCode());
-				throw new ATException(ResultCode.INVALID_RESPONSE_DATA);
+				throw new ATException(ResultCode.InvalidResponseData);
 			}
 
             ATLog.i(TAG, LEVEL, "INFO. setButtonNotify({0})", value);
@@ -466,7 +478,7 @@ namespace com.draderio.lib.atx88.device
 			byte[] dataSet = BitConvert.toBytes("alertnot");
 			int result = 0;
 			Response response = getProtocol().send(CommandType.REQUEST, ParamType.EXTENSION, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getAlertNotify() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -479,7 +491,7 @@ namespace com.draderio.lib.atx88.device
 				if (!strs[0].Equals("alertnot"))
 				{
 					ATLog.e(TAG, "ERROR. getAlertNotify() - Failed to invalid response extend parameter [{0}]", response.getCode());
-					throw new ATException(ResultCode.INVALID_RESPONSE_EXTEND);
+					throw new ATException(ResultCode.InvalidResponseExParam);
 				}
 
 				result = Convert.ToInt32(strs[1]);
@@ -487,7 +499,7 @@ namespace com.draderio.lib.atx88.device
 			catch (Exception)
 			{
 				ATLog.e(TAG, "ERROR. getAlertNotify() - Failed to invalid response data [{0}]", response.getCode());
-				throw new ATException(ResultCode.INVALID_RESPONSE_DATA);
+				throw new ATException(ResultCode.InvalidResponseData);
 			}
 
             ATLog.i(TAG, LEVEL, "INFO. getAlertNotify() - [{0}]", result);
@@ -498,7 +510,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			byte[] dataSet = BitConvert.toBytes(String.Format("{0},{1}", "alertnot", value));
 			Response response = getProtocol().send(CommandType.COMMAND, ParamType.EXTENSION, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. setAlertNotify({0}) - Failed to response [{1}]", value, response.getCode());
 				throw new ATException(response.getCode());
@@ -511,13 +523,13 @@ namespace com.draderio.lib.atx88.device
 				if (!BitConvert.toString(response.getData()).Equals("alertnot"))
 				{
 					ATLog.e(TAG, "ERROR. setAlertNotify({0}) - Failed to invalid response extend parameter [{1}]", value, response.getCode());
-					throw new ATException(ResultCode.INVALID_RESPONSE_EXTEND);
+					throw new ATException(ResultCode.InvalidResponseExParam);
 				}
 			}
 			catch (Exception)
 			{
 				ATLog.e(TAG, "ERROR. setAlertNotify({0}) - Failed to invalid response [{1}]", value, response.getCode());
-				throw new ATException(ResultCode.INVALID_RESPONSE_DATA);
+				throw new ATException(ResultCode.InvalidResponseData);
 			}
 
             ATLog.i(TAG, LEVEL, "INFO. setAlertNotify({0})", value);
@@ -527,7 +539,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			int result = 0;
 			Response response = getProtocol().send(CommandType.REQUEST, ParamType.KEY_ACTION, null, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getKeyAction() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -542,7 +554,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			byte[] dataSet = BitConvert.toBytes(value);
 			Response response = getProtocol().send(CommandType.COMMAND, ParamType.KEY_ACTION, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. setKeyAction({0}) - Failed to response [{1}]", value, response.getCode());
 				throw new ATException(response.getCode());
@@ -555,7 +567,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			int result = 0;
 			Response response = getProtocol().send(CommandType.REQUEST, ParamType.BATTERY_REMAINS, null, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getBatteryRemains() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -582,7 +594,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			int result = 0;
 			Response response = getProtocol().send(CommandType.REQUEST, ParamType.BATTERY_PERCENT, null, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getBatteryPercentage() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -597,7 +609,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			String result = null;
 			Response response = getProtocol().send(CommandType.REQUEST, ParamType.TIME, null, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getTime() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -615,7 +627,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			byte[] dataSet = BitConvert.toBytes(value);
 			Response response = getProtocol().send(CommandType.COMMAND, ParamType.TIME, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. setTime([{0}]) - Failed to response [{1}]", value, response.getCode());
 				throw new ATException(response.getCode());
@@ -628,7 +640,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			String result = "";
 			Response response = getProtocol().send(CommandType.REQUEST, ParamType.SERIAL_NUMBER, null, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getSerialNo() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -646,7 +658,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			byte[] dataSet = BitConvert.toBytes(value);
 			Response response = getProtocol().send(CommandType.COMMAND, ParamType.SERIAL_NUMBER, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. setSerialNo([{0}]) - Failed to response [{1}]", value, response.getCode());
 				throw new ATException(response.getCode());
@@ -659,7 +671,7 @@ namespace com.draderio.lib.atx88.device
         {
             int result = 0;
             Response response = getProtocol().send(CommandType.REQUEST, ParamType.STORED_MODE, null, mTimeout);
-            if (response.getCode() != ResultCode.SUCCESS)
+            if (response.getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. getStoredMode() - Failed to response [{0}]", response.getCode());
                 throw new ATException(response.getCode());
@@ -674,7 +686,7 @@ namespace com.draderio.lib.atx88.device
         {
             byte[] dataSet = BitConvert.toBytes(value);
             Response response = getProtocol().send(CommandType.COMMAND, ParamType.STORED_MODE, dataSet, mTimeout);
-            if (response.getCode() != ResultCode.SUCCESS)
+            if (response.getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. setStoredMode({0}) - Failed to response [{1}]", value, response.getCode());
                 throw new ATException(response.getCode());
@@ -687,7 +699,7 @@ namespace com.draderio.lib.atx88.device
         {
             int result = 0;
             Response response = getProtocol().send(CommandType.REQUEST, ParamType.AUTO_SAVE, null, mTimeout);
-            if (response.getCode() != ResultCode.SUCCESS)
+            if (response.getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. getAutoSaveMode() - Failed to response [{0}]", response.getCode());
                 throw new ATException(response.getCode());
@@ -702,7 +714,7 @@ namespace com.draderio.lib.atx88.device
         {
             byte[] dataSet = BitConvert.toBytes(value);
             Response response = getProtocol().send(CommandType.COMMAND, ParamType.AUTO_SAVE, dataSet, mTimeout);
-            if (response.getCode() != ResultCode.SUCCESS)
+            if (response.getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. setAutoSaveMode({0}) - Failed to response [{1}]", value, response.getCode());
                 throw new ATException(response.getCode());
@@ -718,7 +730,7 @@ namespace com.draderio.lib.atx88.device
         {
             int result = 0;
             Response response = getProtocol().send(CommandType.REQUEST, ParamType.STORED_COUNT, null, mTimeout);
-            if (response.getCode() != ResultCode.SUCCESS)
+            if (response.getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. getStoredDataCount() - Failed to response [{0}]", response.getCode());
                 throw new ATException(response.getCode());
@@ -733,7 +745,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			String result = "";
 			Response response = getProtocol().send(CommandType.REQUEST, ParamType.REGISTER, null, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getRegister() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -751,7 +763,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			byte[] dataSet = BitConvert.toBytes(value);
 			Response response = getProtocol().send(CommandType.COMMAND, ParamType.REGISTER, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. setRegister([{0}]) - Failed to response [{1}]", value, response.getCode());
 				throw new ATException(response.getCode());
@@ -764,7 +776,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			int result = 0;
 			Response response = getProtocol().send(CommandType.REQUEST, ParamType.BARCODE_POWER, null, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getBarocdePowerState() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -779,7 +791,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			byte[] dataSet = BitConvert.toBytes(value);
 			Response response = getProtocol().send(CommandType.COMMAND, ParamType.BARCODE_POWER, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. setBarocdePowerState({0}) - Failed to response [{1}]", value, response.getCode());
 				throw new ATException(response.getCode());
@@ -792,7 +804,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			int result = 0;
 			Response response = getProtocol().send(CommandType.REQUEST, ParamType.BARCODE_STATE, null, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getBarcodeState() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -807,7 +819,7 @@ namespace com.draderio.lib.atx88.device
         {
             byte[] dataSet = BitConvert.toBytes(value);
             Response response = getProtocol().send(CommandType.COMMAND, ParamType.BARCODE_STATE, dataSet, mTimeout);
-            if (response.getCode() != ResultCode.SUCCESS)
+            if (response.getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. setBarcodeState({0}) - Failed to response [{1}]", value, response.getCode());
                 throw new ATException(response.getCode());
@@ -820,7 +832,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			int result = 0;
 			Response response = getProtocol().send(CommandType.REQUEST, ParamType.OPERATION_MODE, null, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getOperationMode() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -835,7 +847,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			byte[] dataSet = BitConvert.toBytes(value);
 			Response response = getProtocol().send(CommandType.COMMAND, ParamType.OPERATION_MODE, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. setOperationMode({0}) - Failed to response [{1}]", value, response.getCode());
 				throw new ATException(response.getCode());
@@ -848,7 +860,7 @@ namespace com.draderio.lib.atx88.device
         {
             int result = 0;
             Response response = getProtocol().send(CommandType.REQUEST, ParamType.REMOTE_MODE, null, mTimeout);
-            if (response.getCode() != ResultCode.SUCCESS)
+            if (response.getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. getRemoteMode() - Failed to response [{0}]", response.getCode());
                 throw new ATException(response.getCode());
@@ -863,7 +875,7 @@ namespace com.draderio.lib.atx88.device
         {
             byte[] dataSet = BitConvert.toBytes(value);
             Response response = getProtocol().send(CommandType.COMMAND, ParamType.REMOTE_MODE, dataSet, mTimeout);
-            if (response.getCode() != ResultCode.SUCCESS)
+            if (response.getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. setRemoteMode({0}) - Failed to response [{1}]", value, response.getCode());
                 throw new ATException(response.getCode());
@@ -876,7 +888,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			int result = 0;
 			Response response = getProtocol().send(CommandType.REQUEST, ParamType.COMM_TYPE, null, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getCommType() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -891,7 +903,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			byte[] dataSet = BitConvert.toBytes(value);
 			Response response = getProtocol().send(CommandType.COMMAND, ParamType.COMM_TYPE, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. setCommType({0}) - Failed to response [{1}]", value, response.getCode());
 				throw new ATException(response.getCode());
@@ -909,7 +921,7 @@ namespace com.draderio.lib.atx88.device
 			// returned, so a caller learns of success only by the absence of an exception.
 			dataSet = BitConvert.toBytes("actoryGetCrc");
 			response = getProtocol().send(CommandType.EXTENSION, ParamType.FACTORY, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. initModuleInfo() - Failed to response [{0}]", response.getCode());
 				throw new ATException(response.getCode());
@@ -926,7 +938,7 @@ namespace com.draderio.lib.atx88.device
 			// DeviceOptionType.getExtraInfo.
 			byte[] dataSet = BitConvert.toBytes(String.Format("config {0}=?", type.getExtraInfo()));
 			Response response = getProtocol().send(CommandType.EXTENSION, ParamType.CONFIG, dataSet, mTimeout);
-			if (response.getCode() != ResultCode.SUCCESS)
+			if (response.getCode() != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. getModuleInfo({0}) - Failed to response [{1}]", type, response.getCode());
 				throw new ATException(response.getCode());
@@ -1027,7 +1039,7 @@ namespace com.draderio.lib.atx88.device
                         // from ATS_V_4_1_0_9 on send 3 bytes with the code at [0] and the state at
                         // [2]. Older firmware and all other devices send 7 bytes with the code at
                         // [4] and the state at [6]. Any other length is logged and dropped.
-                        if (Version.getDeviceType() == DeviceType.ATS3 || Version.getDeviceType() == DeviceType.ATS8)
+                        if (Version.getDeviceType().ToString() == "ATS3" || Version.getDeviceType().ToString() == "ATS8")
                         {
                             if (Version.getFullVersion() >= Version.ATS_V_4_1_0_9)
                             {

@@ -44,7 +44,7 @@ namespace com.draderio.lib.atx88.protocol
         {
             // No frame is built or written. Every post fails with the not-connected code, whatever
             // the arguments.
-            return ResultCode.E_NOT_CONNECTED;
+            return ResultCode.ConnectFail;
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace com.draderio.lib.atx88.protocol
         /// </summary>
         public sealed override Response send(byte cmd, byte sub, byte[] data, int timeout)
         {
-            return new Response(ResultCode.E_NOT_CONNECTED);
+            return new Response(ResultCode.ConnectFail);
         }
         #endregion
     }

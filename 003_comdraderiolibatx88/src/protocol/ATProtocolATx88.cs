@@ -158,18 +158,18 @@ namespace com.draderio.lib.atx88.protocol
             if ((packet = ATProtocolATx88.build(cmd, sub, data)) == null)
             {
                 ATLog.e(TAG, "ERROR. post([{0}], [{1}], [{2}]) - Failed to build send packet", Convert.ToChar(cmd), Convert.ToChar(sub), Dump.dump(data));
-                return ResultCode.ERROR_EXCEPTION;
+                return ResultCode.InvalidSendPacket;
             }
 
             if (mTransport.write(packet) <= 0)
             {
                 ATLog.e(TAG, "ERROR. post([{0}], [{1}], [{2}]) - Failed to send packet", Convert.ToChar(cmd), Convert.ToChar(sub), Dump.dump(data));
-                return ResultCode.ERROR_FAILURE;
+                return ResultCode.SendFail;
             }
 
             ATLog.i(TAG, ATProtocol.LEVEL_IO, "<<< SEND. [{0:d4}], [{1}]", packet.Length, Dump.dump(packet));
 
-            return ResultCode.SUCCESS;
+            return ResultCode.NoError;
         }
 
         public sealed override Response send(byte cmd, byte sub, byte[] data, Int32 timeout)
@@ -187,7 +187,7 @@ namespace com.draderio.lib.atx88.protocol
                 ATLog.e(TAG, "ERROR. send([{0}], [{1}], [{2}], {3}) - Failed to build send packet"
                     , Convert.ToChar(cmd), Convert.ToChar(sub), Dump.dump(data), timeout);
 
-                return new Response(ResultCode.ERROR_EXCEPTION);
+                return new Response(ResultCode.InvalidSendPacket);
             }
 
             // The packet is registered before writing, so a reply that arrives very quickly can
@@ -211,7 +211,7 @@ namespace com.draderio.lib.atx88.protocol
                     mPackets.Remove(packet);
                 }
 
-                return new Response(ResultCode.ERROR_FAILURE); 
+                return new Response(ResultCode.SendFail); 
             }
 
             ATLog.i(TAG, ATProtocol.LEVEL_IO, "<<< SEND. [{0:d4}], [{1}]", raw.Length, Dump.dump(raw));
@@ -231,7 +231,7 @@ namespace com.draderio.lib.atx88.protocol
                         mPackets.Remove(packet);
                     }
 
-                    return new Response(ResultCode.ERROR_TIMEOUT);
+                    return new Response(ResultCode.Timeout);
                 }
                 SysUtil.sleep(10);
             }
@@ -253,7 +253,7 @@ namespace com.draderio.lib.atx88.protocol
                     mPackets.Remove(packet);
                 }
 
-                return new Response(ResultCode.ERROR_INVALID_PACKET_FORMAT); 
+                return new Response(ResultCode.InvalidReceivePacket); 
             }
 
             lock (mPackets)

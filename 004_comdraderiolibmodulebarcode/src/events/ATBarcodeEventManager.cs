@@ -37,6 +37,8 @@ namespace com.draderio.lib.module.barcode.events
         static readonly String TAG = typeof(ATBarcodeEventManager).Name;
         private static readonly int EVENT_READ_BARCODE = 2000;
 
+        public delegate void ReadBarcodeEventHandler(ATBarcode barcode, BarcodeType type, string codeId, string data, object parameters);
+
         /// <summary>
         /// Static, so every manager instance shares one callback, and the most recent addListener
         /// on any instance wins.

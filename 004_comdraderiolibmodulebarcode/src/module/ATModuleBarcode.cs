@@ -77,27 +77,27 @@ namespace com.draderio.lib.module.barcode.module
         }
         public ResultCode startDecode()
         {
-            ResultCode ret = ResultCode.SUCCESS;
+            ResultCode ret = ResultCode.NoError;
             // post() does not wait for a reply, so SUCCESS only means the action was sent, not
             // that scanning began.
-            if ((ret = this.getProtocol().post((byte)'a', (byte)'d', null)) != ResultCode.SUCCESS)
+            if ((ret = this.getProtocol().post((byte)'a', (byte)'d', null)) != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. startDecode() - Failed to send action [{0}]", ret.toString());
                 return ret;
             }
             ATLog.i(TAG, LEVEL, "INFO. startDecode()");
-            return ResultCode.SUCCESS;
+            return ResultCode.NoError;
         }
         public ResultCode stopAction()
         {
-            ResultCode ret = ResultCode.SUCCESS;
-            if ((ret = this.getProtocol().post((byte)'a', (byte)'s', null)) != ResultCode.SUCCESS)
+            ResultCode ret = ResultCode.NoError;
+            if ((ret = this.getProtocol().post((byte)'a', (byte)'s', null)) != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. stopAction() - Failed to send action [{0}]", ret.toString());
                 return ret;
             }
             ATLog.i(TAG, LEVEL, "INFO. stopAction()");
-            return ResultCode.SUCCESS;
+            return ResultCode.NoError;
         }
         public String getVersion()
         {
@@ -105,7 +105,7 @@ namespace com.draderio.lib.module.barcode.module
             Response response = null;
             // A failed query throws ATException instead of returning an empty string, so callers
             // must catch it.
-            if ((response = this.getProtocol().send((byte)'r', (byte)'K', null, this.mTimeout)).getCode() != ResultCode.SUCCESS)
+            if ((response = this.getProtocol().send((byte)'r', (byte)'K', null, this.mTimeout)).getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. getVersion() - Failed to response [{0}]", response.getCode());
                 throw new ATException(response.getCode());
@@ -153,9 +153,9 @@ namespace com.draderio.lib.module.barcode.module
 
             // Only a BUSY reply is retried, up to five sends in total with 10 ms between them; any
             // other error leaves the loop at once.
-            while ((response = this.getProtocol().send((byte)'r', (byte)'H', request, this.mTimeout)).getCode() != ResultCode.SUCCESS)
+            while ((response = this.getProtocol().send((byte)'r', (byte)'H', request, this.mTimeout)).getCode() != ResultCode.NoError)
             {
-                if (response.getCode() != ResultCode.PROTOCOL_ERROR_BUSY)
+                if (response.getCode() != ResultCode.BusyDevice)
                 {
                     break;
                 }
@@ -169,7 +169,7 @@ namespace com.draderio.lib.module.barcode.module
                 Thread.Sleep(10);
             }
 
-            if (response.getCode() != ResultCode.SUCCESS)
+            if (response.getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. getBarcodeParam([{0}]) - Failed to response [{1}] !!!", Dump.dump(names), (ResultCode)response.getCode());
                 throw new ATException(response.getCode());
@@ -185,7 +185,7 @@ namespace com.draderio.lib.module.barcode.module
             if (retVal.Length != nameArrayLength + 1)
             {
                 ATLog.e(TAG, "ERROR. getBarcodeParam([{0}]) - Failed to invalid response data length", Dump.dump(names));
-                throw new ATException(ResultCode.FAIL);
+                throw new ATException(ResultCode.OperationFailed);
             }
 
             byte[] configValues = new byte[nameArrayLength];
@@ -212,7 +212,7 @@ namespace com.draderio.lib.module.barcode.module
             Response response = null;
             // Unlike the read, every error code is retried here, not only BUSY, for up to five
             // sends.
-            while ((response = this.getProtocol().send((byte)'w', (byte)'H', request, this.mTimeout)).getCode() != ResultCode.SUCCESS)
+            while ((response = this.getProtocol().send((byte)'w', (byte)'H', request, this.mTimeout)).getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. setBarcodeParam([{0}]) - Failed to response [{1}]", Dump.dump(parameters), response.getCode());
 
@@ -227,7 +227,7 @@ namespace com.draderio.lib.module.barcode.module
 
             // After the last retry the final error code is thrown, so a failed write never returns
             // normally.
-            if (response.getCode() != ResultCode.SUCCESS)
+            if (response.getCode() != ResultCode.NoError)
             {
                 throw new ATException(response.getCode());
             }

@@ -8,7 +8,7 @@ namespace com.draderio.lib.module.barcode.parameters
     /// Holds the barcode types in the order they were added, each with a flag saying whether it is
     /// switched on. Entries are addressed by position.
     /// </summary>
-    public sealed class SymbolStateList
+    public class SymbolStateList
     {
         private static readonly string TAG = typeof(SymbolStateList).Name;
 

@@ -92,6 +92,19 @@ namespace com.draderio.lib.module.barcode.spc
         }
 
         /// <summary>
+        /// The postal set is the engine's POSTAL setting.
+        /// </summary>
+        override public BarcodePostType getSymbolPostState()
+        {
+            return (BarcodePostType)getBarcodeParam(spc.param.ParamName.PostalCodes).Value;
+        }
+
+        override public void setSymbolPostState(BarcodePostType post)
+        {
+            setBarcodeParam(new spc.param.ParamValue(spc.param.ParamName.PostalCodes, (int)post));
+        }
+
+        /// <summary>
         /// Builds a query for the symbologies in names[start, end): each known name gets a '?'
         /// suffix. For Code39 and EAN13 the result is "C39ENA?;E13ENA?.". An empty range gives an
         /// empty array, with no '.'.

@@ -14,7 +14,7 @@ namespace com.draderio.lib.module.barcode.spc
         public ATBarcodeSpcN36XX(IReader reader) : base(reader)
         {
             TAG = typeof(ATBarcodeSpcN36XX).Name;
-            mModule = new ATModuleBarcode(ModuleBarcodeType.N3680, reader.getProtocol(), this);
+            mModule = new ATModuleBarcode(ModuleBarcodeType.AT2DN368X, reader.getProtocol(), this);
             // Order matters: mDefaultState is matched to this array by index, so both must keep
             // the same length (37) and order.
             mBarcodeNames = new BarcodeType[] {

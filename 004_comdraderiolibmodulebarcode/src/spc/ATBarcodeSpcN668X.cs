@@ -13,7 +13,7 @@ namespace com.draderio.lib.module.barcode.spc
         public ATBarcodeSpcN668X(IReader reader) : base(reader)
         {
             TAG = typeof(ATBarcodeSpcN668X).Name;
-            mModule = new ATModuleBarcode(ModuleBarcodeType.N6680, reader.getProtocol(), this);
+            mModule = new ATModuleBarcode(ModuleBarcodeType.AT2DN668X, reader.getProtocol(), this);
             // Index-aligned with mDefaultState below; adding or reordering an entry requires the
             // same change there.
             mBarcodeNames = new BarcodeType[] {

@@ -128,7 +128,7 @@ namespace com.draderio.lib.module.barcode.ssi
         public sealed override BarcodePostType getSymbolPostState()
         {
             ATLog.e(TAG, "ERROR. getSymbolPostState() - Failed to not supported method");
-            throw new ATException(ResultCode.ERROR_NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace com.draderio.lib.module.barcode.ssi
         public sealed override void setSymbolPostState(BarcodePostType post)
         {
             ATLog.e(TAG, "ERROR. setSymbolPostState({0}) - Failed to not supported method", post);
-            throw new ATException(ResultCode.ERROR_NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         /// <summary>

@@ -1,14 +1,9 @@
 using com.draderio.lib.device;
-using com.draderio.lib.digitizer;
 using com.draderio.lib.module.barcode.events;
-using com.draderio.lib.module.barcode.exceptions;
-using com.draderio.lib.module.barcode.handler;
 using com.draderio.lib.module.barcode.module;
 using com.draderio.lib.module.barcode.types;
 using com.draderio.lib.types;
 
-using static com.draderio.lib.module.barcode.ssi.ATBarcodeSsiCommandBuilder;
-using static com.draderio.lib.module.barcode.ssi.ATBarcodeSsiTypes;
 
 namespace com.draderio.lib.module.barcode.ssi
 {
@@ -26,7 +21,7 @@ namespace com.draderio.lib.module.barcode.ssi
             TAG = typeof(ATBarcodeSsiSE4710).Name;
 
             // Binds the SE4710 engine type to the reader's protocol.
-            mModule = new ATModuleBarcode(ModuleBarcodeType.SE4710, reader.getProtocol(), this);
+            mModule = new ATModuleBarcode(ModuleBarcodeType.AT2DSE4710, reader.getProtocol(), this);
             
             // This list is in a different order from the SE965 list (M2of5, for example, sits near
             // the postal codes), so an index valid for one model does not carry over to the other.

@@ -1,13 +1,8 @@
 using com.draderio.lib.device;
-using com.draderio.lib.digitizer;
 using com.draderio.lib.module.barcode.events;
-using com.draderio.lib.module.barcode.exceptions;
-using com.draderio.lib.module.barcode.handler;
 using com.draderio.lib.module.barcode.module;
 using com.draderio.lib.module.barcode.types;
 using com.draderio.lib.types;
-using static com.draderio.lib.module.barcode.ssi.ATBarcodeSsiCommandBuilder;
-using static com.draderio.lib.module.barcode.ssi.ATBarcodeSsiTypes;
 
 namespace com.draderio.lib.module.barcode.ssi
 {
@@ -25,7 +20,7 @@ namespace com.draderio.lib.module.barcode.ssi
 
             // Binds the SE965 engine type to the reader's own protocol, so commands go out on the
             // link the reader already uses.
-            mModule = new ATModuleBarcode(ModuleBarcodeType.SE965, reader.getProtocol(), this);
+            mModule = new ATModuleBarcode(ModuleBarcodeType.AT1DSE965, reader.getProtocol(), this);
 
             // Entries are matched by index with mDefaultState, so both arrays must keep the same
             // length (25) and order.

@@ -96,10 +96,10 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             {
                 // The action state is set before the start command. If the start fails, the state
                 // is left to the reader's error check to handle.
-                mReader.setAction(ActionState.INVENTORY);
+                mReader.setAction(ActionState.Inventory6c);
                 mReader.setLastError(((ATModuleRfidUhfATM)mModule).inventory());
 
-                if (mReader.getLastError() != ResultCode.RESULT_OK)
+                if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. inventory6c() - Failed to start inventory");
                     mReader.checkError();
@@ -110,13 +110,13 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             }
 
             ATLog.i(TAG, LEVEL, "INFO. inventory6c()");
-            return ResultCode.RESULT_OK;
+            return ResultCode.NoError;
         }
 
         public sealed override ResultCode inventory6b()
         {
             ATLog.e(TAG, "ERROR. inventory6b() - Failed to not supported method");
-            return ResultCode.RESULT_NOT_SUPPORTED;
+            return ResultCode.NotSupported;
         }
 
         public sealed override ResultCode readMemory6c(BankType bank, int offset, int length, string password)
@@ -140,7 +140,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 {
                     // On failure, setAction has already recorded the error on the reader and left
                     // the action state at NONE.
-                    setAction(ActionState.READ_MEMORY, password);
+                    setAction(ActionState.ReadMemory6c, password);
                 }
                 catch (ATException e)
                 {
@@ -154,7 +154,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 mReader.setLastError(((ATModuleRfidUhfATM)mModule).readMemory(EnumExtension.getCode(bank), offset,
                     length));
 
-                if (mReader.getLastError() != ResultCode.RESULT_OK)
+                if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. readMemory6c({0}, {1}, {2}, [{3}]) - Failed to start read memory",
                         bank, offset, length, maskPassword(password));
@@ -168,7 +168,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
 
             ATLog.i(TAG, LEVEL, "INFO. readMemory6c({0}, {1}, {2}, [{3}])", bank, offset, length,
                 maskPassword(password));
-            return ResultCode.RESULT_OK;
+            return ResultCode.NoError;
         }
 
         public sealed override ResultCode readMemory6b(int offset, int length, string password)
@@ -176,7 +176,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             password = StringUtil.getNull(password);
 
             ATLog.e(TAG, "ERROR. readMemory6b() - Failed to not supported method");
-            return ResultCode.RESULT_NOT_SUPPORTED;
+            return ResultCode.NotSupported;
         }
 
         public sealed override ResultCode writeMemory6c(BankType bank, int offset, string data, string password)
@@ -196,7 +196,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             {
                 try
                 {
-                    setAction(ActionState.WRITE_MEMORY, password);
+                    setAction(ActionState.WriteMemory6c, password);
                 }
                 catch (ATException e)
                 {
@@ -208,7 +208,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 mReader.setLastError(((ATModuleRfidUhfATM)mModule).writeMemory(EnumExtension.getCode(bank),
                     offset, data));
 
-                if (mReader.getLastError() != ResultCode.RESULT_OK)
+                if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. writeMemory6c({0}, {1}, [{2}], [{3}]) - Failed to start write memory",
                         bank, offset, data, maskPassword(password));
@@ -220,7 +220,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
 
             ATLog.i(TAG, LEVEL, "INFO. writeMemory6c({0}, {1}, [{2}], [{3}])", bank, offset, data,
                 maskPassword(password));
-            return ResultCode.RESULT_OK;
+            return ResultCode.NoError;
         }
 
         public sealed override ResultCode writememory6b(int offet, string data, string password)
@@ -228,7 +228,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             password = StringUtil.getNull(password);
 
             ATLog.e(TAG, "ERROR. writememory6b() - Failed to not supported method");
-            return ResultCode.RESULT_NOT_SUPPORTED;
+            return ResultCode.NotSupported;
         }
 
         /// <summary>
@@ -257,7 +257,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             {
                 try
                 {
-                    setAction(ActionState.LOCK_6C, password);
+                    setAction(ActionState.Lock, password);
                 }
                 catch (ATException e)
                 {
@@ -268,7 +268,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
 
                 mReader.setLastError(((ATModuleRfidUhfATM)mModule).Lock(lockv, mask));
 
-                if (mReader.getLastError() != ResultCode.RESULT_OK)
+                if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. lock6c([{0}], [{1}]) - Fialed to start lock", param,
                         maskPassword(password));
@@ -279,7 +279,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             }
 
             ATLog.i(TAG, LEVEL, "INFO. lock6c([{0}], [{1}])", param, maskPassword(password));
-            return ResultCode.RESULT_OK;
+            return ResultCode.NoError;
         }
 
         public sealed override ResultCode permaLock6c(PermaLock6cParam param, string password)
@@ -301,7 +301,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             {
                 try
                 {
-                    setAction(ActionState.PERMALOCK_6C, password);
+                    setAction(ActionState.PermaLock, password);
                 }
                 catch (ATException e)
                 {
@@ -314,7 +314,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 // set in the parameter are affected.
                 mReader.setLastError(((ATModuleRfidUhfATM)mModule).permaLock(permalock, permalock));
 
-                if (mReader.getLastError() != ResultCode.RESULT_OK)
+                if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. permaLock6c([{0}], [{1}]) - Fialed to start lock", param,
                         maskPassword(password));
@@ -325,7 +325,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             }
 
             ATLog.i(TAG, LEVEL, "INFO. permaLock6c([{0}], [{1}])", param, maskPassword(password));
-            return ResultCode.RESULT_OK;
+            return ResultCode.NoError;
         }
 
         public sealed override ResultCode lock6b(Lock6bParam param, string password)
@@ -333,7 +333,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             password = StringUtil.getNull(password);
 
             ATLog.e(TAG, "ERROR. lock6b() - Failed to not supported method");
-            return ResultCode.RESULT_NOT_SUPPORTED;
+            return ResultCode.NotSupported;
         }
 
         public sealed override ResultCode kill6c(string password)
@@ -352,7 +352,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             {
                 try
                 {
-                    setAction(ActionState.KILL_6C, password);
+                    setAction(ActionState.Kill, password);
                 }
                 catch (ATException e)
                 {
@@ -364,7 +364,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 // loaded as the access password in setAction.
                 mReader.setLastError(((ATModuleRfidUhfATM)mModule).kill(password));
 
-                if (mReader.getLastError() != ResultCode.RESULT_OK)
+                if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. kill6c([{0}]) - Failed to start kill", maskPassword(password));
                     return checkError();
@@ -374,7 +374,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             }
 
             ATLog.i(TAG, LEVEL, "INFO. kill6c([{0}])", maskPassword(password));
-            return ResultCode.RESULT_OK;
+            return ResultCode.NoError;
         }
 
         /// <summary>
@@ -399,7 +399,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 // class's checkError, so no continuous-mode restore happens here.
                 mReader.setLastError(((ATModuleRfidUhfATM)mModule).stopAction());
 
-                if (mReader.getLastError() != ResultCode.RESULT_OK)
+                if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. stop() - Failed to stop action");
                     mReader.checkError();
@@ -410,7 +410,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             }
 
             ATLog.i(TAG, LEVEL, "INFO. stop()");
-            return ResultCode.RESULT_OK;
+            return ResultCode.NoError;
         }
 
         #region Get & Set
@@ -684,7 +684,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             if (!GLOBAL_BAND_PWD.Equals(password))
             {
                 ATLog.e(TAG, "ERROR. invalid password - {0}", maskPassword(password));
-                throw new ATException(ResultCode.RFID_UHF_INVALID_ACCESS_PASSWORD);
+                throw new ATException(ResultCode.InvalidPassword);
             }
 
             lock (mModule)
@@ -852,7 +852,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 if (mTxOnOffTime.onTimeMax() < time ||
                     mTxOnOffTime.onTimeMin() - 20 > time)
                 {
-                    var e = new ATException(ResultCode.RFID_UHF_INVALID_PARAMETER);
+                    var e = new ATException(ResultCode.InvalidParameter);
                     ATLog.e(TAG, e, "ERROR. setInventoryTime({0}) - [min:{1}, max:{2}]", time,
                         mTxOnOffTime.onTimeMin() - 20, mTxOnOffTime.onTimeMax());
                     throw e;
@@ -920,7 +920,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 if (mTxOnOffTime.offTimeMax() < time ||
                     mTxOnOffTime.offTimeMin() > time)
                 {
-                    var e = new ATException(ResultCode.RFID_UHF_INVALID_PARAMETER);
+                    var e = new ATException(ResultCode.InvalidParameter);
                     ATLog.e(TAG, e, "ERROR. setIdleTime({0}) - [min:{1}, max:{2}]", time,
                         mTxOnOffTime.offTimeMin(), mTxOnOffTime.offTimeMax());
                     throw e;
@@ -953,22 +953,22 @@ namespace com.draderio.lib.module.rfid.uhf.atm
         /// </summary>
         public sealed override int getLimitTagCount()
         {
-            throw new ATException(ResultCode.RESULT_NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override void setLimitTagCount(int count)
         {
-            throw new ATException(ResultCode.RESULT_NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override int getSameTagReportTime()
         {
-            throw new ATException(ResultCode.RESULT_NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override void setSameTagReportTime(int time)
         {
-            throw new ATException(ResultCode.RESULT_NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override bool getReportMode()
@@ -1024,12 +1024,12 @@ namespace com.draderio.lib.module.rfid.uhf.atm
 
         public sealed override int getReadTidLength()
         {
-            throw new ATException(ResultCode.RESULT_NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override void setReadTidLength(int length)
         {
-            throw new ATException(ResultCode.RESULT_NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override AlgorithmType getAlgorithmType()
@@ -1674,7 +1674,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                         ((ATModuleRfidUhfATM)mModule).getMask6cBank(index));
                     // RFU is never reported as a mask bank; it is shown as EPC. This matches the
                     // setters, which also turn RFU into EPC.
-                    if (bank == BankType.RFU) bank = BankType.EPC;
+                    if (bank == BankType.Reserved) bank = BankType.EPC;
                 }
                 catch (ATException e)
                 {
@@ -1699,7 +1699,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             {
                 // RFU is replaced by EPC before sending, so the module is never given the RFU bank
                 // code for a select mask.
-                if (bank == BankType.RFU) bank = BankType.EPC;
+                if (bank == BankType.Reserved) bank = BankType.EPC;
 
                 try
                 {
@@ -1886,7 +1886,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                     bank = (BankType)EnumExtension.valueOf(typeof(BankType),
                         moduleRfid.getMask6cBank(index));
                     // Normalised the same way as in getSelectMask6cBank.
-                    if (bank == BankType.RFU) bank = BankType.EPC;
+                    if (bank == BankType.Reserved) bank = BankType.EPC;
                 }
                 catch (ATException e)
                 {
@@ -1984,7 +1984,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 {
                     var bank = param.getBank();
                     // Same RFU to EPC replacement as in setSelectMask6cBank.
-                    if (bank == BankType.RFU) bank = BankType.EPC;
+                    if (bank == BankType.Reserved) bank = BankType.EPC;
                     moduleRfid.setMask6cBank(index, EnumExtension.getCode(bank));
                 }
                 catch (ATException e)
@@ -2236,7 +2236,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                     // so the reader's error check also runs twice.
                     if (index != 1)
                     {
-                        var e = new ATException(ResultCode.RESULT_NOT_SUPPORTED);
+                        var e = new ATException(ResultCode.NotSupported);
                         setException(e);
                         throw e;
                     }
@@ -2295,7 +2295,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 {
                     if (index != 1)
                     {
-                        var e = new ATException(ResultCode.RESULT_NOT_SUPPORTED);
+                        var e = new ATException(ResultCode.NotSupported);
                         setException(e);
                         throw e;
                     }
@@ -2315,12 +2315,12 @@ namespace com.draderio.lib.module.rfid.uhf.atm
 
         public sealed override int getCwDelay()
         {
-            throw new ATException(ResultCode.RESULT_NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public sealed override void setCwDelay(int time)
         {
-            throw new ATException(ResultCode.RESULT_NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         #endregion
@@ -2370,14 +2370,14 @@ namespace com.draderio.lib.module.rfid.uhf.atm
         {
             if (mModule == null)
             {
-                mReader.setLastError(ResultCode.RESULT_NOT_CREATED);
+                mReader.setLastError(ResultCode.InvalidModule);
                 ATLog.e(TAG, "ERROR. assertModule() - Failed to invalid module object");
-                throw new ATException(ResultCode.RESULT_NOT_CREATED);
+                throw new ATException(ResultCode.InvalidModule);
             }
 
-            if (mModule.getType() == ModuleRfidUhfType.NONE)
+            if (mModule.getType() == ModuleRfidUhfType.None)
             {
-                mReader.setLastError(ResultCode.RESULT_NOT_SUPPORTED);
+                mReader.setLastError(ResultCode.NotSupported);
                 ATLog.e(TAG, "ERROR. assertModule() - Failed to not supported");
                 throw new ATException(mReader.getLastError());
             }
@@ -2393,9 +2393,9 @@ namespace com.draderio.lib.module.rfid.uhf.atm
         {
             assertModule();
 
-            if (mReader.getAction() != ActionState.NONE)
+            if (mReader.getAction() != ActionState.Stop)
             {
-                mReader.setLastError(ResultCode.RESULT_IN_OPERATION);
+                mReader.setLastError(ResultCode.InOperation);
                 ATLog.e(TAG, "ERROR. assertAction() - Failed to in operation");
                 throw new ATException(mReader.getLastError());
             }

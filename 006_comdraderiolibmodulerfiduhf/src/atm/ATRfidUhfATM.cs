@@ -110,13 +110,13 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             // mReader.checkError instead of this class's checkError.
             lock (mModule)
             {
-                mReader.setAction(ActionState.Inventory);
+                mReader.setAction(ActionState.Inventory6c);
                 mReader.setLastError(((ATModuleRfidUhfATM)mModule).inventory());
                 if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. inventory6c() - Failed to start inventory");
                     mReader.checkError();
-                    mReader.setAction(ActionState.Idle);
+                    mReader.setAction(ActionState.Stop);
                     return mReader.getLastError();
                 }
                 mReader.resetError();
@@ -128,7 +128,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
         sealed public override ResultCode inventory6b()
         {
             ATLog.e(TAG, "ERROR. inventory6b() - Failed to not supported method");
-            return ResultCode.ErrorNotSupported;
+            return ResultCode.NotSupported;
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             {
                 try
                 {
-                    setAction(ActionState.ReadMemory, password);
+                    setAction(ActionState.ReadMemory6c, password);
                 }
                 catch (ATException e)
                 {
@@ -167,7 +167,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. readMemory6c({0}, {1}, {2}, [{3}]) - Failed to start read memory", bank, offset, length, "****");
-                    mReader.setAction(ActionState.Idle);
+                    mReader.setAction(ActionState.Stop);
                     return checkError();
                 }
                 mReader.resetError();
@@ -180,7 +180,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
         {
             password = StringUtil.getNull(password);
             ATLog.e(TAG, "ERROR. readMemory6b() - Failed to not supported method");
-            return ResultCode.ErrorNotSupported;
+            return ResultCode.NotSupported;
         }
 
         /// <summary>
@@ -202,7 +202,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             {
                 try
                 {
-                    setAction(ActionState.WriteMemory, password);
+                    setAction(ActionState.WriteMemory6c, password);
                 }
                 catch (ATException e)
                 {
@@ -213,7 +213,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. writeMemory6c({0}, {1}, [{2}], [{3}]) - Failed to start write memory", bank, offset, data, "****");
-                    mReader.setAction(ActionState.Idle);
+                    mReader.setAction(ActionState.Stop);
                     return checkError();
                 }
                 mReader.resetError();
@@ -226,7 +226,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
         {
             password = StringUtil.getNull(password);
             ATLog.e(TAG, "ERROR. writememory6b() - Failed to not supported method");
-            return ResultCode.ErrorNotSupported;
+            return ResultCode.NotSupported;
         }
 
         /// <summary>
@@ -266,7 +266,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. lock6c([{0}], [{1}]) - Fialed to start lock", param, "****");
-                    mReader.setAction(ActionState.Idle);
+                    mReader.setAction(ActionState.Stop);
                     return checkError();
                 }
                 mReader.resetError();
@@ -295,7 +295,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             {
                 try
                 {
-                    setAction(ActionState.Permalock, password);
+                    setAction(ActionState.PermaLock, password);
                 }
                 catch (ATException e)
                 {
@@ -308,7 +308,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. permaLock6c([{0}], [{1}]) - Fialed to start lock", param, "****");
-                    mReader.setAction(ActionState.Idle);
+                    mReader.setAction(ActionState.Stop);
                     return checkError();
                 }
                 mReader.resetError();
@@ -321,7 +321,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
         {
             password = StringUtil.getNull(password);
             ATLog.e(TAG, "ERROR. lock6b() - Failed to not supported method");
-            return ResultCode.ErrorNotSupported;
+            return ResultCode.NotSupported;
         }
 
         /// <summary>
@@ -354,7 +354,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. kill6c([{0}]) - Failed to start kill", "****");
-                    mReader.setAction(ActionState.Idle);
+                    mReader.setAction(ActionState.Stop);
                     return checkError();
                 }
                 mReader.resetError();
@@ -639,7 +639,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             if (!GLOBAL_BAND_PWD.Equals(password))
             {
                 ATLog.e(TAG, "ERROR. invalid password - {0}", "****");
-                throw new ATException(ResultCode.ErrorActionInvalidPassword);
+                throw new ATException(ResultCode.InvalidPassword);
             }
             lock (mModule)
             {
@@ -777,7 +777,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 // 401 is rejected with ErrorActionInvalidParam. In that case no command is sent.
                 if (mTxOnOffTime.onTimeMax() < time || mTxOnOffTime.onTimeMin() > time)
                 {
-                    ATException e = new ATException(ResultCode.ErrorActionInvalidParam);
+                    ATException e = new ATException(ResultCode.InvalidParameter);
                     ATLog.e(TAG, e, "ERROR. setInventoryTime({0}) - [min:{1}, max:{2}]", time, mTxOnOffTime.onTimeMin(), mTxOnOffTime.onTimeMax());
                     throw e;
                 }
@@ -831,7 +831,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             {
                 if (mTxOnOffTime.offTimeMax() < time || mTxOnOffTime.offTimeMin() > time)
                 {
-                    ATException e = new ATException(ResultCode.ErrorActionInvalidParam);
+                    ATException e = new ATException(ResultCode.InvalidParameter);
                     ATLog.e(TAG, e, "ERROR. setIdleTime({0}) - [min:{1}, max:{2}]", time, mTxOnOffTime.offTimeMin(), mTxOnOffTime.offTimeMax());
                     throw e;
                 }
@@ -859,22 +859,22 @@ namespace com.draderio.lib.module.rfid.uhf.atm
         /// </summary>
         sealed public override int getLimitTagCount()
         {
-            throw new ATException(ResultCode.ErrorNotSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         sealed public override void setLimitTagCount(int count)
         {
-            throw new ATException(ResultCode.ErrorNotSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         sealed public override int getSameTagReportTime()
         {
-            throw new ATException(ResultCode.ErrorNotSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         sealed public override void setSameTagReportTime(int time)
         {
-            throw new ATException(ResultCode.ErrorNotSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         /// <summary>
@@ -924,12 +924,12 @@ namespace com.draderio.lib.module.rfid.uhf.atm
 
         sealed public override int getReadTidLength()
         {
-            throw new ATException(ResultCode.ErrorNotSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         sealed public override void setReadTidLength(int length)
         {
-            throw new ATException(ResultCode.ErrorNotSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         /// <summary>
@@ -1781,32 +1781,32 @@ namespace com.draderio.lib.module.rfid.uhf.atm
         /// </summary>
         sealed public override int getEpcMaskCount()
         {
-            throw new ATException(ResultCode.ErrorNotSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         sealed public override bool getEpcMaskMatchMode()
         {
-            throw new ATException(ResultCode.ErrorNotSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         sealed public override void setEpcMaskMatchMode(bool enabled)
         {
-            throw new ATException(ResultCode.ErrorNotSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         sealed public override void clearEpcMask()
         {
-            throw new ATException(ResultCode.ErrorNotSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         sealed public override void addEpcMask(EpcMaskParam param)
         {
-            throw new ATException(ResultCode.ErrorNotSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         sealed public override EpcMaskParam getEpcMask(int index)
         {
-            throw new ATException(ResultCode.ErrorNotSupported);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         /// <summary>
@@ -1974,13 +1974,13 @@ namespace com.draderio.lib.module.rfid.uhf.atm
         {
             if (mModule == null)
             {
-                mReader.setLastError(ResultCode.ErrorInvalidModule);
+                mReader.setLastError(ResultCode.InvalidModule);
                 ATLog.e(TAG, "ERROR. assertModule() - Failed to invalid module object");
-                throw new ATException(ResultCode.ErrorInvalidModule);
+                throw new ATException(ResultCode.InvalidModule);
             }
             if (mModule.getType() == ModuleRfidUhfType.None)
             {
-                mReader.setLastError(ResultCode.ErrorNotSupported);
+                mReader.setLastError(ResultCode.NotSupported);
                 ATLog.e(TAG, "ERROR. assertModule() - Failed to not supported");
                 throw new ATException(mReader.getLastError());
             }
@@ -1993,9 +1993,9 @@ namespace com.draderio.lib.module.rfid.uhf.atm
         protected void assertAction()
         {
             assertModule();
-            if (mReader.getAction() != ActionState.Idle)
+            if (mReader.getAction() != ActionState.Stop)
             {
-                mReader.setLastError(ResultCode.ErrorActionInOperation);
+                mReader.setLastError(ResultCode.InOperation);
                 ATLog.e(TAG, "ERROR. assertAction() - Failed to in operation");
                 throw new ATException(mReader.getLastError());
             }

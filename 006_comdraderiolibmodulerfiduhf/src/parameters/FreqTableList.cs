@@ -7,7 +7,7 @@ namespace com.draderio.lib.module.rfid.uhf.parameters
     /// Frequency slots built from two 64-bit bitmaps, where bit i stands for slot i and only bits 0
     /// to 49 are read.
     /// </summary>
-    public sealed class FreqTableList
+    public class FreqTableList
     {
         private sealed class FreqTableItem
         {
@@ -105,14 +105,14 @@ namespace com.draderio.lib.module.rfid.uhf.parameters
         }
 
         /// <summary>
-        /// Rebuilds the bitmap from every listed slot regardless of mIsUsed. With the example above
-        /// it returns 0b1011, so it equals the mask rather than the used set.
+        /// Rebuilds the bitmap from the listed slots marked used. With the example above it returns
+        /// 0b0010, the used set.
         /// </summary>
         public long getTable()
         {
             long flags = 0;
             foreach (FreqTableItem item in mTable)
-                flags |= 1L << item.mSlot;
+                if (item.mIsUsed) flags |= 1L << item.mSlot;
             return flags;
         }
 

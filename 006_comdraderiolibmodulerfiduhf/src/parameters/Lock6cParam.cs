@@ -4,7 +4,7 @@ namespace com.draderio.lib.module.rfid.uhf.parameters
     /// Lock request for the five 6C memory areas, stored in the fixed order kill, access, EPC, TID,
     /// user. That order sets the bit order of every packed value below.
     /// </summary>
-    public sealed class Lock6cParam
+    public class Lock6cParam
     {
         private static readonly int KILL_PASSWORD = 0;
         private static readonly int ACCESS_PASSWORD = 1;

@@ -5,7 +5,7 @@ namespace com.draderio.lib.module.rfid.uhf.parameters
     /// <summary>
     /// Select mask pattern string and length, with no check that the two agree.
     /// </summary>
-    public sealed class Mask6cPattern
+    public class Mask6cPattern
     {
         private string mPattern;
         private int mLength;

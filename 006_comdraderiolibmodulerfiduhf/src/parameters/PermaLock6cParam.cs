@@ -4,7 +4,7 @@ namespace com.draderio.lib.module.rfid.uhf.parameters
     /// Permalock request for the five 6C areas, in the same kill, access, EPC, TID, user order as
     /// Lock6cParam, so the packed values share its layout.
     /// </summary>
-    public sealed class PermaLock6cParam
+    public class PermaLock6cParam
     {
         private static readonly int KILL_PASSWORD = 0;
         private static readonly int ACCESS_PASSWORD = 1;

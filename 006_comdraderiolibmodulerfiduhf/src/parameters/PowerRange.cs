@@ -4,7 +4,7 @@ namespace com.draderio.lib.module.rfid.uhf.parameters
     /// Power limits reported by a module. The default is 0 and 0, and nothing checks that min is
     /// not above max.
     /// </summary>
-    public sealed class PowerRange
+    public class PowerRange
     {
         private int mMin;
         private int mMax;

@@ -7,7 +7,7 @@ namespace com.draderio.lib.module.rfid.uhf.parameters
     /// Holds one Gen2 select-mask setting; a default instance is unused, targets SL with action AB,
     /// and masks nothing in the EPC bank.
     /// </summary>
-    public sealed class SelectMask6cParam
+    public class SelectMask6cParam
     {
         private bool mIsUsed;
         private types.Mask6cTarget mTarget; //3 bits

@@ -7,9 +7,9 @@ namespace com.draderio.lib.module.rfid.uhf.types
     /// </summary>
     public enum AlgorithmType
     {
-        [ExtraDescriptionAttribute(name: "Fixed Q Value")]
+        [ExtraDescriptionAttribute("Fixed Q Value")]
         FixedQ,
-        [ExtraDescriptionAttribute(name: "DynamicQ Value")]
+        [ExtraDescriptionAttribute("DynamicQ Value")]
         DynamicQ,
     }
 }

@@ -7,13 +7,13 @@ namespace com.draderio.lib.module.rfid.uhf.types
     /// </summary>
     public enum BankType
     {
-        [ExtraDescriptionAttribute(name: "Reserved")]
+        [ExtraDescriptionAttribute("Reserved")]
         Reserved,
-        [ExtraDescriptionAttribute(name: "EPC")]
+        [ExtraDescriptionAttribute("EPC")]
         EPC,
-        [ExtraDescriptionAttribute(name: "TID")]
+        [ExtraDescriptionAttribute("TID")]
         TID,
-        [ExtraDescriptionAttribute(name: "User")]
+        [ExtraDescriptionAttribute("User")]
         User
     }
 }

@@ -8,73 +8,73 @@ namespace com.draderio.lib.module.rfid.uhf.types
     /// </summary>
     public enum GlobalBandType
     {
-        [ExtraDescriptionAttribute(name: "Unknown")]
+        [ExtraDescriptionAttribute("Unknown")]
         Unknown = -1,
-        [ExtraDescriptionAttribute(name: "Korea")]
+        [ExtraDescriptionAttribute("Korea")]
         Korea = 0,
-        [ExtraDescriptionAttribute(name: "Europe")]
+        [ExtraDescriptionAttribute("Europe")]
         Europe = 1,
-        [ExtraDescriptionAttribute(name: "North America")]
+        [ExtraDescriptionAttribute("North America")]
         NorthAmerica = 2,
-        [ExtraDescriptionAttribute(name: "China")]
+        [ExtraDescriptionAttribute("China")]
         China = 3,
-        [ExtraDescriptionAttribute(name: "Taiwan")]
+        [ExtraDescriptionAttribute("Taiwan")]
         Taiwan = 4,
-        [ExtraDescriptionAttribute(name: "Brazil")]
+        [ExtraDescriptionAttribute("Brazil")]
         Brazil = 5,
-        [ExtraDescriptionAttribute(name: "Malaysia")]
+        [ExtraDescriptionAttribute("Malaysia")]
         Malaysia = 6,
-        [ExtraDescriptionAttribute(name: "Hongkong")]
+        [ExtraDescriptionAttribute("Hongkong")]
         Hongkong = 7,
         /// <summary>
         /// Japan has three entries that differ by the power level in the label, each with its own
         /// code.
         /// </summary>
-        [ExtraDescriptionAttribute(name: "Japan (1W)")]
+        [ExtraDescriptionAttribute("Japan (1W)")]
         Japan1W = 8,
-        [ExtraDescriptionAttribute(name: "Japan (250mW)")]
+        [ExtraDescriptionAttribute("Japan (250mW)")]
         Japan250mW = 9,
-        [ExtraDescriptionAttribute(name: "India")]
+        [ExtraDescriptionAttribute("India")]
         India = 10,
-        [ExtraDescriptionAttribute(name: "Indonesia")]
+        [ExtraDescriptionAttribute("Indonesia")]
         Indonesia = 11,
-        [ExtraDescriptionAttribute(name: "Japan (125mW)")]
+        [ExtraDescriptionAttribute("Japan (125mW)")]
         Japan125mW = 12,
-        [ExtraDescriptionAttribute(name: "Israel")]
+        [ExtraDescriptionAttribute("Israel")]
         Israel = 13,
-        [ExtraDescriptionAttribute(name: "Australia")]
+        [ExtraDescriptionAttribute("Australia")]
         Australia = 14,
-        [ExtraDescriptionAttribute(name: "Newzealand")]
+        [ExtraDescriptionAttribute("Newzealand")]
         Newzealand = 15,
-        [ExtraDescriptionAttribute(name: "Philippines")]
+        [ExtraDescriptionAttribute("Philippines")]
         Philippines = 16,
-        [ExtraDescriptionAttribute(name: "Singapore")]
+        [ExtraDescriptionAttribute("Singapore")]
         Singapore = 17,
-        [ExtraDescriptionAttribute(name: "Thailand")]
+        [ExtraDescriptionAttribute("Thailand")]
         Thailand = 18,
-        [ExtraDescriptionAttribute(name: "Uruguay")]
+        [ExtraDescriptionAttribute("Uruguay")]
         Uruguay = 19,
-        [ExtraDescriptionAttribute(name: "Vietnam")]
+        [ExtraDescriptionAttribute("Vietnam")]
         Vietnam = 20,
-        [ExtraDescriptionAttribute(name: "South Africa")]
+        [ExtraDescriptionAttribute("South Africa")]
         SouthAfrica = 21,
-        [ExtraDescriptionAttribute(name: "Morocco")]
+        [ExtraDescriptionAttribute("Morocco")]
         Morocco = 22,
         /// <summary>
         /// The Europe B variants come after the other regions with their own codes, separate from
         /// Europe = 1.
         /// </summary>
-        [ExtraDescriptionAttribute(name: "Europe B1")]
+        [ExtraDescriptionAttribute("Europe B1")]
         Europe_B1 = 23,
-        [ExtraDescriptionAttribute(name: "Europe B2")]
+        [ExtraDescriptionAttribute("Europe B2")]
         Europe_B2 = 24,
-        [ExtraDescriptionAttribute(name: "Europe B3")]
+        [ExtraDescriptionAttribute("Europe B3")]
         Europe_B3 = 25,
         /// <summary>
         /// New regions should take the next free number; renumbering would change the meaning of
         /// stored or exchanged codes.
         /// </summary>
-        [ExtraDescriptionAttribute(name: "Peru")]
+        [ExtraDescriptionAttribute("Peru")]
         Peru = 26,
     }
 }

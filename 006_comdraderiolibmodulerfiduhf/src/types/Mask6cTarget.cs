@@ -7,15 +7,15 @@ namespace com.draderio.lib.module.rfid.uhf.types
     /// </summary>
     public enum Mask6cTarget
     {
-        [ExtraDescriptionAttribute(name: "S0")]
+        [ExtraDescriptionAttribute("S0")]
         S0,
-        [ExtraDescriptionAttribute(name: "S1")]
+        [ExtraDescriptionAttribute("S1")]
         S1,
-        [ExtraDescriptionAttribute(name: "S2")]
+        [ExtraDescriptionAttribute("S2")]
         S2,
-        [ExtraDescriptionAttribute(name: "S3")]
+        [ExtraDescriptionAttribute("S3")]
         S3,
-        [ExtraDescriptionAttribute(name: "SL")]
+        [ExtraDescriptionAttribute("SL")]
         SL
     }
 }

@@ -7,13 +7,13 @@ namespace com.draderio.lib.module.rfid.uhf.types
     /// </summary>
     public enum SelectFlag
     {
-        [ExtraDescriptionAttribute(name: "Not Used")]
+        [ExtraDescriptionAttribute("Not Used")]
         NotUsed,
-        [ExtraDescriptionAttribute(name: "SL")]
+        [ExtraDescriptionAttribute("SL")]
         SL,
-        [ExtraDescriptionAttribute(name: "~SL")]
+        [ExtraDescriptionAttribute("~SL")]
         NotSL,
-        [ExtraDescriptionAttribute(name: "All")]
+        [ExtraDescriptionAttribute("All")]
         All,
     }
 }

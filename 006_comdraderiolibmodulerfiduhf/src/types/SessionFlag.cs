@@ -7,11 +7,11 @@ namespace com.draderio.lib.module.rfid.uhf.types
     /// </summary>
     public enum SessionFlag
     {
-        [ExtraDescriptionAttribute(name: "A Only")]
+        [ExtraDescriptionAttribute("A Only")]
         A,
-        [ExtraDescriptionAttribute(name: "B Only")]
+        [ExtraDescriptionAttribute("B Only")]
         B,
-        [ExtraDescriptionAttribute(name: "A or B")]
+        [ExtraDescriptionAttribute("A or B")]
         AB
     }
 }

@@ -7,13 +7,13 @@ namespace com.draderio.lib.module.rfid.uhf.types
     /// </summary>
     public enum SessionTarget
     {
-        [ExtraDescriptionAttribute(name: "S0")]
+        [ExtraDescriptionAttribute("S0")]
         S0,
-        [ExtraDescriptionAttribute(name: "S1")]
+        [ExtraDescriptionAttribute("S1")]
         S1,
-        [ExtraDescriptionAttribute(name: "S2")]
+        [ExtraDescriptionAttribute("S2")]
         S2,
-        [ExtraDescriptionAttribute(name: "S3")]
+        [ExtraDescriptionAttribute("S3")]
         S3,
     }
 }

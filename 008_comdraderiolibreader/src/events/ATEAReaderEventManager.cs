@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using com.draderio.lib.module.barcode;
 using com.draderio.lib.reader.events;
 using com.draderio.lib.reader.types;
-using com.draderio.lib.transport.ext;
 using com.draderio.lib.transport.types;
 using com.draderio.lib.types;
 using com.draderio.lib.util.diagnotics;
@@ -502,6 +501,12 @@ namespace com.draderio.lib.reader.events
         #endregion
 
         #region Declare Event Handler & Listener
+
+        public delegate void StateChangedHandler(ATEAReader reader, ConnectState state, object objs);
+        public delegate void ActionChangedHandler(ATEAReader reader, ResultCode code, ActionState action, object objs);
+        public delegate void OperationModeChangedHandler(ATEAReader reader, OperationMode mode, object objs);
+        public delegate void BatteryStateHandler(ATEAReader reader, int batteryState, object objs);
+        public delegate void KeyEventHandler(ATEAReader reader, byte keyCode, byte keyState);
 
         /// <summary>
         /// These hold the methods of the listener added last, written by addListener and cleared by

@@ -8,7 +8,7 @@ namespace com.draderio.lib.reader.parameters
     /// Holds the beep, vibrate and light flags as a bit mask: bit 0 beep, bit 1 vibrate, bit 2
     /// light.
     /// </summary>
-    public sealed class NotifyMethod
+    public class NotifyMethod
     {
         public static readonly int BEEP = 0;
         public static readonly int VIBRATE = 1;

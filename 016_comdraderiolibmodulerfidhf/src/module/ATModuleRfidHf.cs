@@ -34,7 +34,7 @@ namespace com.draderio.lib.module.rfid.hf.module
             TAG = typeof(ATModuleRfidHf).Name;
 
             // Nothing in this class ever changes the type, so it stays UNKNOWN.
-            mType = ModuleRfidHfType.UNKNOWN;
+            mType = ModuleRfidHfType.None;
             mProtocol = protocol;
             mTimeout = DEFAULT_TIMEOUT;
         }

@@ -90,9 +90,9 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
                     (object) bank,
                     (object) offset,
                     (object) value,
-                    (object) ResultCode.RFID_RESULT_CMD_INVALID_PARAM.toString()
+                    (object) ResultCode.InvalidParameter.toString()
                 });
-                return ResultCode.RFID_RESULT_CMD_INVALID_PARAM;
+                return ResultCode.InvalidParameter;
             }
             // The word count rounds up. For example 5 hex characters need 2 words, and 8
             // characters need 2 words. The count is sent in hex, so 16 words appear as "10".
@@ -174,9 +174,9 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
                     (object) bank,
                     (object) offset,
                     (object) value,
-                    (object) ResultCode.RFID_RESULT_CMD_INVALID_PARAM.toString()
+                    (object) ResultCode.InvalidParameter.toString()
                 });
-                return ResultCode.RFID_RESULT_CMD_INVALID_PARAM;
+                return ResultCode.InvalidParameter;
             }
             // The same word packing as writeMemory is used. Example: "1234ABCD" at bank 3, offset
             // 0 becomes "3,0,2,1234,ABCD". Only the command differs.
@@ -235,9 +235,9 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
                 ATLog.e(TAG, "ERROR. kill([{0}]) - Failed to invalid parameter [{1}]", new object[2]
                 {
                     (object) password,
-                    (object) ResultCode.RFID_RESULT_CMD_INVALID_PARAM.toString()
+                    (object) ResultCode.InvalidParameter.toString()
                 });
-                return ResultCode.RFID_RESULT_CMD_INVALID_PARAM;
+                return ResultCode.InvalidParameter;
             }
             // The password text is sent as given, with no length or hex check. It is also written
             // to both the error and info logs.
@@ -407,8 +407,8 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             }
             catch (Exception ex)
             {
-                ATLog.e(TAG, ex, "ERROR. getPowerGainRange() - Failed to Invalid response data [{0}]", ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM.toString());
-                throw new ATException(ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM);
+                ATLog.e(TAG, ex, "ERROR. getPowerGainRange() - Failed to Invalid response data [{0}]", ResultCode.InvalidResponseData.toString());
+                throw new ATException(ResultCode.InvalidResponseData);
             }
         }
 
@@ -504,13 +504,13 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
 
             // This module has no tag report time setting, so both the getter and setter always
             // throw the unsupported code without contacting the module.
-            throw new ATException(ResultCode.RFID_ERROR_UNSUPPORTED_FUNCTIONS);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public new void setTagReportTime(int value)
         {
 
-            throw new ATException(ResultCode.RFID_ERROR_UNSUPPORTED_FUNCTIONS);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public new String getAccessPassword()
@@ -653,15 +653,15 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
                 // exception, and that is the code callers see.
                 if (Convert.ToInt32(values[0].Trim()) != index)
                 {
-                    ATLog.e(TAG, "ERROR. getMask6cTarget({0}) - Failed to Invalid response Index [{1}]", index, ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_INDEX.toString());
-                    throw new ATException(ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_INDEX);
+                    ATLog.e(TAG, "ERROR. getMask6cTarget({0}) - Failed to Invalid response Index [{1}]", index, ResultCode.InvalidResponseIndex.toString());
+                    throw new ATException(ResultCode.InvalidResponseIndex);
                 }
                 value = Convert.ToInt32(values[1].Trim());
             }
             catch (Exception ex)
             {
-                ATLog.e(TAG, ex, "ERROR. getMask6cTarget({0}) - Failed to Invalid response data [{1}]", index, ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM.toString());
-                throw new ATException(ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM);
+                ATLog.e(TAG, ex, "ERROR. getMask6cTarget({0}) - Failed to Invalid response data [{1}]", index, ResultCode.InvalidResponseData.toString());
+                throw new ATException(ResultCode.InvalidResponseData);
             }
             ATLog.i(TAG, LEVEL, "INFO. getMask6cTarget({0}) - [{1}]", index, value);
             return value;
@@ -698,15 +698,15 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
                 String[] values = BitConvert.toString(response.getData()).Split(",".ToCharArray());
                 if (Convert.ToInt32(values[0].Trim()) != index)
                 {
-                    ATLog.e(TAG, "ERROR. getMask6cAction({0}) - Failed to Invalid response Index [{1}]", index, ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_INDEX.toString());
-                    throw new ATException(ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_INDEX);
+                    ATLog.e(TAG, "ERROR. getMask6cAction({0}) - Failed to Invalid response Index [{1}]", index, ResultCode.InvalidResponseIndex.toString());
+                    throw new ATException(ResultCode.InvalidResponseIndex);
                 }
                 value = Convert.ToInt32(values[1].Trim());
             }
             catch (Exception ex)
             {
-                ATLog.e(TAG, ex, "ERROR. getMask6cAction({0}) - Failed to Invalid response data [{1}]", index, ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM.toString());
-                throw new ATException(ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM);
+                ATLog.e(TAG, ex, "ERROR. getMask6cAction({0}) - Failed to Invalid response data [{1}]", index, ResultCode.InvalidResponseData.toString());
+                throw new ATException(ResultCode.InvalidResponseData);
             }
             ATLog.i(TAG, LEVEL, "INFO. getMask6cAction({0}) - [{1}]", index, value);
             return value;
@@ -742,15 +742,15 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
                 String[] values = BitConvert.toString(response.getData()).Split(",".ToCharArray());
                 if (Convert.ToInt32(values[0].Trim()) != index)
                 {
-                    ATLog.e(TAG, "ERROR. getMask6cBank({0}) - Failed to Invalid response Index [{1}]", index, ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_INDEX.toString());
-                    throw new ATException(ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_INDEX);
+                    ATLog.e(TAG, "ERROR. getMask6cBank({0}) - Failed to Invalid response Index [{1}]", index, ResultCode.InvalidResponseIndex.toString());
+                    throw new ATException(ResultCode.InvalidResponseIndex);
                 }
                 value = Convert.ToInt32(values[1].Trim());
             }
             catch (Exception ex)
             {
-                ATLog.e(TAG, ex, "ERROR. getMask6cBank({0}) - Failed to Invalid response data [{1}]", index, ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM.toString());
-                throw new ATException(ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM);
+                ATLog.e(TAG, ex, "ERROR. getMask6cBank({0}) - Failed to Invalid response data [{1}]", index, ResultCode.InvalidResponseData.toString());
+                throw new ATException(ResultCode.InvalidResponseData);
             }
             ATLog.i(TAG, LEVEL, "INFO. getMask6cBank({0}) - [{1}]", index, value);
             return value;
@@ -787,15 +787,15 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
                 String[] values = BitConvert.toString(response.getData()).Split(",".ToCharArray());
                 if (Convert.ToInt32(values[0].Trim()) != index)
                 {
-                    ATLog.e(TAG, "ERROR. getMask6cOffset({0}) - Failed to Invalid response Index [{1}]", index, ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_INDEX.toString());
-                    throw new ATException(ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_INDEX);
+                    ATLog.e(TAG, "ERROR. getMask6cOffset({0}) - Failed to Invalid response Index [{1}]", index, ResultCode.InvalidResponseIndex.toString());
+                    throw new ATException(ResultCode.InvalidResponseIndex);
                 }
                 value = Convert.ToInt32(values[1].Trim());
             }
             catch (Exception ex)
             {
-                ATLog.e(TAG, ex, "ERROR. getMask6cOffset({0}) - Failed to Invalid response data [{1}]", index, ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM.toString());
-                throw new ATException(ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM);
+                ATLog.e(TAG, ex, "ERROR. getMask6cOffset({0}) - Failed to Invalid response data [{1}]", index, ResultCode.InvalidResponseData.toString());
+                throw new ATException(ResultCode.InvalidResponseData);
             }
             ATLog.i(TAG, LEVEL, "INFO. getMask6cOffset({0}) - [{1}]", index, value);
             return value;
@@ -833,16 +833,16 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
                 String[] values = BitConvert.toString(response.getData()).Split(",".ToCharArray());
                 if (Convert.ToInt32(values[0].Trim()) != index)
                 {
-                    ATLog.e(TAG, "ERROR. getMask6cPattern({0}) - Failed to Invalid response Index [{1}]", index, ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_INDEX.toString());
-                    throw new ATException(ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_INDEX);
+                    ATLog.e(TAG, "ERROR. getMask6cPattern({0}) - Failed to Invalid response Index [{1}]", index, ResultCode.InvalidResponseIndex.toString());
+                    throw new ATException(ResultCode.InvalidResponseIndex);
                 }
                 int toInt = Convert.ToInt32(values[2].Trim());
                 value = new KeyValuePair<string, int>(values[1].Trim(), toInt);
             }
             catch (Exception ex)
             {
-                ATLog.e(TAG, ex, "ERROR. getMask6cPattern({0}) - Failed to Invalid response data [{1}]", index, ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM);
-                throw new ATException(ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM);
+                ATLog.e(TAG, ex, "ERROR. getMask6cPattern({0}) - Failed to Invalid response data [{1}]", index, ResultCode.InvalidResponseData);
+                throw new ATException(ResultCode.InvalidResponseData);
             }
             ATLog.i(TAG, LEVEL, "INFO. getMask6cPattern({0}) - [{1}]", index, value);
             return value;
@@ -881,15 +881,15 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
                 String[] values = BitConvert.toString(response.getData()).Split(",".ToCharArray());
                 if (Convert.ToInt32(values[0].Trim()) != index)
                 {
-                    ATLog.e(TAG, "ERROR. getMask6cUsed({0}) - Failed to Invalid response Index [{1}]", index, ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_INDEX.toString());
-                    throw new ATException(ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_INDEX);
+                    ATLog.e(TAG, "ERROR. getMask6cUsed({0}) - Failed to Invalid response Index [{1}]", index, ResultCode.InvalidResponseIndex.toString());
+                    throw new ATException(ResultCode.InvalidResponseIndex);
                 }
                 value = Convert.ToInt32(values[1].Trim());
             }
             catch (Exception ex)
             {
-                ATLog.e(TAG, ex, "ERROR. getMask6cUsed({0}) - Failed to Invalid response data [{1}]", index, ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM.toString());
-                throw new ATException(ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM);
+                ATLog.e(TAG, ex, "ERROR. getMask6cUsed({0}) - Failed to Invalid response data [{1}]", index, ResultCode.InvalidResponseData.toString());
+                throw new ATException(ResultCode.InvalidResponseData);
             }
             ATLog.i(TAG, LEVEL, "INFO. getMask6cUsed({0}) - [{1}]", index, value);
             return value;
@@ -1210,8 +1210,8 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             }
             catch (Exception ex)
             {
-                ATLog.e(TAG, ex, "ERROR. getEpcMask({0}) - Failed to Invalid response data [{1}]", index, ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM.toString());
-                throw new ATException(ResultCode.RFID_RESULT_CMD_INVALID_RESPONSE_PARAM);
+                ATLog.e(TAG, ex, "ERROR. getEpcMask({0}) - Failed to Invalid response data [{1}]", index, ResultCode.InvalidResponseData.toString());
+                throw new ATException(ResultCode.InvalidResponseData);
             }
             // The log shows the parsed offset, length and pattern, not the raw response.
             ATLog.i(TAG, LEVEL, "INFO. getEpcMask({0}) - [{1}, {2}, [{3}]]", index, value[0], value[1], value[2]);
@@ -1323,13 +1323,13 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             // TID read length is likewise always unsupported here, and no command is sent.
-            throw new ATException(ResultCode.RFID_ERROR_UNSUPPORTED_FUNCTIONS);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public new void setTidReadLength(int value)
         {
 
-            throw new ATException(ResultCode.RFID_ERROR_UNSUPPORTED_FUNCTIONS);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         public new int getCurrentLinkProfile()
@@ -1449,7 +1449,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             TagExtParamEx tagInfoEx = null;
 
             ResultCode code = 0;
-            ActionType action = ActionType.RFID_ACTION_TYPE_STOP;
+            ActionType action = ActionType.Stop;
 
             switch (eventId)
             {
@@ -1565,7 +1565,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
                     // Only a read action collects the trailing fields. They are concatenated
                     // without separators into epc, which carries the read data here rather than a
                     // tag id. Example: fields "1234", "ABCD" give "1234ABCD".
-                    if (action == ActionType.RFID_ACTION_TYPE_READ)
+                    if (action == ActionType.ReadMemory)
                     {
                         while (index < values.Length)
                         {

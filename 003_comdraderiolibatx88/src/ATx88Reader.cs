@@ -1116,8 +1116,8 @@ namespace com.draderio.lib.atx88 {
                             // other battery read error is logged and the loop keeps running.
                             if (mLastError == ResultCode.SendFail ||
                                 mLastError == ResultCode.Timeout) {
-                                // On a TCP transport the reader is never disconnected from here,
-                                // even after NOT_CONNECTED or COMMAND_TIMEOUT.
+                                // On a network (Wi-Fi) transport the reader is never disconnected
+                                // from here, even after a failed send or a timeout.
                                 if (device.getTransport().getConnectType() != ConnectType.Wifi) {
                                     disconnect();
                                     if (mLastAction != ActionState.Stop) {

@@ -163,8 +163,8 @@ namespace com.draderio.lib.reader.events
         }
 
         /// <summary>
-        /// After this call the listener list is null, so the add, remove, clear and generate
-        /// methods cannot be used on this instance again.
+        /// After this call the listener list is empty, so events raised later, such as the
+        /// Disconnected that follows a reader's destroy, reach no listener.
         /// </summary>
         public void destroy()
         {
@@ -176,7 +176,6 @@ namespace com.draderio.lib.reader.events
             if (mListeners != null)
             {
                 mListeners.Clear();
-                mListeners = null;
             }
         }
 

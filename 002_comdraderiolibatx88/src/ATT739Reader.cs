@@ -8,28 +8,26 @@ using com.draderio.lib.reader.events;
 using com.draderio.lib.device;
 using com.draderio.lib.transport;
 using com.draderio.lib.transport.types;
-using com.draderio.lib.transport.events;
 using com.draderio.lib.types;
 using com.draderio.lib.util;
 using com.draderio.lib.util.diagnotics;
-using com.draderio.lib.util.io;
 using com.draderio.lib.module.rfid.uhf;
 using com.draderio.lib.module.rfid.uhf.atm;
 using com.draderio.lib.module.rfid.uhf.rm87x;
 using com.draderio.lib.module.rfid.uhf.module.rm87x;
 using com.draderio.lib.atx88.device;
 using com.draderio.lib.atx88.types;
-using com.draderio.lib.atx88.types.events;
 using com.draderio.lib.module.barcode;
 using com.draderio.lib.module.barcode.ssi;
 using com.draderio.lib.module.barcode.spc;
+using Draderio.NetAPI.Core;
 using Version = com.draderio.lib.util.Version;
 
 namespace com.draderio.lib.atx88
 {
 	/// <summary>
 	/// Reader for the ATT739 device. It handles the device's events itself, and features it does
-	/// not support throw ATException with ERR_CONTROL_COMMAND.
+	/// not support throw ATException with NotSupported.
 	/// </summary>
 	public class ATT739Reader : ATEAReader, ATDeviceATT739.IDeviceEventListener
 	{
@@ -53,6 +51,11 @@ namespace com.draderio.lib.atx88
 		private int mBatteryState = 0;
 
 		private ATransportVcp m_Transport;
+
+		/// <summary>
+		/// The module API reader that the RM87X module talks to. initReader creates and connects it.
+		/// </summary>
+		private BaseReader mE710Reader;
 
 		#region Constructor
 		public ATT739Reader(ATransport transport)
@@ -86,7 +89,7 @@ namespace com.draderio.lib.atx88
 		{
 			if (mDevice == null)
 			{
-				mLastError = ResultCode.READER_INVALID_OBJECT;
+				mLastError = ResultCode.InvalidModule;
 				ATLog.e(TAG, "ERROR. destroy() - Failed to invalid module object");
 				return;
 			}
@@ -136,7 +139,7 @@ namespace com.draderio.lib.atx88
 		
 		public bool conn()
 		{
-			((ATransport)m_Transport).setState(ConnectState.CONNECTING, null);
+			((ATransport)m_Transport).setState(ConnectState.Connecting, null);
 			return true;
 		}
 
@@ -144,7 +147,7 @@ namespace com.draderio.lib.atx88
 		{
 			if (mDevice == null)
 			{
-				mLastError = ResultCode.READER_INVALID_OBJECT;
+				mLastError = ResultCode.InvalidModule;
 				ATLog.e(TAG, "ERROR. OnWakeUp() - Failed to invalid module object");
 				return;
 			}
@@ -155,18 +158,18 @@ namespace com.draderio.lib.atx88
 
 			switch (backupState)
 			{
-			case ConnectState.LISTENING:
+			case ConnectState.Listen:
 				{
 					listen();
 				}
 				break;
 
-			case ConnectState.CONNECTING:
-			case ConnectState.CONNECTED:
+			case ConnectState.Connecting:
+			case ConnectState.Connected:
 				{
 					if (!connect())
 					{
-						mLastError = ResultCode.READER_WAKE_UP_FAIL;
+						mLastError = ResultCode.ConnectFail;
 						ATLog.e(TAG, "ERROR. OnWakeUp() - Failed to reconnect");
 						return;
 					}
@@ -181,7 +184,7 @@ namespace com.draderio.lib.atx88
 		{
 			if (mDevice == null)
 			{
-				mLastError = ResultCode.READER_INVALID_OBJECT;
+				mLastError = ResultCode.InvalidModule;
 				ATLog.e(TAG, "ERROR. OnSleep() - Failed to invalid module object");
 				return;
 			}
@@ -224,7 +227,7 @@ namespace com.draderio.lib.atx88
 			{
 				mLastError = ((ATDeviceATT739)mDevice).reset();
 				
-				if (mLastError != ResultCode.NOT_ERROR)
+				if (mLastError != ResultCode.NoError)
 				{
 					checkError();
 					
@@ -235,7 +238,7 @@ namespace com.draderio.lib.atx88
 				resetError();
 				
 				ATLog.i(TAG, ATEAReader.LEVEL, "INFO. reset()");
-				return ResultCode.NOT_ERROR;
+				return ResultCode.NoError;
 			}
 		}
 		
@@ -259,7 +262,7 @@ namespace com.draderio.lib.atx88
 			{
 				mLastError = ((ATDeviceATT739)mDevice).resetParams();
 				
-				if (mLastError != ResultCode.NOT_ERROR)
+				if (mLastError != ResultCode.NoError)
 				{
 					checkError();
 					
@@ -273,31 +276,31 @@ namespace com.draderio.lib.atx88
 				resetError();
 				
 				ATLog.i(TAG, ATEAReader.LEVEL, "INFO. defaultParameter()");
-				return ResultCode.NOT_ERROR;
+				return ResultCode.NoError;
 			}
 		}
 
 		#region Agent Functions
 		public override ResultCode loadStoredData()
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public override ResultCode saveStoredData(StoredDataList datas)
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public override ResultCode removeAllStoreadData()
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 		#endregion
 
 		#region Buzzer Funtions
 		public override BuzzerState getBuzzer()
 		{
-			BuzzerState state = BuzzerState.OFF;
+			BuzzerState state = BuzzerState.Off;
 			
 			// Throws unless the device exists and no action is running. Unlike reset(), the
 			// exception is not caught here.
@@ -358,12 +361,12 @@ namespace com.draderio.lib.atx88
 		#region Button Action Key Functions
 		public override bool getUseActionKey()
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public override void setUseActionKey(bool enabled)
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 		#endregion
 		#endregion
@@ -385,24 +388,24 @@ namespace com.draderio.lib.atx88
 
 		public int getDisplayOffTime()
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public void setDisplayOffTime(int time)
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public override int getAutoOffTime()
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public override void setAutoOffTime(int time)
 		{
 			ATLog.i(TAG, ATEAReader.LEVEL, "INFO. setAutoOffTime({0})", time);
 			
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 		#endregion
 
@@ -412,22 +415,22 @@ namespace com.draderio.lib.atx88
 			assertAction();
 			// Reports a fixed mode rather than asking the device, but still fails while an action
 			// is running.
-			return OperationMode.STANDARD;
+			return OperationMode.Normal;
 		}
 
 		public override void setOperationMode(OperationMode mode)
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public override DateTime getTime()
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public override void setTime(DateTime time)
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public override String getSerialNo()
@@ -461,34 +464,34 @@ namespace com.draderio.lib.atx88
 
 		public override void setSerialNo(String serialNo, String password)
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 		#endregion
 
 		#region Stored Tag
 		public override int getStoredTagCount()
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public bool getAutoSaveMode()
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public void setAutoSaveMode(bool enabled)
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public override bool getStoredMode()
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public override void setStoredMode(bool enabled)
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 		#endregion
 
@@ -500,7 +503,7 @@ namespace com.draderio.lib.atx88
 			// Order matters: the module must be started before initReader reads the firmware
 			// version, and the device check needs the version that initReader has just set. Any
 			// failure disconnects, which raises DISCONNECTED.
-			case ConnectState.CONNECTED:
+			case ConnectState.Connected:
 				{
 					if (!mDevice.start())
 					{
@@ -546,7 +549,7 @@ namespace com.draderio.lib.atx88
 				}
 				break;
 
-			case ConnectState.DISCONNECTED:
+			case ConnectState.Disconnected:
 				{
 					// Clearing the flag before Join lets the loop exit. Join can block up to one
 					// CHECK_INTERVAL sleep, or one battery request.
@@ -569,7 +572,7 @@ namespace com.draderio.lib.atx88
 					// never calls a stopped device.
 					mDevice.stop();
 
-					mAction = ActionState.NONE;
+					mAction = ActionState.Stop;
 				}
 				break;
 			}
@@ -593,11 +596,11 @@ namespace com.draderio.lib.atx88
 			// mCheckInterval.
 			mAction = ActionUtil.getAction(action);
 
-			if (mAction == ActionState.NONE)
+			if (mAction == ActionState.Stop)
 			{
 				// The module is reinitialized on a pool thread when returning to idle from that
 				// combined command mode, so the event callback is not blocked.
-				if (mLastAction == (ActionState)(RFIDInterface.ActionState.RFID_COMMAND_LINE_RECEIVING | RFIDInterface.ActionState.BARCODE_COMMAND_MODE))
+				if (mLastAction == ActionState.InventoryAndDecode)
 				{
 					ThreadPool.QueueUserWorkItem(new WaitCallback(InitModuleProc));
 				}
@@ -609,7 +612,7 @@ namespace com.draderio.lib.atx88
 			// against it.
 			mLastAction = mAction;
 			
-			if (code == ResultCode.NOT_ERROR && action == ActionType.NONE)
+			if (code == ResultCode.NoError && action == default(ActionType))
 			{
 				// Only one module is stopped. If RFID UHF exists, the barcode module is not
 				// stopped here.
@@ -688,6 +691,9 @@ namespace com.draderio.lib.atx88
                 
                 int value = 0;
                 
+                mE710Reader = new BaseReader(mDevice.getTransport().getAddress());
+                mE710Reader.Connect();
+
                 // Static assignment, so it is shared by every reader instance.
                 ATModuleRfidUhfRM87X.m_RM87XIRP1Reader = mE710Reader;
 
@@ -747,7 +753,7 @@ namespace com.draderio.lib.atx88
 					alert = ((ATDeviceATT739)mDevice).getAlertNotify();
 					method = new NotifyMethod(alert);					
 					// Buzzer volume is always reported as off, whatever the device returns.
-					method.setMethods((int) AlertMethodType.BUZZER_VOLUME, false);
+					method.setMethods((int) NotifyMethod.BEEP, false);
 				}
 				catch (ATException e)
 				{
@@ -768,12 +774,12 @@ namespace com.draderio.lib.atx88
 
 		public override NotifyMethod getButtonNotify()
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public override NotifyTimeType getButtonNotifyTime()
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public override void setAlertNotify(NotifyMethod method)
@@ -804,12 +810,12 @@ namespace com.draderio.lib.atx88
 
 		public override void setButtonNotify(NotifyMethod method)
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		public override void setButtonNotifyTime(NotifyTimeType time)
 		{
-			throw new ATException(ResultCode.ERR_CONTROL_COMMAND);
+			throw new ATException(ResultCode.NotSupported);
 		}
 
 		private void allocateRfid(int value)
@@ -818,13 +824,13 @@ namespace com.draderio.lib.atx88
 			// was, while unknown codes set mRfidUhf to null.
 			switch (value)
 			{
-				case 1:       {  mRfidUhf = new ATRfidUhfATM(ModuleRfidUhfType.IMPINJ2, this);          }  break;
-				case 2:       {  mRfidUhf = new ATRfidUhfATM(ModuleRfidUhfType.R2000, this);            }  break;
+				case 1:       {  mRfidUhf = new ATRfidUhfATM(ModuleRfidUhfType.I900MA, this);           }  break;
+				case 2:       {  mRfidUhf = new ATRfidUhfATM(ModuleRfidUhfType.I2000MI, this);          }  break;
 				case 5:       {  mRfidUhf = null;                                                       }  break;
 				case 4:       {  mRfidHf  = null;                                                       }  break;
-				case 3:       {  mRfidUhf = new ATRfidUhfATM(ModuleRfidUhfType.IDRO_MA, this);          }  break;
+				case 3:       {  mRfidUhf = new ATRfidUhfATM(ModuleRfidUhfType.AT6EM, this);            }  break;
 				case 6:       {  mRfidUhf = new ATRfidUhfATD(ModuleRfidUhfType.RED4S, this);            }  break;
-				case 16:      {  mRfidUhf = new ATRfidUhfRM87X(ModuleRfidUhfType.RM87X, this);          }  break;
+				case 16:      {  mRfidUhf = new ATRfidUhfRM87X(ModuleRfidUhfType.RM871, this);          }  break;
 				default:      {  mRfidUhf = null;                                                       }  break;
 			}
 			
@@ -850,17 +856,17 @@ namespace com.draderio.lib.atx88
 		{
 			if (mDevice == null)
 			{
-				mLastError = ResultCode.READER_INVALID_OBJECT;
+				mLastError = ResultCode.InvalidModule;
 				
 				ATLog.e(TAG, "ERROR. assertAction() - Failed to invalid module object");
-				throw new ATException(ResultCode.READER_INVALID_OBJECT);
+				throw new ATException(ResultCode.InvalidModule);
 			}
 
 			// Device commands are refused while an inventory or other action is running, so they
 			// cannot collide with its traffic.
-			if (mAction != ActionState.NONE)
+			if (mAction != ActionState.Stop)
 			{
-				mLastError = ResultCode.READER_IN_OPERATION;
+				mLastError = ResultCode.InOperation;
 				
 				ATLog.e(TAG, "ERROR. assertAction() - Failed to in operation");
 				throw new ATException(mLastError);
@@ -889,7 +895,7 @@ namespace com.draderio.lib.atx88
 				// Polls only when idle and at least mCheckInterval ms after the last activity;
 				// otherwise it sleeps CHECK_INTERVAL. After a poll there is no sleep, but
 				// mLastTime is not updated here.
-				if (mAction == ActionState.NONE)
+				if (mAction == ActionState.Stop)
                     {
 						if ((Environment.TickCount - mLastTime) > mCheckInterval)
 						{

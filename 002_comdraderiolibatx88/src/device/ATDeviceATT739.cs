@@ -146,10 +146,10 @@ namespace com.draderio.lib.atx88.device
 		/// <returns>성공 여부</returns>
 		public ResultCode loadStoredTag()
 		{
-			ResultCode code = ResultCode.NONE;
-			// The command is the pair 'a','L'. ResultCode.NONE means the post succeeded, and any
+			ResultCode code = ResultCode.NoError;
+			// The command is the pair 'a','L'. ResultCode.NoError means the post succeeded, and any
 			// other code is logged and handed back to the caller unchanged.
-			if ((code = getProtocol().post((byte)'a', (byte)'L', null)) != ResultCode.NONE)
+			if ((code = getProtocol().post((byte)'a', (byte)'L', null)) != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. loadStoredTag() - Failed to send action [{0}]", code);
 				return code;
@@ -157,7 +157,7 @@ namespace com.draderio.lib.atx88.device
 
 			ATLog.i(TAG, LEVEL, "INFO. loadStoredTag()");
 
-			return ResultCode.NONE;
+			return ResultCode.NoError;
 		}
 
 		/// <summary>
@@ -167,18 +167,18 @@ namespace com.draderio.lib.atx88.device
 		/// <returns>성공 여부</returns>
 		public ResultCode saveStoredTag(StoredDataList datas)
 		{
-			ResultCode code = ResultCode.NONE;
+			ResultCode code = ResultCode.NoError;
 			// A null or empty list is rejected with INVALID_PARAM before anything is sent. The
 			// null check must stay first, because the log line reads Count.
 			if (datas == null || datas.Count == 0)
 			{
-				ATLog.e(TAG, "ERROR. saveStoredTag({0}) - Failed to invalid parameter [{1}]", datas == null ? 0 : datas.Count, ResultCode.ERROR_COMMAND_EXECUTE_FAIL_INVALID_PARAM);
-				return ResultCode.ERROR_COMMAND_EXECUTE_FAIL_INVALID_PARAM;
+				ATLog.e(TAG, "ERROR. saveStoredTag({0}) - Failed to invalid parameter [{1}]", datas == null ? 0 : datas.Count, ResultCode.InvalidParameter);
+				return ResultCode.InvalidParameter;
 			}
 
 			// The post only reports whether the command was sent. The outcome of the action on the
 			// device arrives later through procAction and onActionChanged.
-			if ((code = getProtocol().post((byte)'a', (byte)'T', null)) != ResultCode.NONE)
+			if ((code = getProtocol().post((byte)'a', (byte)'T', null)) != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. saveStoredTag({0}) - Failed to send action [{1}]", datas.Count, code);
 				return code;
@@ -186,7 +186,7 @@ namespace com.draderio.lib.atx88.device
 
 			ATLog.i(TAG, LEVEL, "INFO. saveStoredTag({0})", datas.Count);
 
-			return ResultCode.NONE;
+			return ResultCode.NoError;
 		}
 
 		/// <summary>
@@ -195,10 +195,10 @@ namespace com.draderio.lib.atx88.device
 		/// <returns>성공 여부</returns>
 		public ResultCode removeAllStoredTag()
 		{
-			ResultCode code = ResultCode.NONE;
+			ResultCode code = ResultCode.NoError;
 			// The command pair 'a','D' is sent as the action that removes the stored tags. Failure
 			// handling is the same as in loadStoredTag.
-			if ((code = getProtocol().post((byte)'a', (byte)'D', null)) != ResultCode.NONE)
+			if ((code = getProtocol().post((byte)'a', (byte)'D', null)) != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. removeAllStoredTag() - Failed to send action [{0}]", code);
 				return code;
@@ -206,7 +206,7 @@ namespace com.draderio.lib.atx88.device
 
 			ATLog.i(TAG, LEVEL, "INFO. removeAllStoredTag()");
 
-			return ResultCode.NONE;
+			return ResultCode.NoError;
 		}
 
 		/// <summary>
@@ -215,10 +215,10 @@ namespace com.draderio.lib.atx88.device
 		/// <returns>성공 여부</returns>
 		public ResultCode releaseHost()
 		{
-			ResultCode code = ResultCode.NONE;
+			ResultCode code = ResultCode.NoError;
 			// The command pair 'a','b' is sent to release host control. Send failures are returned
 			// to the caller without a retry.
-			if ((code = getProtocol().post((byte)'a', (byte)'b', null)) != ResultCode.NONE)
+			if ((code = getProtocol().post((byte)'a', (byte)'b', null)) != ResultCode.NoError)
 			{
 				ATLog.e(TAG, "ERROR. releaseHost() - Failed to send action [{0}]", code);
 				return code;
@@ -226,7 +226,7 @@ namespace com.draderio.lib.atx88.device
 
 			ATLog.i(TAG, LEVEL, "INFO. releaseHost()");
 
-			return ResultCode.NONE;
+			return ResultCode.NoError;
 		}
 
 		/// <summary>
@@ -237,7 +237,7 @@ namespace com.draderio.lib.atx88.device
 		{
 			ATLog.i(TAG, LEVEL, "INFO. reset()");
 
-			return ResultCode.NONE;
+			return ResultCode.NoError;
 		}
 
 		/// <summary>
@@ -252,7 +252,7 @@ namespace com.draderio.lib.atx88.device
 
 			ATLog.i(TAG, LEVEL, "INFO. resetParams()");
 
-			return ResultCode.NONE;
+			return ResultCode.NoError;
 		}
 		#endregion 동작 관련 함수들
 
@@ -820,7 +820,7 @@ namespace com.draderio.lib.atx88.device
 							// later, the key payload is 3 bytes, with the key code at index 0 and
 							// the state at index 2. All other devices send 7 bytes, with the key
 							// code at index 4 and the state at index 6.
-							if ((Version.getDeviceType() == DeviceType.ATD200 || Version.getDeviceType() == DeviceType.ATD205) &&
+							if ((Version.getDeviceType().ToString() == "ATD200" || Version.getDeviceType().ToString() == "ATD205") &&
 								(Version.getFullVersion() >= (Version.ATS_V_4_1_0_9)))
 							{
 								// A payload of the wrong length is dropped without calling the

@@ -169,14 +169,15 @@ namespace com.draderio.lib.atx88.protocol
         }
 
         /// <summary>
-        /// The tag-data handler is attached on every call while connected, so repeated calls add it
-        /// again and tag events are delivered more than once.
+        /// The tag-data handler is attached on every call while connected. It is taken off first,
+        /// so repeated calls leave it attached once.
         /// </summary>
         public String getVersion()
         {
             String ret = "";
             if (ATModuleRfidUhfRM87X.m_RM87XIRP1Reader.IsConnected)
             {
+                ATModuleRfidUhfRM87X.m_RM87XIRP1Reader.OnMessageNotificationReceived -= reader_OnMessageNotificationReceived;
                 ATModuleRfidUhfRM87X.m_RM87XIRP1Reader.OnMessageNotificationReceived += reader_OnMessageNotificationReceived;
             }
 
@@ -211,11 +212,11 @@ namespace com.draderio.lib.atx88.protocol
 
         public ResultCode resetParams()
         {
-            ResultCode ret = ResultCode.SUCCESS;
+            ResultCode ret = ResultCode.NoError;
             SysConfig_800 sc = new SysConfig_800(0x00, new byte[] { 0xAA });
             if (ATModuleRfidUhfRM87X.m_RM87XIRP1Reader.Send(sc))
             {
-                return ResultCode.SUCCESS;
+                return ResultCode.NoError;
             }
             return ret;
         }
@@ -342,7 +343,7 @@ namespace com.draderio.lib.atx88.protocol
             if (cmd == 0x61 && sub == 0x73)
             {
                 stopScan();
-                return ResultCode.SUCCESS;
+                return ResultCode.NoError;
             }
 
             if ((packet = build(cmd, sub, data)) == null)
@@ -350,7 +351,7 @@ namespace com.draderio.lib.atx88.protocol
                 ATLog.e(TAG, "ERROR. post([{0}], [{1}], [{2}]) - Failed to build send packet",
                     Convert.ToChar(cmd), Convert.ToChar(sub), Dump.dump(data));
 
-                return ResultCode.ERROR_BUILD;
+                return ResultCode.InvalidSendPacket;
             }
 
             if (mTransport.write(packet) <= 0)
@@ -358,13 +359,13 @@ namespace com.draderio.lib.atx88.protocol
                 ATLog.e(TAG, "ERROR. post([{0}], [{1}], [{2}]) - Failed to send packet",
                     Convert.ToChar(cmd), Convert.ToChar(sub), Dump.dump(data));
 
-                return ResultCode.ERROR_NOT_CONNECTED;
+                return ResultCode.ConnectFail;
             }
 
             ATLog.i(TAG, LEVEL_IO, "<<< SEND. [{0:d4}], [{1}]",
                 packet.Length, Dump.dump(packet));
 
-            return ResultCode.SUCCESS;
+            return ResultCode.NoError;
         }
 
         /// <summary>
@@ -415,7 +416,7 @@ namespace com.draderio.lib.atx88.protocol
 
                     // SUCCESS is returned even for an unknown action sub and even when the action
                     // itself failed. The real outcome reaches the listener as event 0x41.
-                    ret = new Response(ResultCode.SUCCESS);
+                    ret = new Response(ResultCode.NoError);
                     break;
 
                 // Set Parameter
@@ -488,7 +489,7 @@ namespace com.draderio.lib.atx88.protocol
 
                     }
 
-                    ret = new Response(ResultCode.SUCCESS);
+                    ret = new Response(ResultCode.NoError);
                     break;
 
                 // Get Param
@@ -640,7 +641,7 @@ namespace com.draderio.lib.atx88.protocol
                 {
                     if (ATDeviceATT739.mListener != null)
                     {
-                        ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.START_SCAN, null);
+                        ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Inventory, null);
                     }
                 }
             }
@@ -654,7 +655,7 @@ namespace com.draderio.lib.atx88.protocol
             }
             if (ATDeviceATT739.mListener != null)
             {
-                ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.STOP_SCAN, null);
+                ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
         }
 
@@ -685,17 +686,17 @@ namespace com.draderio.lib.atx88.protocol
                             {
                                 strRSSI = "0";
                             }
-                            ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.START_SCAN, null);
+                            ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Inventory, null);
                             byte[] response1 = BitConvert.toBytes(String.Format("{0},{1},0,0", EPCString, strRSSI));
                             mListener.onEvent(0x65, 0x54, response1);
-                            ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.STOP_SCAN, null);
+                            ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
                             return;
                         }
                     }
                 }
                 else
                 {
-                    ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.STOP_SCAN, null);
+                    ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
                 }
             }
 
@@ -730,21 +731,20 @@ namespace com.draderio.lib.atx88.protocol
             wt = new WriteTag_6C(Antenna1, WriteData, bank, offset, dataCnt[0], PassWord, Mask, MemoryBank.EPCMEM);
             if (ATModuleRfidUhfRM87X.m_RM87XIRP1Reader.Send(wt))
             {
-                // The write reply reports code "0000", action 0x41 formatted as the decimal "65",
-                // and the empty mask.
-                byte[] response = BitConvert.toBytes(String.Format("{0},{1},{2},{3}", "0000", 0x41, Util.ConvertByteArrayToHexString(Mask), "").Trim());
+                // The write reply reports code "0000", action "w" and the empty mask.
+                byte[] response = BitConvert.toBytes(String.Format("{0},{1},{2},{3}", "0000", "w", Util.ConvertByteArrayToHexString(Mask), "").Trim());
                 mListener.onEvent(0x65, 0x41, response);
-                ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.STOP_SCAN, null);
+                ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
             else
             {
                 // A driver status code is mapped to a four-digit reader code by getErrorCode, and
                 // unmapped statuses give "FFFF".
                 byte[] err = BitConvert.toBytes(String.Format("{0},{1},{2},{3}",
-                        getErrorCode(((IMessageNotification)wt).StatusCode), 0x41, ((IMessageNotification)wt).StatusCode, "").Trim());
+                        getErrorCode(((IMessageNotification)wt).StatusCode), "w", ((IMessageNotification)wt).StatusCode, "").Trim());
                 mListener.onEvent(0x65, 0x41, err);
 
-                ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.STOP_SCAN, null);
+                ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
             ATLog.e(TAG, "Return Err >>>>. [{0}]", ((IMessageNotification)wt).ErrInfo);
         }
@@ -788,17 +788,17 @@ namespace com.draderio.lib.atx88.protocol
             {
                 String str = Util.ConvertByteArrayToHexString(rt.ReceivedMessage.TagData);
                 byte[] response = BitConvert.toBytes(String.Format("{0},{1},{2},{3},0,0", "0000", 'r', Util.ConvertByteArrayToHexString(Mask), str).Trim());
-                ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.COMPLETE_READ, response);
+                ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.ReadMemory, response);
                 mListener.onEvent(0x65, 0x41, response);
-                ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.STOP_SCAN, null);
+                ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
             else
             {
                 byte[] err = BitConvert.toBytes(String.Format("{0},{1},{2},{3}",
-                        getErrorCode(rt.StatusCode), 0x41, rt.StatusCode, "").Trim());
+                        getErrorCode(rt.StatusCode), 'r', rt.StatusCode, "").Trim());
                 mListener.onEvent(0x65, 0x41, err);
 
-                ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.STOP_SCAN, null);
+                ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
             ATLog.e(TAG, "Return Err >>>>. [{0}]", rt.ErrInfo);
         }
@@ -896,10 +896,10 @@ namespace com.draderio.lib.atx88.protocol
 
             if (bResult)
             {
-                ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.COMPLETE_LOCK, null);
+                ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Lock, null);
                 byte[] response = BitConvert.toBytes(String.Format("{0},{1},{2},{3}", "0000", "l", Util.ConvertByteArrayToHexString(Mask), "").Trim());
                 mListener.onEvent(0x65, 0x41, response);
-                ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.STOP_SCAN, null);
+                ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
             else
             {
@@ -909,7 +909,7 @@ namespace com.draderio.lib.atx88.protocol
                         getErrorCode(msg != null ? ((IMessageNotification)msg).StatusCode : -1), "l", "TEMP", "").Trim());
 
                 mListener.onEvent(0x65, 0x41, err);
-                ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.STOP_SCAN, null);
+                ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
             ATLog.e(TAG, "SEND >>>>LOCK Values. [lockState: {0}, OffSet: {1}]", split[0], split[1]);
         }
@@ -972,10 +972,10 @@ namespace com.draderio.lib.atx88.protocol
 
             if (bResult)
             {
-                ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.COMPLETE_PLOCK, null);
+                ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.PermaLock, null);
                 byte[] response = BitConvert.toBytes(String.Format("{0},{1},{2},{3}", "0000", "p", Util.ConvertByteArrayToHexString(Mask), "").Trim());
                 mListener.onEvent(0x65, 0x41, response);
-                ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.STOP_SCAN, null);
+                ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
             else
             {
@@ -983,7 +983,7 @@ namespace com.draderio.lib.atx88.protocol
                         getErrorCode(msg != null ? ((IMessageNotification)msg).StatusCode : -1), "p", "TEMP", "").Trim());
 
                 mListener.onEvent(0x65, 0x41, err);
-                ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.STOP_SCAN, null);
+                ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
             ATLog.e(TAG, "SEND >>>>LOCK Values. [lockState: {0}, OffSet: {1}]", split[0], split[1]);
         }
@@ -1066,10 +1066,10 @@ namespace com.draderio.lib.atx88.protocol
 
             if (ATModuleRfidUhfRM87X.m_RM87XIRP1Reader.Send(msg))
             {
-                ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.COMPLETE_KILL, null);
+                ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Kill, null);
                 byte[] response = BitConvert.toBytes(String.Format("{0},{1},{2},{3}", "0000", "k", Util.ConvertByteArrayToHexString(Mask), "").Trim());
                 mListener.onEvent((byte)0x65, (byte)0x41, response);
-                ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.STOP_SCAN, null);
+                ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
 
             }
             else
@@ -1077,7 +1077,7 @@ namespace com.draderio.lib.atx88.protocol
                 byte[] err = BitConvert.toBytes(String.Format("{0},{1},{2},{3}",
                         getErrorCode(((IMessageNotification)msg).StatusCode), "k", "TEMP", "").Trim());
                 mListener.onEvent((byte)0x65, (byte)0x41, err);
-                ATDeviceATT739.mListener.onActionChanged(ResultCode.SUCCESS, ActionType.STOP_SCAN, null);
+                ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
 
         }

@@ -59,6 +59,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
 
             // Resets the shared band for all instances, including ones created earlier.
             globalBand = GlobalBandType.Korea;
+            mTxOnOffTime = new TxOnOffTime(globalBand);
         }
 
         #endregion
@@ -114,16 +115,16 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
             // is left as configured and nothing is restored on failure; only the reader error is
             // refreshed.
             lock(mModule) {
-                mReader.setAction(ActionState.ACTION_6C_INVENTORY);
+                mReader.setAction(ActionState.Inventory6c);
                 // The last error is stored before the check, so callers can read the failure code
                 // from the reader afterwards.
                 mReader.setLastError(((ATModuleRfidUhfRM87X)mModule).inventory());
 
-                if (mReader.getLastError() != ResultCode.SUCCESS) {
+                if (mReader.getLastError() != ResultCode.NoError) {
                     ATLog.e(TAG, "ERROR. inventory6c() - Failed to start inventory");
                     mReader.checkError();
                     // Clearing the action lets the next assertAction succeed after a failed start.
-                    mReader.setAction(ActionState.NONE);
+                    mReader.setAction(ActionState.Stop);
                     return mReader.getLastError();
                 }
 
@@ -133,7 +134,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
             }
 
             ATLog.i(TAG, LEVEL, "INFO. inventory6c()");
-                return ResultCode.SUCCESS;
+                return ResultCode.NoError;
             }
 
             /* (non-Javadoc)
@@ -141,7 +142,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
              */
             public override ResultCode inventory6b() {
                 ATLog.e(TAG, "ERROR. inventory6b() - Failed to not supported method");
-                return ResultCode.NOT_SUPPORTED;
+                return ResultCode.NotSupported;
             }
 
         /* (non-Javadoc)
@@ -161,7 +162,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
                     try {
                         // This must run inside the lock, after assertAction. A failure here leaves
                         // the action at NONE and returns the error that setAction recorded.
-                        setAction(ActionState.ACTION_6C_READ_MEMORY, password);
+                        setAction(ActionState.ReadMemory6c, password);
                     } catch (ATException e) {
                         ATLog.e(TAG, e, "ERROR. readMemory6c({0}, {1}, {2}, [{3}]) - Failed to set action", bank, offset, length, maskSecret(password));
                         return mReader.getLastError();
@@ -169,12 +170,12 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
 
                     mReader.setLastError(((ATModuleRfidUhfRM87X)mModule).readMemory(bank.getCode(), offset, length, password));
 
-                    if (mReader.getLastError() != ResultCode.SUCCESS)
+                    if (mReader.getLastError() != ResultCode.NoError)
                     {
                         ATLog.e(TAG, "ERROR. readMemory6c({0}, {1}, {2}, [{3}]) - Failed to start read memory", bank, offset, length, maskSecret(password));
                         // The action is cleared before checkError, so the reader is idle again
                         // even if restoring continuous mode fails.
-                        mReader.setAction(ActionState.NONE);
+                        mReader.setAction(ActionState.Stop);
                         // The result can differ from the read error if the write-back of
                         // continuous mode fails.
                         return checkError();
@@ -184,7 +185,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
                 }
 
                 ATLog.i(TAG, LEVEL, "INFO. readMemory6c({0}, {1}, {2}, [{3}])", bank, offset, length, maskSecret(password));
-                return ResultCode.SUCCESS;
+                return ResultCode.NoError;
             }
 
         /* (non-Javadoc)
@@ -195,7 +196,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
                 // NOT_SUPPORTED.
                 password = StringUtil.getNull(password);
                 ATLog.e(TAG, "ERROR. readMemory6b() - Failed to not supported method");
-                return ResultCode.NOT_SUPPORTED;
+                return ResultCode.NotSupported;
             }
 
         /* (non-Javadoc)
@@ -213,7 +214,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
                 lock (mModule) {
 
                     try {
-                        setAction(ActionState.ACTION_6C_WRITE_MEMORY, password);
+                        setAction(ActionState.WriteMemory6c, password);
                     } catch (ATException e) {
                         ATLog.e(TAG, e, "ERROR. writeMemory6c({0}, {1}, [{2}], [{3}]) - Failed to set action", bank, offset, data, maskSecret(password));
                         return mReader.getLastError();
@@ -221,10 +222,10 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
 
                     mReader.setLastError(((ATModuleRfidUhfRM87X)mModule).writeMemory(bank.getCode(), offset, data, password));
 
-                    if (mReader.getLastError() != ResultCode.SUCCESS)
+                    if (mReader.getLastError() != ResultCode.NoError)
                     {
                         ATLog.e(TAG, "ERROR. writeMemory6c({0}, {1}, [{2}], [{3}]) - Failed to start write memory", bank, offset, data, maskSecret(password));
-                        mReader.setAction(ActionState.NONE);
+                        mReader.setAction(ActionState.Stop);
                         return checkError();
                     }
 
@@ -233,7 +234,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
 
 
                 ATLog.i(TAG, LEVEL, "INFO. writeMemory6c({0}, {1}, [{2}], [{3}])", bank, offset, data, maskSecret(password));
-                return ResultCode.SUCCESS;
+                return ResultCode.NoError;
             }
 
         /* (non-Javadoc)
@@ -242,7 +243,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
         public override ResultCode writememory6b(int offet, String data, String password) {
             password = StringUtil.getNull(password);            
             ATLog.e(TAG, "ERROR. writememory6b() - Failed to not supported method");
-            return ResultCode.NOT_SUPPORTED;
+            return ResultCode.NotSupported;
         }
 
         /* (non-Javadoc)
@@ -273,7 +274,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
 
                 try
                 {
-                    setAction(ActionState.ACTION_6C_LOCK, password);
+                    setAction(ActionState.Lock, password);
                 }
                 catch (ATException e)
                 {
@@ -286,10 +287,10 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
                 // cleared first and then checkError restores the mode.
                 mReader.setLastError(((ATModuleRfidUhfRM87X)mModule).Lock(lockValue, memory, password));
 
-                if (mReader.getLastError() != ResultCode.SUCCESS)
+                if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. lock6c([{0}], [{1}]) - Fialed to start lock", param, maskSecret(password));
-                    mReader.setAction(ActionState.NONE);
+                    mReader.setAction(ActionState.Stop);
                     return checkError();
                 }
 
@@ -297,7 +298,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
             }
 
             ATLog.i(TAG, LEVEL, "INFO. lock6c([{0}], [{1}])", param, maskSecret(password));
-            return ResultCode.SUCCESS;
+            return ResultCode.NoError;
         }
 
 
@@ -323,7 +324,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
 
                 try
                 {
-                    setAction(ActionState.ACTION_6C_PERMA_LOCK, password);
+                    setAction(ActionState.PermaLock, password);
                 }
                 catch (ATException e)
                 {
@@ -335,10 +336,10 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
                 // The same permalock bits are passed in both mask positions.
                 mReader.setLastError(((ATModuleRfidUhfRM87X)mModule).permaLock(memory, memory, password));
 
-                if (mReader.getLastError() != ResultCode.SUCCESS)
+                if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. permaLock6c([{0}], [{1}]) - Fialed to start lock", param, maskSecret(password));
-                    mReader.setAction(ActionState.NONE);
+                    mReader.setAction(ActionState.Stop);
                     return checkError();
                 }
 
@@ -346,7 +347,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
             }
 
             ATLog.i(TAG, LEVEL, "INFO. permaLock6c([{0}], [{1}])", param, maskSecret(password));
-            return ResultCode.SUCCESS;
+            return ResultCode.NoError;
         }
 
         /* (non-Javadoc)
@@ -355,7 +356,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
         public override ResultCode lock6b(Lock6bParam param, String password) {
             password = StringUtil.getNull(password);
             ATLog.e(TAG, "ERROR. lock6b() - Failed to not supported method");
-            return ResultCode.NOT_SUPPORTED;
+            return ResultCode.NotSupported;
         }
 
         /* (non-Javadoc)
@@ -373,7 +374,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
             lock (mModule) {
 
                 try {
-                    setAction(ActionState.ACTION_6C_KILL, password);
+                    setAction(ActionState.Kill, password);
                 } catch (ATException e) {
                     ATLog.e(TAG, e, "ERROR. kill6c([{0}]) - Failed to set action", maskSecret(password));
                     return mReader.getLastError();
@@ -381,9 +382,9 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
 
                 mReader.setLastError(((ATModuleRfidUhfRM87X) mModule).kill(password));
 
-                if (mReader.getLastError() != ResultCode.SUCCESS) {
+                if (mReader.getLastError() != ResultCode.NoError) {
                     ATLog.e(TAG, "ERROR. kill6c([{0}]) - Failed to start kill", maskSecret(password));
-                    mReader.setAction(ActionState.NONE);
+                    mReader.setAction(ActionState.Stop);
                     return checkError();
                 }
 
@@ -391,7 +392,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
             }
 
             ATLog.i(TAG, LEVEL, "INFO. kill6c([{0}])", maskSecret(password));
-            return ResultCode.SUCCESS;
+            return ResultCode.NoError;
         }
 
         /* (non-Javadoc)
@@ -416,7 +417,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
                 // The action state is not changed here on either outcome.
                 mReader.setLastError(((ATModuleRfidUhfRM87X)mModule).stopAction());
 
-                if (mReader.getLastError() != ResultCode.SUCCESS)
+                if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. stop() - Failed to stop action");
                     mReader.checkError();
@@ -427,7 +428,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
             }
 
             ATLog.i(TAG, LEVEL, "INFO. stop()");
-            return ResultCode.SUCCESS;
+            return ResultCode.NoError;
         }
 
         /* (non-Javadoc)
@@ -697,7 +698,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
             // and without setting the reader error.
             if (!GLOBAL_BAND_PWD.Equals(password)) {
                 ATLog.e(TAG, "ERROR. invalid password - {0}", maskSecret(password));
-                throw new ATException(ResultCode.INVALID_PARAMETER);
+                throw new ATException(ResultCode.InvalidParameter);
             }
 
             lock (mModule) {
@@ -705,6 +706,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
                 try
                 {
                     ((ATModuleRfidUhfRM87X)mModule).setRegion(band.getCode());
+                    globalBand = band;
                 }
                 catch (ATException e)
                 {
@@ -870,7 +872,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
                 // rejected value never reaches the module.
                 if (mTxOnOffTime.onTimeMax() < time || mTxOnOffTime.onTimeMin() - 20 > time)
                 {
-                    ATException e = new ATException(ResultCode.INVALID_PARAMETER);
+                    ATException e = new ATException(ResultCode.InvalidParameter);
                     ATLog.e(TAG, e, "ERROR. setInventoryTime({0}) - [min:{1}, max:{2}]", time, mTxOnOffTime.onTimeMin() - 20, mTxOnOffTime.onTimeMax());
                     throw e;
                 }
@@ -937,7 +939,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
                 // allowance below the minimum as there is for inventory time.
                 if (mTxOnOffTime.offTimeMax() < time || mTxOnOffTime.offTimeMin() > time)
                 {
-                    ATException e = new ATException(ResultCode.INVALID_PARAMETER);
+                    ATException e = new ATException(ResultCode.InvalidParameter);
                     ATLog.e(TAG, e, "ERROR. setIdleTime({0}) - [min:{1}, max:{2}]", time, mTxOnOffTime.offTimeMin(), mTxOnOffTime.offTimeMax());
                     throw e;
                 }
@@ -969,28 +971,28 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
         public override int getLimitTagCount() {
             // Throws rather than returning a code, unlike the unsupported 6B methods, which return
             // NOT_SUPPORTED.
-            throw new ATException(ResultCode.NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         /* (non-Javadoc)
          * @see com.draderio.lib.module.rfid.uhf.ATRfidUhf#setLimitTagCount(int)
          */
         public override void setLimitTagCount(int count) {
-            throw new ATException(ResultCode.NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         /* (non-Javadoc)
          * @see com.draderio.lib.module.rfid.uhf.ATRfidUhf#getSameTagReportTime()
          */
         public override int getSameTagReportTime() {
-            throw new ATException(ResultCode.NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         /* (non-Javadoc)
          * @see com.draderio.lib.module.rfid.uhf.ATRfidUhf#setSameTagReportTime(int)
          */
         public override void setSameTagReportTime(int time) {
-            throw new ATException(ResultCode.NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         /* (non-Javadoc)
@@ -1052,14 +1054,14 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
          * @see com.draderio.lib.module.rfid.uhf.ATRfidUhf#getReadTidLength()
          */
         public override int getReadTidLength() {
-            throw new ATException(ResultCode.NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         /* (non-Javadoc)
          * @see com.draderio.lib.module.rfid.uhf.ATRfidUhf#setReadTidLength(int)
          */
         public override void setReadTidLength(int length) {
-            throw new ATException(ResultCode.NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         /* (non-Javadoc)
@@ -1557,8 +1559,8 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
             lock (mModule)
             {
                 // The band comes from the static globalBand field. That field is refreshed by
-                // getGlobalBand, and by initMoudle when mTxOnOffTime is null; this method does not
-                // query the module. Any band without a case leaves channels null and both masks 0.
+                // getGlobalBand and setGlobalBand; this method does not query the module. Any band
+                // without a case leaves channels null and both masks 0.
                 GlobalBandType band = globalBand;
                 switch (band) {
                     case GlobalBandType.NorthAmerica:
@@ -2050,7 +2052,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
                     // NONE is reported as EPC, matching setSelectMask6cBank, which stores EPC
                     // whenever NONE is given.
                     bank = (BankType)EnumExtension.valueOf(typeof(BankType), ((ATModuleRfidUhfRM87X)mModule).getMask6cBank(index));
-                    if (bank == BankType.NONE) {
+                    if (bank == BankType.Reserved) {
                         bank = BankType.EPC;
                     }
                 }
@@ -2079,7 +2081,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
             {
                 // NONE is replaced with EPC before anything is sent, so the module is never given
                 // NONE as a bank.
-                if (bank == BankType.NONE) {
+                if (bank == BankType.Reserved) {
                     bank = BankType.EPC;
                 }
 
@@ -2248,7 +2250,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
 
                 try {
                     bank = (BankType) EnumExtension.valueOf(typeof(BankType), module.getMask6cBank(index));
-                    if (bank == BankType.NONE) {
+                    if (bank == BankType.Reserved) {
                         bank = BankType.EPC;
                     }
                 }
@@ -2303,7 +2305,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
                 try {
                     BankType bank = param.getBank();
                     // NONE becomes EPC, as in setSelectMask6cBank.
-                    if (bank == BankType.NONE) {
+                    if (bank == BankType.Reserved) {
                         bank = BankType.EPC;
                     }
                     module.setMask6cBank(index, bank.getCode());
@@ -2642,14 +2644,14 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
          * @see com.draderio.lib.module.rfid.uhf.ATRfidUhf#getCwDelay()
          */
         public override int getCwDelay() {
-            throw new ATException(ResultCode.NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
 
         /* (non-Javadoc)
          * @see com.draderio.lib.module.rfid.uhf.ATRfidUhf#setCwDelay(int)
          */
         public override void setCwDelay(int time) {
-            throw new ATException(ResultCode.NOT_SUPPORTED);
+            throw new ATException(ResultCode.NotSupported);
         }
         #region Implements
         /// <summary>
@@ -2687,14 +2689,14 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
         {
             if (mModule == null)
             {
-                mReader.setLastError(ResultCode.INVALID_OBJECT);
+                mReader.setLastError(ResultCode.InvalidModule);
                 ATLog.e(TAG, "ERROR. assertModule() - Failed to invalid module object");
-                throw new ATException(ResultCode.INVALID_OBJECT);
+                throw new ATException(ResultCode.InvalidModule);
             }
 
-            if (mModule.getType() == ModuleRfidUhfType.NONE)
+            if (mModule.getType() == ModuleRfidUhfType.None)
             {
-                mReader.setLastError(ResultCode.NOT_SUPPORTED);
+                mReader.setLastError(ResultCode.NotSupported);
                 ATLog.e(TAG, "ERROR. assertModule() - Failed to not supported");
                 throw new ATException(mReader.getLastError());
             }
@@ -2708,9 +2710,9 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
         {
             assertModule();
 
-            if (mReader.getAction() != ActionState.NONE)
+            if (mReader.getAction() != ActionState.Stop)
             {
-                mReader.setLastError(ResultCode.IN_OPERATION);
+                mReader.setLastError(ResultCode.InOperation);
                 ATLog.e(TAG, "ERROR. assertAction() - Failed to in operation");
                 throw new ATException(mReader.getLastError());
             }

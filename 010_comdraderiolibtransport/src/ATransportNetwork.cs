@@ -374,25 +374,17 @@ namespace com.draderio.lib.transport
 			if (null == m_Client && null == m_Stream && null == m_RecvThread)
 				return;
 
-			if (null != m_Stream)
-			{
-				m_Stream.Close();
-				m_Stream = null;
-			}
+			NetworkStream stream = Interlocked.Exchange(ref m_Stream, null);
+			if (null != stream)
+				stream.Close();
 
-			if (null != m_Client)
-			{
-				m_Client.Close();
-				m_Client = null;
-			}
+			TcpClient client = Interlocked.Exchange(ref m_Client, null);
+			if (null != client)
+				client.Close();
 
-			if (null != m_RecvThread)
-			{
-				if (m_RecvThread.IsAlive && m_RecvThread.ManagedThreadId != Thread.CurrentThread.ManagedThreadId)
-					m_RecvThread.Join();
-
-				m_RecvThread = null;
-			}
+			Thread thread = Interlocked.Exchange(ref m_RecvThread, null);
+			if (null != thread && thread.IsAlive && thread.ManagedThreadId != Thread.CurrentThread.ManagedThreadId)
+				thread.Join();
 
 			if (String.IsNullOrEmpty(error))
 			{

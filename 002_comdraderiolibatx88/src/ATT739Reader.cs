@@ -612,7 +612,7 @@ namespace com.draderio.lib.atx88
 			// against it.
 			mLastAction = mAction;
 			
-			if (code == ResultCode.NoError && action == default(ActionType))
+			if (code == ResultCode.NoError && action == ActionType.NONE)
 			{
 				// Only one module is stopped. If RFID UHF exists, the barcode module is not
 				// stopped here.

@@ -615,7 +615,7 @@ namespace com.draderio.lib.atx88
 
             // When a change of operation mode ends, the UHF module is set up again on a pool
             // thread instead of inside this event callback.
-            if (mAction == ActionState.Stop && mLastAction.ToString() == "OperationModeChanging")
+            if (mAction == ActionState.Stop && mLastAction == ActionState.OperationModeChanging)
                 ThreadPool.QueueUserWorkItem(new WaitCallback(InitModuleProc));
 
             onReaderActionChanged(code, mAction, parameters);

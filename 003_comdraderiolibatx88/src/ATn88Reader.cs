@@ -193,7 +193,7 @@ namespace com.draderio.lib.atx88
                     // For ATX556 the beep flag is cleared after reading, so callers always see
                     // beep alert as off for that model whatever the device reports; other flags
                     // pass through unchanged.
-                    if (getDeviceType().ToString() == "ATX556")
+                    if (getDeviceType() == DeviceType.ATX556)
                     {
                         result.setMethods((int)NotifyMethod.BEEP, false);
                     }

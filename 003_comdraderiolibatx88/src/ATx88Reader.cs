@@ -391,7 +391,7 @@ namespace com.draderio.lib.atx88 {
             assertAction();
             lock (mDevice) {
                 try {
-                    if (getDeviceType().ToString() == "UHFAndroid") {
+                    if (getDeviceType() == DeviceType.UHFAndroid) {
                         var exception = new ATException(ResultCode.InvalidParameter);
                         mLastError = exception.getCode();
                         ATLog.e(TAG, exception, "ERROR. getDisplayOffTime() - Failed to get display off time [{0}]",
@@ -418,7 +418,7 @@ namespace com.draderio.lib.atx88 {
             assertAction();
             lock (mDevice) {
                 try {
-                    if (getDeviceType().ToString() == "UHFAndroid") {
+                    if (getDeviceType() == DeviceType.UHFAndroid) {
                         var exception = new ATException(ResultCode.InvalidParameter);
                         mLastError = exception.getCode();
                         ATLog.e(TAG, exception, "ERROR. getDisplayOffTime() - Failed to get display off time [{0}]",
@@ -514,7 +514,7 @@ namespace com.draderio.lib.atx88 {
                 throw new ATException(ResultCode.InvalidModule);
             }
 
-            if (mode.ToString() == "HF" && getDeviceType().ToString() != "UHFAndroid") {
+            if (mode == OperationMode.HF && getDeviceType() != DeviceType.UHFAndroid) {
                 throw new ATException(ResultCode.InvalidParameter);
             }
 
@@ -547,7 +547,7 @@ namespace com.draderio.lib.atx88 {
             DateTime time;
             lock (mDevice) {
                 try {
-                    if (getDeviceType().ToString() == "UHFAndroid") {
+                    if (getDeviceType() == DeviceType.UHFAndroid) {
                         var exception = new ATException(ResultCode.InvalidParameter);
                         mLastError = exception.getCode();
                         ATLog.e(TAG, exception, "ERROR. getTime() - Failed to get time [{0}]", EnumExtension.toString(mLastError));
@@ -582,7 +582,7 @@ namespace com.draderio.lib.atx88 {
             assertAction();
             lock (mDevice) {
                 try {
-                    if (getDeviceType().ToString() == "UHFAndroid") {
+                    if (getDeviceType() == DeviceType.UHFAndroid) {
                         var exception = new ATException(ResultCode.InvalidParameter);
                         mLastError = exception.getCode();
                         ATLog.e(TAG, exception, "ERROR. setTime({0}) - Failed to set time [{1}]",
@@ -824,7 +824,7 @@ namespace com.draderio.lib.atx88 {
             mAction = ActionUtil.getAction(action);
             // When a firmware update has just finished, the UHF module is re-initialized on the
             // thread pool instead of on this event thread.
-            if (mAction == ActionState.Stop && mLastAction.ToString() == "UNDER_UPDATE_FIRMWARE") {
+            if (mAction == ActionState.Stop && mLastAction == ActionState.UNDER_UPDATE_FIRMWARE) {
                 ThreadPool.QueueUserWorkItem(InitModuleProc);
             }
             onReaderActionChanged(code, mAction, parameters);

@@ -206,7 +206,7 @@ namespace com.draderio.lib.module.barcode
             ATLog.i(TAG, LEVEL, "INFO. enableAllSymbol({0})", enabled);
 
             //UPC Composite in linked mode is enabled but UPC Composite mode setting is Never
-            if (mModule.getType().ToString() == "S1000")
+            if (mModule.getType() == ModuleBarcodeType.S1000)
             {
                 parameters = null;
                 parameters = new byte[] { 0xF0, 0x58, 0x00 };

@@ -209,11 +209,6 @@ namespace com.draderio.lib.transport
 		/// Setting the same state again does nothing and notifies nobody, so listeners only see
 		/// real transitions. The field is updated even when no listener is set.
 		/// </summary>
-		public void setState(ConnectState state)
-		{
-			setState(state, null);
-		}
-
 		public void setState(ConnectState state, object objs)
 		{
 			if (mState == state)
@@ -243,6 +238,11 @@ namespace com.draderio.lib.transport
 
                 return;
             }), paras);
+		}
+
+		public void setState(ConnectState state)
+		{
+			setState(state, null);
 		}
 
 		private void checkBufferSizeProc(object obj)

@@ -549,7 +549,7 @@ namespace com.draderio.lib.extension
         /// </summary>
         public ResultCode ConnectReader(DeviceType deviceType, ConnectType connectType, string address)
         {
-            if (deviceType != DeviceType.AT188N && deviceType != DeviceType.AT388 && deviceType != DeviceType.ATD100 && deviceType != DeviceType.AT288)
+            if (deviceType != DeviceType.AT188N && deviceType != DeviceType.AT388 && deviceType != DeviceType.ATD100 && deviceType != DeviceType.AT288 && deviceType != DeviceType.AT388N)
             {
                 Trace.WriteLine(String.Format("Connect, {0} is not supported.", deviceType));
                 return COMMON_ERR.NOT_SUPPORT;
@@ -598,8 +598,9 @@ namespace com.draderio.lib.extension
                     }
                     break;
 
-                // AT288 is driven by the AT388 reader class over serial.
+                // AT288 and AT388N are driven by the AT388 reader class over serial.
                 case DeviceType.AT288:
+                case DeviceType.AT388N:
                     this._reader = new AT388Reader(new ATransportVcp(deviceType, READER_NAME, address));
                     break;
             }

@@ -17,7 +17,7 @@ namespace com.draderio.lib.extension
         internal void ResetResult()
         {
             ResultCode = ResultCode.Undefined;
-            ActionState = ActionState.Stop;
+            ActionState = ActionState.UnDefined;
             EPC = string.Empty;
             Data = string.Empty;
             RSSI = 0.0f;

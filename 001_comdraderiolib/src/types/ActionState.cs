@@ -4,12 +4,19 @@ namespace com.draderio.lib.types
 
     /// <summary>
     /// Values 0 and 3 to 11 are RFID tag states. 0x1xxxx is decoding, 0x2xxxx covers stored data
-    /// and parameter operations, and 0x3xxxx combines inventory and decode.
+    /// and parameter operations, and 0x3xxxx combines inventory and decode. 1 and 2 are device
+    /// states, and -1 is a state not yet known.
     /// </summary>
     public enum ActionState
     {
+        [ExtraDescription("Undefined")]
+        UnDefined = -1,
         [ExtraDescription("Stop Operation")]
         Stop,
+        [ExtraDescription("Operation Mode Changing")]
+        OperationModeChanging,
+        [ExtraDescription("Under Update Firmware")]
+        UNDER_UPDATE_FIRMWARE,
         /// <summary>
         /// Inventory6c is set to 3 explicitly, so the implicit values after it run from 4 up to
         /// BlockWrite at 11.

@@ -28,6 +28,11 @@ namespace com.draderio.lib.types
         Kill = 0x6b,
         [ExtraDescription("Leave Bypass Mode")]
         LeaveBypassMode = 0x43,
+        /// <summary>
+        /// NONE is 0, which no action code on the wire takes.
+        /// </summary>
+        [ExtraDescription("None")]
+        NONE = 0,
         [ExtraDescription("Load Stored Tag")]
         LoadStoredTag = 0x4c,
         [ExtraDescription("Lock Tag")]

@@ -22,6 +22,8 @@ namespace com.draderio.lib.types
         AT312 = 5,
         [ExtraDescription("AT388")]
         AT388 = 0x12,
+        [ExtraDescription("AT388N")]
+        AT388N = 0x1b,
         [ExtraDescription("AT511")]
         AT511 = 3,
         [ExtraDescription("AT870A")]
@@ -42,20 +44,32 @@ namespace com.draderio.lib.types
         ATD100 = 0x15,
         [ExtraDescription("ATD100N")]
         ATD100N = 0x17,
+        [ExtraDescription("ATD200")]
+        ATD200 = 0x1c,
+        [ExtraDescription("ATD205")]
+        ATD205 = 0x1d,
         [ExtraDescription("ATS100")]
         ATS100 = 20,
         [ExtraDescription("ATS200")]
         ATS200 = 0x19,
+        [ExtraDescription("ATS3")]
+        ATS3 = 0x1e,
+        [ExtraDescription("ATS8")]
+        ATS8 = 0x1f,
         [ExtraDescription("ATSL")]
         ATSL = 0x13,
         [ExtraDescription("ATT739")]
         ATT739 = 0x1a,
+        [ExtraDescription("ATX556")]
+        ATX556 = 0x20,
         [ExtraDescription("RF Blaster")]
         RFBlaster = 14,
         [ExtraDescription("RF Prisma")]
         RFPrisma = 15,
         [ExtraDescription("RP100")]
         RP100 = 0x16,
+        [ExtraDescription("UHF Android")]
+        UHFAndroid = 0x21,
         [ExtraDescription("Unknown")]
         Unknown = 0,
         [ExtraDescription("XCRF1003 (INVENGO)")]

@@ -8,13 +8,13 @@ namespace com.draderio.lib.types
     /// </summary>
     public class ExtraDescriptionAttribute : DescriptionAttribute
     {
-        public ExtraDescriptionAttribute(string description) : base(description)
+        public ExtraDescriptionAttribute(string name) : base(name)
         {
         }
 
-        public ExtraDescriptionAttribute(string description, string extraInfo) : base(description)
+        public ExtraDescriptionAttribute(string name, string subname) : base(name)
         {
-            this.ExtraInfo = extraInfo;
+            this.ExtraInfo = subname;
         }
 
         public string ExtraInfo { get; private set; }

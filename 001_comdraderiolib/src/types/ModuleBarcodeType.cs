@@ -19,6 +19,8 @@ namespace com.draderio.lib.types
         [ExtraDescription("AT2D SE4710")]
         AT2DSE4710 = 4,
         [ExtraDescription("None")]
-        None = 0
+        None = 0,
+        [ExtraDescription("S1000")]
+        S1000 = 7
     }
 }

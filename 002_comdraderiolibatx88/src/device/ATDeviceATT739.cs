@@ -820,7 +820,7 @@ namespace com.draderio.lib.atx88.device
 							// later, the key payload is 3 bytes, with the key code at index 0 and
 							// the state at index 2. All other devices send 7 bytes, with the key
 							// code at index 4 and the state at index 6.
-							if ((Version.getDeviceType().ToString() == "ATD200" || Version.getDeviceType().ToString() == "ATD205") &&
+							if ((Version.getDeviceType() == DeviceType.ATD200 || Version.getDeviceType() == DeviceType.ATD205) &&
 								(Version.getFullVersion() >= (Version.ATS_V_4_1_0_9)))
 							{
 								// A payload of the wrong length is dropped without calling the

@@ -1039,7 +1039,7 @@ namespace com.draderio.lib.atx88.device
                         // from ATS_V_4_1_0_9 on send 3 bytes with the code at [0] and the state at
                         // [2]. Older firmware and all other devices send 7 bytes with the code at
                         // [4] and the state at [6]. Any other length is logged and dropped.
-                        if (Version.getDeviceType().ToString() == "ATS3" || Version.getDeviceType().ToString() == "ATS8")
+                        if (Version.getDeviceType() == DeviceType.ATS3 || Version.getDeviceType() == DeviceType.ATS8)
                         {
                             if (Version.getFullVersion() >= Version.ATS_V_4_1_0_9)
                             {

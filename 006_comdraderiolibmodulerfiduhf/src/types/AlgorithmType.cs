@@ -7,9 +7,9 @@ namespace com.draderio.lib.module.rfid.uhf.types
     /// </summary>
     public enum AlgorithmType
     {
-        [ExtraDescriptionAttribute("Fixed Q Value")]
+        [ExtraDescriptionAttribute(name: "Fixed Q Value")]
         FixedQ,
-        [ExtraDescriptionAttribute("DynamicQ Value")]
+        [ExtraDescriptionAttribute(name: "DynamicQ Value")]
         DynamicQ,
     }
 }

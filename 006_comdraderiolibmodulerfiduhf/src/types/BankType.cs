@@ -7,13 +7,13 @@ namespace com.draderio.lib.module.rfid.uhf.types
     /// </summary>
     public enum BankType
     {
-        [ExtraDescriptionAttribute("Reserved")]
+        [ExtraDescriptionAttribute(name: "Reserved")]
         Reserved,
-        [ExtraDescriptionAttribute("EPC")]
+        [ExtraDescriptionAttribute(name: "EPC")]
         EPC,
-        [ExtraDescriptionAttribute("TID")]
+        [ExtraDescriptionAttribute(name: "TID")]
         TID,
-        [ExtraDescriptionAttribute("User")]
+        [ExtraDescriptionAttribute(name: "User")]
         User
     }
 }

@@ -8,73 +8,73 @@ namespace com.draderio.lib.module.rfid.uhf.types
     /// </summary>
     public enum GlobalBandType
     {
-        [ExtraDescriptionAttribute("Unknown")]
+        [ExtraDescriptionAttribute(name: "Unknown")]
         Unknown = -1,
-        [ExtraDescriptionAttribute("Korea")]
+        [ExtraDescriptionAttribute(name: "Korea")]
         Korea = 0,
-        [ExtraDescriptionAttribute("Europe")]
+        [ExtraDescriptionAttribute(name: "Europe")]
         Europe = 1,
-        [ExtraDescriptionAttribute("North America")]
+        [ExtraDescriptionAttribute(name: "North America")]
         NorthAmerica = 2,
-        [ExtraDescriptionAttribute("China")]
+        [ExtraDescriptionAttribute(name: "China")]
         China = 3,
-        [ExtraDescriptionAttribute("Taiwan")]
+        [ExtraDescriptionAttribute(name: "Taiwan")]
         Taiwan = 4,
-        [ExtraDescriptionAttribute("Brazil")]
+        [ExtraDescriptionAttribute(name: "Brazil")]
         Brazil = 5,
-        [ExtraDescriptionAttribute("Malaysia")]
+        [ExtraDescriptionAttribute(name: "Malaysia")]
         Malaysia = 6,
-        [ExtraDescriptionAttribute("Hongkong")]
+        [ExtraDescriptionAttribute(name: "Hongkong")]
         Hongkong = 7,
         /// <summary>
         /// Japan has three entries that differ by the power level in the label, each with its own
         /// code.
         /// </summary>
-        [ExtraDescriptionAttribute("Japan (1W)")]
+        [ExtraDescriptionAttribute(name: "Japan (1W)")]
         Japan1W = 8,
-        [ExtraDescriptionAttribute("Japan (250mW)")]
+        [ExtraDescriptionAttribute(name: "Japan (250mW)")]
         Japan250mW = 9,
-        [ExtraDescriptionAttribute("India")]
+        [ExtraDescriptionAttribute(name: "India")]
         India = 10,
-        [ExtraDescriptionAttribute("Indonesia")]
+        [ExtraDescriptionAttribute(name: "Indonesia")]
         Indonesia = 11,
-        [ExtraDescriptionAttribute("Japan (125mW)")]
+        [ExtraDescriptionAttribute(name: "Japan (125mW)")]
         Japan125mW = 12,
-        [ExtraDescriptionAttribute("Israel")]
+        [ExtraDescriptionAttribute(name: "Israel")]
         Israel = 13,
-        [ExtraDescriptionAttribute("Australia")]
+        [ExtraDescriptionAttribute(name: "Australia")]
         Australia = 14,
-        [ExtraDescriptionAttribute("Newzealand")]
+        [ExtraDescriptionAttribute(name: "Newzealand")]
         Newzealand = 15,
-        [ExtraDescriptionAttribute("Philippines")]
+        [ExtraDescriptionAttribute(name: "Philippines")]
         Philippines = 16,
-        [ExtraDescriptionAttribute("Singapore")]
+        [ExtraDescriptionAttribute(name: "Singapore")]
         Singapore = 17,
-        [ExtraDescriptionAttribute("Thailand")]
+        [ExtraDescriptionAttribute(name: "Thailand")]
         Thailand = 18,
-        [ExtraDescriptionAttribute("Uruguay")]
+        [ExtraDescriptionAttribute(name: "Uruguay")]
         Uruguay = 19,
-        [ExtraDescriptionAttribute("Vietnam")]
+        [ExtraDescriptionAttribute(name: "Vietnam")]
         Vietnam = 20,
-        [ExtraDescriptionAttribute("South Africa")]
+        [ExtraDescriptionAttribute(name: "South Africa")]
         SouthAfrica = 21,
-        [ExtraDescriptionAttribute("Morocco")]
+        [ExtraDescriptionAttribute(name: "Morocco")]
         Morocco = 22,
         /// <summary>
         /// The Europe B variants come after the other regions with their own codes, separate from
         /// Europe = 1.
         /// </summary>
-        [ExtraDescriptionAttribute("Europe B1")]
+        [ExtraDescriptionAttribute(name: "Europe B1")]
         Europe_B1 = 23,
-        [ExtraDescriptionAttribute("Europe B2")]
+        [ExtraDescriptionAttribute(name: "Europe B2")]
         Europe_B2 = 24,
-        [ExtraDescriptionAttribute("Europe B3")]
+        [ExtraDescriptionAttribute(name: "Europe B3")]
         Europe_B3 = 25,
         /// <summary>
         /// New regions should take the next free number; renumbering would change the meaning of
         /// stored or exchanged codes.
         /// </summary>
-        [ExtraDescriptionAttribute("Peru")]
+        [ExtraDescriptionAttribute(name: "Peru")]
         Peru = 26,
     }
 }

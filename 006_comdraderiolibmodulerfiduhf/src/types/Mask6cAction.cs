@@ -12,21 +12,21 @@ namespace com.draderio.lib.module.rfid.uhf.types
         /// The name describes the effect on the inventoried flag and the subname the effect on SL;
         /// the code picks one.
         /// </summary>
-        [ExtraDescriptionAttribute("Matching: inventoried →A, Non-Matching: inventoried → B", "Matching: assert SL, Non-Matching: deassert SL")]
+        [ExtraDescriptionAttribute(name: "Matching: inventoried →A, Non-Matching: inventoried → B", subname: "Matching: assert SL, Non-Matching: deassert SL")]
         AB,
-        [ExtraDescriptionAttribute("Matching: inventoried → A, Non-Matching: do nothing", "Matching: assert SL, Non-Matching: do nothing")]
+        [ExtraDescriptionAttribute(name: "Matching: inventoried → A, Non-Matching: do nothing", subname: "Matching: assert SL, Non-Matching: do nothing")]
         AN,
-        [ExtraDescriptionAttribute("Matching: do nothing, Non-Matching: inventoried → B", "Matching: do nothing, Non-Matching: deassert SL")]
+        [ExtraDescriptionAttribute(name: "Matching: do nothing, Non-Matching: inventoried → B", subname: "Matching: do nothing, Non-Matching: deassert SL")]
         NB,
-        [ExtraDescriptionAttribute("Matching: A→B,B→A, Non-Matching: do nothing", "Matching: negate SL, Non-Matching: do nothing")]
+        [ExtraDescriptionAttribute(name: "Matching: A→B,B→A, Non-Matching: do nothing", subname: "Matching: negate SL, Non-Matching: do nothing")]
         MN,
-        [ExtraDescriptionAttribute("Matching: inventoried → B, Non-Matching: inventoried → A", "Matching: deassert SL, Non-Matching: assert SL")]
+        [ExtraDescriptionAttribute(name: "Matching: inventoried → B, Non-Matching: inventoried → A", subname: "Matching: deassert SL, Non-Matching: assert SL")]
         BA,
-        [ExtraDescriptionAttribute("Matching: inventoried → B, Non-Matching: do nothing", "Matching: deassert SL, Non-Matching: do nothing")]
+        [ExtraDescriptionAttribute(name: "Matching: inventoried → B, Non-Matching: do nothing", subname: "Matching: deassert SL, Non-Matching: do nothing")]
         BN,
-        [ExtraDescriptionAttribute("Matching: do nothing, Non-Matching: inventoried → A", "Matching: do nothing, Non-Matching: assert SL")]
+        [ExtraDescriptionAttribute(name: "Matching: do nothing, Non-Matching: inventoried → A", subname: "Matching: do nothing, Non-Matching: assert SL")]
         NA,
-        [ExtraDescriptionAttribute("Matching: do nothing, Non-Matching: A→B,B→A", "Matching: do nothing, Non-Matching: negate SL")]
+        [ExtraDescriptionAttribute(name: "Matching: do nothing, Non-Matching: A→B,B→A", subname: "Matching: do nothing, Non-Matching: negate SL")]
         NM,
     }
 }

@@ -7,15 +7,15 @@ namespace com.draderio.lib.module.rfid.uhf.types
     /// </summary>
     public enum Mask6cTarget
     {
-        [ExtraDescriptionAttribute("S0")]
+        [ExtraDescriptionAttribute(name: "S0")]
         S0,
-        [ExtraDescriptionAttribute("S1")]
+        [ExtraDescriptionAttribute(name: "S1")]
         S1,
-        [ExtraDescriptionAttribute("S2")]
+        [ExtraDescriptionAttribute(name: "S2")]
         S2,
-        [ExtraDescriptionAttribute("S3")]
+        [ExtraDescriptionAttribute(name: "S3")]
         S3,
-        [ExtraDescriptionAttribute("SL")]
+        [ExtraDescriptionAttribute(name: "SL")]
         SL
     }
 }

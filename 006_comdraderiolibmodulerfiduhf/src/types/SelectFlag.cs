@@ -7,13 +7,13 @@ namespace com.draderio.lib.module.rfid.uhf.types
     /// </summary>
     public enum SelectFlag
     {
-        [ExtraDescriptionAttribute("Not Used")]
+        [ExtraDescriptionAttribute(name: "Not Used")]
         NotUsed,
-        [ExtraDescriptionAttribute("SL")]
+        [ExtraDescriptionAttribute(name: "SL")]
         SL,
-        [ExtraDescriptionAttribute("~SL")]
+        [ExtraDescriptionAttribute(name: "~SL")]
         NotSL,
-        [ExtraDescriptionAttribute("All")]
+        [ExtraDescriptionAttribute(name: "All")]
         All,
     }
 }

@@ -7,11 +7,11 @@ namespace com.draderio.lib.module.rfid.uhf.types
     /// </summary>
     public enum SessionFlag
     {
-        [ExtraDescriptionAttribute("A Only")]
+        [ExtraDescriptionAttribute(name: "A Only")]
         A,
-        [ExtraDescriptionAttribute("B Only")]
+        [ExtraDescriptionAttribute(name: "B Only")]
         B,
-        [ExtraDescriptionAttribute("A or B")]
+        [ExtraDescriptionAttribute(name: "A or B")]
         AB
     }
 }

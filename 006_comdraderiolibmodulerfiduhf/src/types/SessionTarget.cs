@@ -7,13 +7,13 @@ namespace com.draderio.lib.module.rfid.uhf.types
     /// </summary>
     public enum SessionTarget
     {
-        [ExtraDescriptionAttribute("S0")]
+        [ExtraDescriptionAttribute(name: "S0")]
         S0,
-        [ExtraDescriptionAttribute("S1")]
+        [ExtraDescriptionAttribute(name: "S1")]
         S1,
-        [ExtraDescriptionAttribute("S2")]
+        [ExtraDescriptionAttribute(name: "S2")]
         S2,
-        [ExtraDescriptionAttribute("S3")]
+        [ExtraDescriptionAttribute(name: "S3")]
         S3,
     }
 }

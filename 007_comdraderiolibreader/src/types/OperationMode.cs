@@ -22,5 +22,11 @@ namespace com.draderio.lib.reader.types
         /// </summary>
         [ExtraDescriptionAttribute("Key Event")]
         KeyEvent = 4,
+
+        /// <summary>
+        /// HF is 8, which no OR of the modes above gives.
+        /// </summary>
+        [ExtraDescriptionAttribute("HF")]
+        HF = 8,
     }
 }

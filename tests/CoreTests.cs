@@ -183,6 +183,7 @@ namespace tests
             Assert.Equal(ResultCode.NoError, ok.getCode());
             Assert.Equal("bd-2.2.1.6", Encoding.ASCII.GetString(ok.getData()));
             Assert.Equal(ResultCode.InvalidPassword, new Response(Encoding.ASCII.GetBytes("F004")).getCode());
+            Assert.Equal("0000, [62 64 2D 32 2E 32 2E 31 2E 36]", ok.ToString());
             Assert.ThrowsAny<Exception>(() => Response.getResultCode(Encoding.ASCII.GetBytes("00")));
         }
 

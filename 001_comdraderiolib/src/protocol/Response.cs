@@ -78,7 +78,7 @@ namespace com.draderio.lib.protocol
         /// </summary>
         public override string ToString()
         {
-            object[] args = new object[] { this.mCode, Dump.dump(this.mData) };
+            object[] args = new object[] { (int)this.mCode, Dump.dump(this.mData) };
             return string.Format("{0:X4}, [{1}]", args);
         }
     }

@@ -627,6 +627,7 @@ namespace com.draderio.lib.atx88
                         {
 							mKeepAliveThread = new Thread(BackgroundProc);
                             mKeepAliveThread.IsBackground = true; 
+                            mIsThreadAlive = true;
                             mKeepAliveThread.Start();
                         }
                     }
@@ -1023,6 +1024,7 @@ namespace com.draderio.lib.atx88
 
                 case DeviceOption.RFID_UHF_R420US:
                     mRfidHf = null;
+                    mRfidUhf = new ATRfidUhfATD(ModuleRfidUhfType.RFID_R420US, this);
                     break;
 
                 case DeviceOption.RFID_UHF_R902KR:
@@ -1107,7 +1109,6 @@ namespace com.draderio.lib.atx88
         /// </summary>
         private void BackgroundProc()
         {
-            mIsThreadAlive = true;
             // Forces the first successful reading to be reported even when it equals the value
             // cached by initReader. Listeners therefore always get one battery event after each
             // connect.
@@ -1129,7 +1130,10 @@ namespace com.draderio.lib.atx88
                     {
                         try
                         {
-                            batteryRemains = device.getBatteryRemains();
+                            lock (mDevice)
+                            {
+                                batteryRemains = device.getBatteryRemains();
+                            }
 
                             // Only a change is reported. A steady level produces no events after
                             // the first one.

@@ -539,6 +539,7 @@ namespace com.draderio.lib.atx88
 						{
 							mKeepAliveThread = new Thread(new ThreadStart(BackgroundProc));
 							mKeepAliveThread.IsBackground = true;
+							mIsThreadAlive = true;
 							mKeepAliveThread.Start();
 						}
 					}
@@ -882,8 +883,6 @@ namespace com.draderio.lib.atx88
 		
 		private void BackgroundProc()
 		{
-			mIsThreadAlive = true;
-
 			bool isFirstSend = true;
 
 			ATLog.i(TAG, ATEAReader.LEVEL, "+++ INFO. BackgroundProc");
@@ -903,7 +902,10 @@ namespace com.draderio.lib.atx88
 
 							try
 							{
-								batteryState = device.getBatteryRemains();
+								lock (mDevice)
+								{
+									batteryState = device.getBatteryRemains();
+								}
 
 								// The listener is called on the first successful read and after
 								// that only when the value changes. The first read is reported

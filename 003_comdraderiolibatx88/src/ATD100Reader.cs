@@ -992,7 +992,11 @@ namespace com.draderio.lib.atx88
                     {
                         try
                         {
-                            int batteryState = device.getBatteryRemains();
+                            int batteryState;
+                            lock (mDevice)
+                            {
+                                batteryState = device.getBatteryRemains();
+                            }
 
                             // fwChange forces one report on the first successful read after
                             // connect, so listeners get a battery level even when it equals the

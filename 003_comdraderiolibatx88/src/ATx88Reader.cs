@@ -1062,10 +1062,12 @@ namespace com.draderio.lib.atx88 {
 
         private int GetBatteryLevel(ATDeviceATx88 device) {
             var state = 0;
-            if (Version.IsSupportLifePercentage) {
-                state = device.getBatteryPercentage();
-            } else {
-                state = device.getBatteryRemains();
+            lock (mDevice) {
+                if (Version.IsSupportLifePercentage) {
+                    state = device.getBatteryPercentage();
+                } else {
+                    state = device.getBatteryRemains();
+                }
             }
             return state;
         }

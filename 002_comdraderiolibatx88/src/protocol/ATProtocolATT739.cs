@@ -299,6 +299,7 @@ namespace com.draderio.lib.atx88.protocol
 
             mRecvThread = new Thread(new ThreadStart(RecvThreadProc));
             mRecvThread.IsBackground = true;
+            mIsAliveRecvThread = true;
             mRecvThread.Start();
 
             ATLog.i(TAG, LEVEL_L4, "INFO, start()");
@@ -1379,8 +1380,6 @@ namespace com.draderio.lib.atx88.protocol
             int cmd = 0, sub = 0;           // 명령어 및 서브 명령어
             int available = 0;              // 수신된 데이터 크기
             Boolean misPaused = false;      // 전송 중단 여부
-
-            mIsAliveRecvThread = true;
 
             ATLog.i(TAG, LEVEL_L4, "+++ INFO. $RecvThreadProc");
 

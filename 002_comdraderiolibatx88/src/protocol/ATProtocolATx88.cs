@@ -205,6 +205,7 @@ namespace com.draderio.lib.atx88.protocol
 
             mRecvThread = new Thread(RecvThreadProc);
             mRecvThread.IsBackground = true;
+            mIsAliveRecvThread = true;
             mRecvThread.Start();
 
             ATLog.i(TAG, LEVEL_L4, "INFO, start()");
@@ -319,7 +320,7 @@ namespace com.draderio.lib.atx88.protocol
             {
                 // The check uses the difference between TickCount values, which stays correct when
                 // the counter wraps around.
-                if ((Environment.TickCount - tick) > timeout)
+                if (unchecked(Environment.TickCount - (int)tick) > timeout)
                 {
                     ATLog.e(TAG, "ERROR. send([{0}], [{1}], [{2}], {3}) - Failed to response timeout",
                        Convert.ToChar(cmd), Convert.ToChar(sub), Dump.dump(data), timeout);
@@ -387,18 +388,21 @@ namespace com.draderio.lib.atx88.protocol
         }
 
         /// <summary>
-        /// Returns the first match in insertion order. The loop runs on the receive thread without
+        /// Returns the first match in insertion order. The loop runs on the receive thread under
         /// the list lock.
         /// </summary>
         private Packet findPacket(int cmd, int sub)
         {
             ATLog.i(TAG, LEVEL_L4, "@@@@ DEBUG. findPacket([{0}], [{1}]) - Packet count [{2}]", cmd, sub, mPackets.Count);
 
-            foreach (Packet pack in mPackets)
+            lock (mPackets)
             {
-                if (pack.getCommand() == cmd && pack.getSubCode() == sub)
+                foreach (Packet pack in mPackets)
                 {
-                    return pack;
+                    if (pack.getCommand() == cmd && pack.getSubCode() == sub)
+                    {
+                        return pack;
+                    }
                 }
             }
 
@@ -559,17 +563,16 @@ namespace com.draderio.lib.atx88.protocol
             {
                 front = mRecvData.findPattern(pos, PACK_PREFIX_FOR_BARCODE);
 
-                if (front < 0)
+                int next = mRecvData.findPattern(pos, PACK_PREFIX_FOR_TAG);
+                if (next >= 0 && (front < 0 || mRecvData.getSize(pos, next) < mRecvData.getSize(pos, front)))
                 {
-                    if (front < 0)
-                    {
-                        front = mRecvData.findPattern(pos, PACK_PREFIX_FOR_TAG);
+                    front = next;
+                }
 
-                        if(front < 0)
-                        {
-                            front = mRecvData.findPattern(pos, PACK_STOP_RESPONSE);
-                        }
-                    }
+                next = mRecvData.findPattern(pos, PACK_STOP_RESPONSE);
+                if (next >= 0 && (front < 0 || mRecvData.getSize(pos, next) < mRecvData.getSize(pos, front)))
+                {
+                    front = next;
                 }
             }
             else
@@ -734,8 +737,6 @@ namespace com.draderio.lib.atx88.protocol
             // Variable for Check XOn/XOff
             int mBufSize = 0;
             bool mBufState = false;
-
-            mIsAliveRecvThread = true;
 
             ATLog.i(TAG, LEVEL_L4, "+++ INFO. $RecvThreadProc");
 

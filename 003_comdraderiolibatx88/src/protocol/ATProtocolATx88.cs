@@ -115,6 +115,7 @@ namespace com.draderio.lib.atx88.protocol
 
             mRecvThread = new Thread(new ThreadStart(RecvThreadProc));
             mRecvThread.IsBackground = true;
+            mIsAliveRecvThread = true;
             mRecvThread.Start();
 
             ATLog.i(TAG, ATProtocol.LEVEL_L4, "INFO, start()");
@@ -218,7 +219,7 @@ namespace com.draderio.lib.atx88.protocol
 
             // Busy-waits in 10 ms steps until the receive thread calls setResponse. The timeout is
             // in milliseconds, and the wait may overshoot it by up to one step.
-            long start = Environment.TickCount;
+            int start = Environment.TickCount;
             while (!packet.isResponse())
             {
                 if (((Environment.TickCount - start) > timeout))
@@ -309,12 +310,15 @@ namespace com.draderio.lib.atx88.protocol
 
             // Returns the first registered match. Two concurrent sends with the same command and
             // sub both resolve to the older packet.
-            foreach (Packet packet in mPackets)
+            lock (mPackets)
             {
-                if (packet.getCommand() == cmd &&
-                    packet.getSubCode() == sub)
+                foreach (Packet packet in mPackets)
                 {
-                    return packet;
+                    if (packet.getCommand() == cmd &&
+                        packet.getSubCode() == sub)
+                    {
+                        return packet;
+                    }
                 }
             }
             return null;
@@ -428,16 +432,17 @@ namespace com.draderio.lib.atx88.protocol
             if (sub == 'C' /*ATP_CMD_SUB_BARCODE*/)
             {
                 next = mRecvData.findPattern(pos, ATProtocolATx88.PACK_PREFIX_FOR_BARCODE);
-                if (next < 0)
+
+                int other = mRecvData.findPattern(pos, ATProtocolATx88.PACK_PREFIX_FOR_TAG);
+                if (other >= 0 && (next < 0 || mRecvData.getSize(pos, other) < mRecvData.getSize(pos, next)))
                 {
-                    if (next < 0)
-                    {
-                        next = mRecvData.findPattern(pos, ATProtocolATx88.PACK_PREFIX_FOR_TAG);
-                        if (next < 0)
-                        {
-                            next = mRecvData.findPattern(pos, ATProtocolATx88.PACK_STOP_RESPONSE);
-                        }
-                    }
+                    next = other;
+                }
+
+                other = mRecvData.findPattern(pos, ATProtocolATx88.PACK_STOP_RESPONSE);
+                if (other >= 0 && (next < 0 || mRecvData.getSize(pos, other) < mRecvData.getSize(pos, next)))
+                {
+                    next = other;
                 }
             }
             else
@@ -561,7 +566,6 @@ namespace com.draderio.lib.atx88.protocol
 
             bool bSendXoff = false;
 
-            mIsAliveRecvThread = true;
             ATLog.i(TAG, ATProtocol.LEVEL_L4, "+++ INFO. $RecvThreadProc");
 
             int before_queue_size = 0;

@@ -145,7 +145,16 @@ namespace com.draderio.lib.module.barcode.spc.param
                 {
                     // The value is the decimal text that follows the command prefix. For example,
                     // "232BAD5" leaves "5", which gives 5.
-                    value = System.Convert.ToInt32(tag.Substring(getCommand(name).Length), 10);
+                    try
+                    {
+                        value = System.Convert.ToInt32(tag.Substring(getCommand(name).Length), 10);
+                    }
+                    catch (Exception e)
+                    {
+                        // An entry whose value is not decimal text is logged and skipped.
+                        ATLog.e(TAG, e.Message);
+                        continue;
+                    }
                     v = new ParamValue(name, value);
                     // The list keys entries by name, so the same name appearing twice in one reply
                     // reaches Add twice for one key.

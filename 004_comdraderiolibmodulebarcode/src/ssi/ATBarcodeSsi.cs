@@ -203,8 +203,8 @@ namespace com.draderio.lib.module.barcode.ssi
                     case BarcodeType.HanXin: writer.Write(new byte[] { 0xF8, 0x04, 0x8F }); break;
 
                     // These types have no parameter code on this engine. Nothing is written, yet
-                    // the method still reports success, so callers of the list overloads still
-                    // write a state byte for them with no type in front.
+                    // the method still reports success; callers of the list overloads write no
+                    // state byte for them.
                     case BarcodeType.AztecRuneCode:
                     case BarcodeType.CodablockA:
                     case BarcodeType.CodablockF:
@@ -563,6 +563,7 @@ namespace com.draderio.lib.module.barcode.ssi
             // disabled). For example, UPCA enabled and QRCode disabled give 01 01 F0 25 00.
             for (int i = start; i < end; i++)
             {
+                long pos = bw.BaseStream.Position;
                 if (!getBytes(names[i], ref bw))
                 {
                     ATLog.e(TAG, "ERROR. getBytes({0}, {1}, {2}) - Failed to convert barcode type [{3}, {4}]", names.Length, start, end, names[i], i);
@@ -570,7 +571,8 @@ namespace com.draderio.lib.module.barcode.ssi
                 }
 
                 // The enabled array must be at least as long as end, otherwise indexing throws.
-                bw.Write(Convert.ToByte(enabled[i] ? 1 : 0));
+                if (bw.BaseStream.Position != pos)
+                    bw.Write(Convert.ToByte(enabled[i] ? 1 : 0));
             }
 
             try
@@ -629,6 +631,7 @@ namespace com.draderio.lib.module.barcode.ssi
 
             for (int i = start; i < end; i++)
             {
+                long pos = bw.BaseStream.Position;
                 if (!getBytes(names[i], ref bw))
                 {
 
@@ -636,8 +639,9 @@ namespace com.draderio.lib.module.barcode.ssi
                     return null;
                 }
 
-                // Every type in the range gets the same state byte.
-                bw.Write(Convert.ToByte(enabled ? 1 : 0));
+                // Every type written in the range gets the same state byte.
+                if (bw.BaseStream.Position != pos)
+                    bw.Write(Convert.ToByte(enabled ? 1 : 0));
 
             }
 
@@ -699,13 +703,15 @@ namespace com.draderio.lib.module.barcode.ssi
             // that getSymbolState parses back.
             for (int i = start; i < end; i++)
             {
+                long pos = bw.BaseStream.Position;
                 if (!getBytes(list.getType(i), ref bw))
                 {
                     ATLog.e(TAG, "ERROR. getBytes({0}, {1}, {2}) - Failed to convert symbol state list [{3}, {4}]", list.getCount(), start, end, list.getType(i), i);
                     return null;
                 }
 
-                bw.Write(Convert.ToByte(list.getUsed(i) ? 1 : 0));
+                if (bw.BaseStream.Position != pos)
+                    bw.Write(Convert.ToByte(list.getUsed(i) ? 1 : 0));
             }
 
             try

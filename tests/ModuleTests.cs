@@ -7,6 +7,7 @@ using System.Text;
 using com.draderio.lib.device;
 using com.draderio.lib.module.barcode;
 using com.draderio.lib.module.barcode.events;
+using com.draderio.lib.module.barcode.parameters;
 using com.draderio.lib.module.barcode.spc;
 using com.draderio.lib.module.barcode.ssi;
 using com.draderio.lib.module.barcode.types;
@@ -19,6 +20,8 @@ using com.draderio.lib.protocol;
 using com.draderio.lib.types;
 using Xunit;
 using SpcParam = com.draderio.lib.module.barcode.spc.param.ParamName;
+using SsiParam = com.draderio.lib.module.barcode.ssi.param.ParamName;
+using SsiParamValue = com.draderio.lib.module.barcode.ssi.param.ParamValue;
 
 namespace tests
 {
@@ -141,6 +144,22 @@ namespace tests
             Assert.Equal("rH" + Counted("BEPLVL?;BEPBEP?"), wire.Frames.Single());
             Assert.Equal(2, values[SpcParam.BeepVolume].Value);
             Assert.Equal(1, values[SpcParam.Beep].Value);
+        }
+
+        [Fact]
+        public void SsiParametersAreWrittenCodeByCode()
+        {
+            var wire = new Wire();
+            var barcode = new ATBarcodeSsiSE4710(wire);
+            // An 0xF4 code takes a two-byte value, high byte first: 300 is 01 2C.
+            barcode.setBarcodeParam(new SsiParamValue(SsiParam.BottomPixel, 300));
+            Assert.Equal("wH" + Counted("??;\u0001,"), wire.Frames.Last());
+            // A type with no code on this engine gets no state byte either.
+            var states = new SymbolStateList();
+            states.add(BarcodeType.AztecRuneCode, true);
+            states.add(BarcodeType.UPCA, false);
+            barcode.setSymbolState(states);
+            Assert.Equal("wH" + Counted("\u0001\u0000"), wire.Frames.Last());
         }
 
         [Fact]

@@ -674,7 +674,8 @@ namespace stubs
             SendFrame(frame.ToArray());
         }
 
-        // SSI: code + 1 value byte, repeated. SPC: "CMD<value>;CMD<value>" (6-letter commands).
+        // SSI: code + value (2 bytes after F4 codes, else 1), repeated. SPC: "CMD<value>;CMD<value>"
+        // (6-letter commands).
         void SetBarcodeParams(byte[] data)
         {
             if (IsSpc())
@@ -689,12 +690,13 @@ namespace stubs
             for (int i = 0; i < data.Length; )
             {
                 int n = CodeLength(data[i]);
-                if (i + n >= data.Length)
+                int v = data[i] == 0xF4 ? 2 : 1;
+                if (i + n + v > data.Length)
                     break;
                 byte[] code = new byte[n];
                 Array.Copy(data, i, code, 0, n);
-                BarcodeParams[Hex(code)] = data[i + n].ToString();
-                i += n + 1;
+                BarcodeParams[Hex(code)] = (v == 2 ? data[i + n] << 8 | data[i + n + 1] : data[i + n]).ToString();
+                i += n + v;
             }
         }
 

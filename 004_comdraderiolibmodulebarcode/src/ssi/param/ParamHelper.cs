@@ -683,21 +683,31 @@ namespace com.draderio.lib.module.barcode.ssi.param
         }
 
         /// <summary>
-        /// Builds one parameter setting as its code bytes followed by a single value byte. For
-        /// example, DataMatrix with value 1 gives F0 24 01.
+        /// Builds one parameter setting as its code bytes followed by its value, one byte, or two
+        /// bytes high byte first for 0xF4 codes. For example, DataMatrix with value 1 gives F0 24 01.
         /// </summary>
         public static byte[] GetBytes(ParamValue value)
         {
             var arrCode = GetBytes(value.Name);
 
-            // Exactly one value byte is appended, even for 0xF4 codes, which GetParamList reads
+            // One value byte is appended, or two for 0xF4 codes, which GetParamList reads
             // back with two value bytes.
-            var bResult = new byte[arrCode.Length + 1];
+            var valueLength = arrCode[0] == 0xF4 ? 2 : 1;
+            var bResult = new byte[arrCode.Length + valueLength];
 
             Array.Copy(arrCode, 0, bResult, 0, arrCode.Length);
-            // A value outside 0 to 255 makes Convert.ToByte throw OverflowException instead of
-            // being truncated.
-            bResult[bResult.Length - 1] = Convert.ToByte(value.Value);
+            // A value outside the range of its byte count makes the conversion throw
+            // OverflowException instead of being truncated.
+            if (valueLength == 2)
+            {
+                var wordValue = Convert.ToUInt16(value.Value);
+                bResult[bResult.Length - 2] = (byte)(wordValue >> 8);
+                bResult[bResult.Length - 1] = (byte)(wordValue & 0xFF);
+            }
+            else
+            {
+                bResult[bResult.Length - 1] = Convert.ToByte(value.Value);
+            }
             return bResult;
         }
 
@@ -1443,10 +1453,10 @@ namespace com.draderio.lib.module.barcode.ssi.param
                                         name = ParamName.I2of5ReducedQuietZone;
                                         break;
                                     default:
-                                        // Under 248 the value is one byte (len stays 1), but an
-                                        // unknown third byte still advances two more positions on
-                                        // top of the loop's i++.
-                                        i += 2;
+                                        // Under 248 the value is one byte (len stays 1), so an
+                                        // unknown third byte advances one more position on top of
+                                        // the loop's i++.
+                                        i++;
                                         continue;
                                 }
                                 break;
@@ -1461,20 +1471,21 @@ namespace com.draderio.lib.module.barcode.ssi.param
                                         name = ParamName.UPCReducedQuietZone;
                                         break;
                                     default:
-                                        i += 2;
+                                        i++;
                                         continue;
                                 }
                                 break;
                             default:
-                                // An unknown second byte under 248 advances three more positions
+                                // An unknown second byte under 248 advances two more positions
                                 // on top of the loop's i++.
-                                i += 3;
+                                i += 2;
                                 continue;
                         }
                         break;
                     default:
-                        // An unknown single-byte code skips only itself. Its value byte is then
-                        // read as the next code on the following pass.
+                        // An unknown single-byte code is skipped together with its value byte.
+                        // The loop's i++ then lands on the next code.
+                        i++;
                         continue;
                 }
 

@@ -136,9 +136,9 @@ namespace com.draderio.lib.module.barcode.ssi.param
         }
 
         /// <summary>
-        /// Appends each setting as its name bytes from ParamHelper and then one value byte. A name
-        /// whose lookup gives null is left out. For a two-byte name and Value 5, the setting adds
-        /// three bytes.
+        /// Appends each setting as its name bytes from ParamHelper and then one value byte, or two
+        /// bytes high byte first for 0xF4 names. A name whose lookup gives null is left out. For a
+        /// two-byte name and Value 5, the setting adds three bytes.
         /// </summary>
         internal byte[] GetBytes()
         {
@@ -155,9 +155,9 @@ namespace com.draderio.lib.module.barcode.ssi.param
 
                     if(temp[0]==0xF4)
                     {
-                        // Convert.ToByte throws OverflowException for values outside 0 to 255, so
-                        // every packed value must fit in one byte.
-                        queue.enqueue(new byte[] { Convert.ToByte(param.Value) });
+                        // Convert.ToUInt16 throws OverflowException for values outside 0 to 65535.
+                        ushort word = Convert.ToUInt16(param.Value);
+                        queue.enqueue(new byte[] { (byte)(word >> 8), (byte)(word & 0xFF) });
                     }
                     else // 나머지는 바이너리 값으로 나타냄
                         queue.enqueue(new byte[] { Convert.ToByte(param.Value) });

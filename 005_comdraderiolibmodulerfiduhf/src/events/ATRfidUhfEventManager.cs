@@ -15,10 +15,10 @@ namespace com.draderio.lib.module.rfid.uhf.events {
 
 		public delegate void ReadTagEventHandler(ATRfidUhf uhf, string tag, Object parameters);
 		/// <summary>
-		/// Static, like the other two handler fields: every manager instance shares them, so
-		/// addListener on any instance redirects events from all instances.
+		/// Per instance, like the other two handler fields: each manager instance dispatches
+		/// to the listener registered on it.
 		/// </summary>
-		private static ReadTagEventHandler fnReadTag = null;
+		private ReadTagEventHandler fnReadTag = null;
 		private AsyncCallback asyncCallbackReadTag = null;
 		#endregion
 
@@ -45,7 +45,7 @@ namespace com.draderio.lib.module.rfid.uhf.events {
 		#region Event Handler
 
 		public delegate void AccessResultEventHandler(ATRfidUhf uhf, com.draderio.lib.types.ResultCode code, com.draderio.lib.types.ActionState action, string epc, string data, Object parameters);
-		private static AccessResultEventHandler fnAccessResult = null;
+		private AccessResultEventHandler fnAccessResult = null;
 		private AsyncCallback asyncCallbackAccessResult = null;
 		#endregion
 
@@ -77,7 +77,7 @@ namespace com.draderio.lib.module.rfid.uhf.events {
 		#region Event Handler
 
 		public delegate void PowerGainChangedEventHandler(ATRfidUhf uhf, int power, Object parameters);
-		private static PowerGainChangedEventHandler fnPowerGainChanged = null;
+		private PowerGainChangedEventHandler fnPowerGainChanged = null;
 		private AsyncCallback asyncCallbackPowerGainChanged = null;
 		#endregion
 
@@ -112,7 +112,7 @@ namespace com.draderio.lib.module.rfid.uhf.events {
 		}
 
 		/// <summary>
-		/// Leaves the static handlers set, so events are still delivered after destroy. Later calls
+		/// Leaves the handlers set, so events are still delivered after destroy. Later calls
 		/// to clear or removeListener throw because the list is null.
 		/// </summary>
 		public void destroy() {

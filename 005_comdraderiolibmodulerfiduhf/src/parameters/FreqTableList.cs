@@ -91,7 +91,7 @@ namespace com.draderio.lib.module.rfid.uhf.parameters
         }
 
         /// <summary>
-        /// Sets one bit per slot held in the list, shifted by its slot number rather than its list
+        /// Sets one bit per used slot held in the list, shifted by its slot number rather than its list
         /// position.
         /// </summary>
         public long getTable()
@@ -100,7 +100,10 @@ namespace com.draderio.lib.module.rfid.uhf.parameters
 
             foreach (FreqTableItem item in mTable)
             {
-                val |= 1L << item.mSlot;
+                if (item.mIsUsed)
+                {
+                    val |= 1L << item.mSlot;
+                }
             }
 
             return val;

@@ -2046,7 +2046,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             catch (ATException e)
             {
                 mReader.setLastError(e.getCode());
-                mReader.checkError();
+                checkError();
                 ATLog.e(TAG, e, "ERROR. setAction({0}, [{1}]) - Failed to set access password", action.toString(), "****");
                 throw new ATException(mReader.getLastError());
             }

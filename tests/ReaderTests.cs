@@ -122,8 +122,7 @@ namespace tests
             c = fixture;
             c.WaitStop();
             c.Device.Tags = ConnectedReader.Tags();
-            // The firmware version and the module listeners are process-wide: other readers the
-            // tests connect change them.
+            // The firmware version is process-wide: other readers the tests connect change it.
             com.draderio.lib.util.Version.setVersion(Reader.getVersion());
             Uhf.addListener(c.Events);
             Reader.getBarcode().addListener(c.Events);
@@ -358,6 +357,10 @@ namespace tests
                 Assert.Equal(ResultCode.NoError, d100.Reader.getRfidUhf().inventory6c());
                 Assert.NotNull(d100.Events.Wait("tag 3000E2001122334455667788"));
                 d100.WaitStop();
+                // Each reader's module keeps its own listener.
+                Assert.Equal(ResultCode.NoError, Uhf.inventory6c());
+                Assert.NotNull(c.Events.Wait("tag 3000E2001122334455667788"));
+                c.WaitStop();
             }
         }
     }

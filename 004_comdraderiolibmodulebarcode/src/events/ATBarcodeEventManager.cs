@@ -40,10 +40,9 @@ namespace com.draderio.lib.module.barcode.events
         public delegate void ReadBarcodeEventHandler(ATBarcode barcode, BarcodeType type, string codeId, string data, object parameters);
 
         /// <summary>
-        /// Static, so every manager instance shares one callback, and the most recent addListener
-        /// on any instance wins.
+        /// Per instance, so each manager calls the listener last added on it.
         /// </summary>
-        private static ReadBarcodeEventHandler fnReadBarcode;
+        private ReadBarcodeEventHandler fnReadBarcode;
 
         private AsyncCallback asyncCallbackReadBarcode;
 

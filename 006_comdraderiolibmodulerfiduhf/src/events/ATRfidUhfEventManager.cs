@@ -7,9 +7,8 @@ using com.draderio.lib.types;
 namespace com.draderio.lib.module.rfid.uhf.events
 {
 	/// <summary>
-	/// Routes reader events to one listener. The handler delegates are static, so every instance
-	/// shares them, and the last addListener call on any instance decides who receives events from
-	/// all instances.
+	/// Routes reader events to one listener. The handler delegates belong to each instance, so the
+	/// last addListener call on an instance decides who receives that instance's events.
 	/// </summary>
 	public sealed class ATRfidUhfEventManager
 	{
@@ -20,13 +19,13 @@ namespace com.draderio.lib.module.rfid.uhf.events
 		public delegate void PowerGainChangedEventHandler(ATRfidUhf uhf, int power, object parameters);
 
 		/// <summary>
-		/// Shared by all instances. Each dispatcher reads its delegate once for the null check and
+		/// Held per instance. Each dispatcher reads its delegate once for the null check and
 		/// again inside the task, so a removeListener between the two reads makes the call throw,
 		/// and that error is caught and logged.
 		/// </summary>
-		private static ReadTagEventHandler fnReadTag = null;
-		private static AccessResultEventHandler fnAccessResult = null;
-		private static PowerGainChangedEventHandler fnPowerGainChanged = null;
+		private ReadTagEventHandler fnReadTag = null;
+		private AccessResultEventHandler fnAccessResult = null;
+		private PowerGainChangedEventHandler fnPowerGainChanged = null;
 
 		private static readonly int EVENT_READ_TAG = 4000;
 		private static readonly int EVENT_ACCESS_RESULT = 4001;
@@ -38,7 +37,7 @@ namespace com.draderio.lib.module.rfid.uhf.events
 
 		/// <summary>
 		/// Receives items only through removeListener and clear. Dispatch never reads it and goes
-		/// through the static delegates instead.
+		/// through the handler delegates instead.
 		/// </summary>
 		private List<IATRfidUhfEventListener> mListeners = null;
 
@@ -49,7 +48,7 @@ namespace com.draderio.lib.module.rfid.uhf.events
 
         /// <summary>
         /// After this, removeListener and clear throw NullReferenceException because the list is
-        /// null. The static delegates are left set, so events are still delivered.
+        /// null. The handler delegates are left set, so events are still delivered.
         /// </summary>
         public void destroy()
         {

@@ -94,6 +94,7 @@ namespace tests
         [InlineData(true, 'T', "3000E200,FD8F,0040", "tag 3000E200 -62.5 180")]
         [InlineData(false, 'A', "0000,r,3000E200,1234,ABCD", "access NoError ReadMemory6c 3000E200 [1234ABCD]")]
         [InlineData(false, 'A', "F003,w,3000E200,1234", "access NoTagReply WriteMemory6c 3000E200 []")] // only a read carries data
+        [InlineData(true, 'A', "F003", "access NoTagReply Stop  []")] // RSSI report on, result code alone
         public void UhfPumpEventReportsTagsAndAccessResults(bool rssi, char id, string payload, string expected)
         {
             var wire = new Wire();

@@ -96,7 +96,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             }
             // The word count rounds up. For example 5 hex characters need 2 words, and 8
             // characters need 2 words. The count is sent in hex, so 16 words appear as "10".
-            int num1 = (int)Math.Ceiling((double)value.Length / (double)NIBBLE_UNIT);
+            int num1 = (int)Math.Ceiling((double)value.Replace(" ", "").Length / (double)NIBBLE_UNIT);
             // The command parameter is the bank in decimal followed by the offset and word count
             // in hex. Example: bank 1, offset 2, 2 words gives "1,2,2".
             string str = string.Format("{0},{1:x},{2:x}", (object)bank, (object)offset, (object)num1);
@@ -180,7 +180,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             }
             // The same word packing as writeMemory is used. Example: "1234ABCD" at bank 3, offset
             // 0 becomes "3,0,2,1234,ABCD". Only the command differs.
-            int num1 = (int)Math.Ceiling((double)value.Length / (double)NIBBLE_UNIT);
+            int num1 = (int)Math.Ceiling((double)value.Replace(" ", "").Length / (double)NIBBLE_UNIT);
             string str = string.Format("{0},{1:x},{2:x}", (object)bank, (object)offset, (object)num1);
             value = string.Format("{0:d" + string.Format("{0}", (object)(num1 * NIBBLE_UNIT)) + "}", (object)value).Replace(" ", "");
             int num2 = value.Length % NIBBLE_UNIT;
@@ -239,20 +239,19 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
                 });
                 return ResultCode.InvalidParameter;
             }
-            // The password text is sent as given, with no length or hex check. It is also written
-            // to both the error and info logs.
+            // The password text is sent as given, with no length or hex check. It is not written
+            // to the logs.
             byte[] parameter = BitConvert.toBytes(password);
             Response response = getProtocol().send(97, 107, parameter, 1000);
             if (response.getCode() != 0)
             {
-                ATLog.e(TAG, "ERROR. kill([{0}]) - Failed to send action [{1}]", new object[2]
+                ATLog.e(TAG, "ERROR. kill() - Failed to send action [{0}]", new object[1]
                 {
-                    (object) password,
                     (object) response.getCode().toString()
                 });
                 return response.getCode();
             }
-            ATLog.i(TAG, LEVEL, "INFO. kill([{0}])", (object)password);
+            ATLog.i(TAG, LEVEL, "INFO. kill()");
             return 0;
         }
 
@@ -524,7 +523,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
                 throw new ATException(response.getCode());
             }
             value = BitConvert.toString(response.getData());
-            ATLog.i(TAG, LEVEL, "INFO. getAccessPassword() - [{0}]", value);
+            ATLog.i(TAG, LEVEL, "INFO. getAccessPassword()");
             return value;
 
         }
@@ -536,10 +535,10 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             Response response = getProtocol().send(119, 119, _params, mTimeout);
             if (response.getCode() != 0)
             {
-                ATLog.e(TAG, "ERROR. setAccessPassword([{0}]) - Failed to response [{1}]", value, response.getCode());
+                ATLog.e(TAG, "ERROR. setAccessPassword() - Failed to response [{0}]", response.getCode());
                 throw new ATException(response.getCode());
             }
-            ATLog.i(TAG, LEVEL, "INFO. setAccessPassword([{0}])", value);
+            ATLog.i(TAG, LEVEL, "INFO. setAccessPassword()");
         }
 
         public new int getRegion()
@@ -1539,10 +1538,9 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
                         access = values[index++];
                     }
 
-                    // In an access result the RSSI fields are read whenever mIsReportRssi is set,
-                    // with no length check. If they are missing, Convert throws and the exception
-                    // leaves PumpEvent.
-                    if (mIsReportRssi)
+                    // In an access result the RSSI fields are read when mIsReportRssi is set and
+                    // enough fields remain. If they are missing, no tag info is passed.
+                    if (mIsReportRssi && values.Length >= index + (Version.IsSupportFrequency ? 3 : 2))
                     {
                         // The field order in an access result is: result code, action letter,
                         // access value, then RSSI and SNR (and PP when frequency is supported).

@@ -224,9 +224,11 @@ namespace com.draderio.lib.transport
 		        state, objs
 		    };
 
+		    IConnectStateEventListener listener = mStateListener;
+
 		    // The listener is called on a pool thread, so the caller never blocks on it. Two quick
 		    // changes can reach the listener in either order. The listener is read when the work
-		    // item runs, not when it is queued.
+		    // item is queued, not when it runs.
 		    System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback((p) =>
             {
                 System.Array arrays = (System.Array)p;
@@ -234,7 +236,7 @@ namespace com.draderio.lib.transport
                 ConnectState state1 = (ConnectState)arrays.GetValue(0);
                 object objs1 = (object)arrays.GetValue(1);
 
-                mStateListener.onStateChanged(state1, objs1);
+                listener.onStateChanged(state1, objs1);
 
                 return;
             }), paras);
@@ -248,18 +250,22 @@ namespace com.draderio.lib.transport
 		private void checkBufferSizeProc(object obj)
 		{
 			bool flag = (bool) obj;
+			IBufferControlEventListener listener = mBufferListener;
+
+			if (listener == null)
+				return;
 
 			if (flag)
-				mBufferListener.onOverflow();
+				listener.onOverflow();
 			else
-				mBufferListener.onUnderflow();
+				listener.onUnderflow();
 		}
 		
         /// <summary>
-        /// Every call starts a new background thread and fires exactly one event. A size below
-        /// mBufMin gives onUnderflow and a size above mBufMax gives onOverflow. A size inside the
-        /// range also gives onUnderflow, because flag keeps its default of false. With min 100 and
-        /// max 1000, a size of 50 gives underflow, 1500 gives overflow and 500 gives underflow.
+        /// A size outside the range starts a new background thread that fires one event. A size
+        /// below mBufMin gives onUnderflow and a size above mBufMax gives onOverflow. A size inside
+        /// the range fires nothing. With min 100 and max 1000, a size of 50 gives underflow, 1500
+        /// gives overflow and 500 gives no event.
         /// </summary>
         protected void checkBufferSize(int size)
 		{
@@ -276,6 +282,8 @@ namespace com.draderio.lib.transport
 				flag = false;
 			else if (size > mBufMax)
 				flag = true;
+			else
+				return;
 			
 			overflow.Start(flag);
 		}

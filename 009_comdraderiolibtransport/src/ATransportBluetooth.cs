@@ -178,7 +178,7 @@ namespace com.draderio.lib.transport
             int flagTotal = 0;
 			int flagBytes = 0;
 
-			long tiOut = Environment.TickCount;
+			int tiOut = Environment.TickCount;
 
             while (flagTotal < length)
             {
@@ -299,6 +299,14 @@ namespace com.draderio.lib.transport
             }
 
             ATLog.i(TAG, "INFO. Read data ({0})", recv);
+
+            if (recv == 0)
+            {
+                if (getState() != ConnectState.Disconnected)
+                    setState(ConnectState.Disconnected, null);
+
+                return;
+            }
             
             try
             {

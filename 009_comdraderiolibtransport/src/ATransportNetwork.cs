@@ -186,7 +186,7 @@ namespace com.draderio.lib.transport {
             try {
 
                 tmp = data;
-                size = tmp.Length;
+                size = length;
 
                 tmplen = BitConverter.GetBytes((UInt16)size);
 
@@ -195,7 +195,7 @@ namespace com.draderio.lib.transport {
                 Array.Copy(tmplen, 0, buffer, MAX_SESSION, tmplen.Length);
                 if (size > 0) {
 
-                    Array.Copy(tmp, 0, buffer, MAX_HEADER, size);
+                    Array.Copy(tmp, offset, buffer, MAX_HEADER, size);
                 }
 
                 m_Stream.Write(buffer, 0, buffer.Length);
@@ -245,7 +245,7 @@ namespace com.draderio.lib.transport {
 
             int total = 0;
             int ret = 0;
-            long start = Environment.TickCount;
+            int start = Environment.TickCount;
 
             while (total < length) {
 
@@ -331,7 +331,7 @@ namespace com.draderio.lib.transport {
 
             m_nRetryCount = 0;
 
-            if (m_Client == null && m_Stream == null && m_RecvThread == null) {
+            if (m_Client == null && m_Stream == null && m_RecvThread == null && !string.IsNullOrEmpty(error)) {
                 return;
             }
 
@@ -768,6 +768,12 @@ namespace com.draderio.lib.transport {
                         }
 
                         //End of message Listener
+                    }
+
+                    if (nBegin > 0) {
+
+                        Array.Copy(buffer, nBegin, buffer, 0, nCurrent);
+                        Array.Clear(buffer, nCurrent, nTotal - nCurrent);
                     }
 
                 } catch (Exception ex) {

@@ -272,7 +272,7 @@ namespace com.draderio.lib.transport
         {
             int nTotalRead = 0;
             int nRead = 0;
-            long nStartTime = Environment.TickCount;
+            int nStartTime = Environment.TickCount;
             while (nTotalRead < length)
             {
                 nRead = 0;
@@ -285,7 +285,7 @@ namespace com.draderio.lib.transport
                     else
                     {
                         // TickCount wraps roughly every 49.7 days, and the subtraction is done in
-                        // long arithmetic.
+                        // int arithmetic, so the elapsed time stays right across the wrap.
                         if (Environment.TickCount - nStartTime > timeout)
                         {
                             ATLog.e(TAG, "ERROR. read({0}) - Failed to timeout", length);
@@ -366,15 +366,24 @@ namespace com.draderio.lib.transport
 
             mIsCheckingPort = true;
 
-            List<string> ports = GetAvailablePorts(10);
-            // The connection is dropped only when the port name is missing from the scanned list;
-            // a matching name keeps it open.
-            if (ports.Contains(getAddress()) == false)
+            try
             {
-                disconnect();
+                List<string> ports = GetAvailablePorts(10);
+                // The connection is dropped only when the port name is missing from the scanned list;
+                // a matching name keeps it open.
+                if (ports.Contains(getAddress()) == false)
+                {
+                    disconnect();
+                }
             }
-
-            mIsCheckingPort = false;
+            catch (Exception e)
+            {
+                ATLog.e(TAG, "ERROR. Failed to check serial port - [{0}]", e.Message);
+            }
+            finally
+            {
+                mIsCheckingPort = false;
+            }
         }
 
         internal void SetMessage(Message m)
@@ -425,7 +434,7 @@ namespace com.draderio.lib.transport
                 string deviceID = queryObj[@"DeviceID"] as string;
 
 
-                if (klass == null || deviceID == null)
+                if (klass == null || deviceID == null || name == null)
                 {
                     continue;
                 }

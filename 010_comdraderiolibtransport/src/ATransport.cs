@@ -213,7 +213,8 @@ namespace com.draderio.lib.transport
             // The state is stored even when no listener is set, so getState stays current.
             mState = state;
 
-            if (mStateListener == null)
+            IConnectStateEventListener listener = mStateListener;
+            if (listener == null)
             {
                 return;
             }
@@ -223,14 +224,14 @@ namespace com.draderio.lib.transport
             Object data = new Object[] { state, objs };
             // The listener runs on a thread-pool thread so the caller that changed the state is
             // never blocked by it. Pool items may run out of order, so two quick changes can reach
-            // the listener in the reverse order. The listener field is read when the item runs,
-            // not when it is queued.
+            // the listener in the reverse order. The listener field is read when the item is queued,
+            // not when it runs.
             ThreadPool.QueueUserWorkItem(new WaitCallback((Object param) =>
             {
                 Object[] args = (Object[])param;
                 com.draderio.lib.transport.types.ConnectState newState = (com.draderio.lib.transport.types.ConnectState)args[0];
                 Object newObjs = args[1];
-                mStateListener.onStateChanged(newState, newObjs);
+                listener.onStateChanged(newState, newObjs);
             }), data);
         }
 
@@ -268,6 +269,10 @@ namespace com.draderio.lib.transport
             else if (size > mBufMax)
             {
                 isOverFlow = true;
+            }
+            else
+            {
+                return;
             }
 
             thread.Start(isOverFlow);

@@ -29,11 +29,11 @@ namespace tests
         }
 
         // The test plays the reader: it answers the LOGIN, then speaks session-framed data.
-        static (ATransportNetwork, StateLog, TcpClient) Connect(string reply)
+        static (ATransportNetwork, StateLog, TcpClient) Connect(string reply, bool reconnect = false)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            var transport = new ATransportNetwork(DeviceType.AT388, "test", "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, false);
+            var transport = new ATransportNetwork(DeviceType.AT388, "test", "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, reconnect);
             var log = new StateLog();
             transport.setStateListener(log);
             transport.connect();
@@ -73,6 +73,17 @@ namespace tests
             transport.disconnect();
             Assert.True(log.States.WaitFor(ConnectState.Disconnected));
             peer.Close();
+        }
+
+        [Fact]
+        public void NetworkTransportDisconnectCancelsThePendingReconnect()
+        {
+            var (transport, log, peer) = Connect("HTTP/1.1 200 OK\r\nSESSION:A1B2C3D4E5F6\r\n", true);
+            Assert.True(log.States.WaitFor(ConnectState.Connected));
+            peer.Close(); // the link drops and a reconnect is planned
+            Thread.Sleep(500);
+            transport.disconnect();
+            Assert.Equal(ConnectState.Disconnected, transport.getState());
         }
 
         [Fact]

@@ -239,7 +239,7 @@ namespace com.draderio.lib.transport
 			try
             {
 				body	= data;
-				size	= body.Length;
+				size	= length;
 				fields	= BitConverter.GetBytes((UInt16)size);
 				packet	= new byte[(MAX_HEADER + size)];
 
@@ -248,7 +248,7 @@ namespace com.draderio.lib.transport
 
 				if(size > 0)
                 {
-					Array.Copy(body, 0, packet, MAX_HEADER, size);
+					Array.Copy(body, offset, packet, MAX_HEADER, size);
 				}
 
 				m_Stream.Write(packet, 0, packet.Length);
@@ -308,7 +308,7 @@ namespace com.draderio.lib.transport
 		{
 			Int32 read	= 0;
 			Int32 count	= 0;
-			Int64 start	= Environment.TickCount;
+			Int32 start	= Environment.TickCount;
 
 			while (read < length)
 			{
@@ -371,7 +371,7 @@ namespace com.draderio.lib.transport
 		{
 			m_nRetryCount = 0;
 
-			if (null == m_Client && null == m_Stream && null == m_RecvThread)
+			if (null == m_Client && null == m_Stream && null == m_RecvThread && !String.IsNullOrEmpty(error))
 				return;
 
 			NetworkStream stream = Interlocked.Exchange(ref m_Stream, null);

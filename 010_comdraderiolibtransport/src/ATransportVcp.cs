@@ -277,7 +277,7 @@ namespace com.draderio.lib.transport
 
             // TickCount wraps about every 24.9 days. The subtraction still gives the correct
             // elapsed time across one wrap.
-            long time = Environment.TickCount;
+            int time = Environment.TickCount;
 
             while (read < length)
             {
@@ -382,14 +382,23 @@ namespace com.draderio.lib.transport
             }
             mIsCheckingPort = true;
 
-            // Waits 10 milliseconds, then asks WMI whether this port is still enumerated, and
-            // drops the link if it is not.
-            if (!GetAvailablePorts(10).Contains(this.getAddress()))
+            try
             {
-                disconnect();
+                // Waits 10 milliseconds, then asks WMI whether this port is still enumerated, and
+                // drops the link if it is not.
+                if (!GetAvailablePorts(10).Contains(this.getAddress()))
+                {
+                    disconnect();
+                }
             }
-
-            mIsCheckingPort = false;
+            catch (Exception e)
+            {
+                ATLog.e(TAG, "ERROR. Failed to check serial port - [{0}]", e.Message);
+            }
+            finally
+            {
+                mIsCheckingPort = false;
+            }
         }
 
         private List<String> GetAvailablePorts(int WaitForRefresh)
@@ -415,7 +424,7 @@ namespace com.draderio.lib.transport
                 string teDeId = tobM["DeviceID"] as string;
 
                 // The GUID is the Windows Ports (COM and LPT) device setup class.
-                if (teStrClass != null && teDeId != null
+                if (teStrClass != null && teDeId != null && teStrName != null
                     && string.Equals(teStrClass, "{4d36e978-e325-11ce-bfc1-08002be10318}", StringComparison.InvariantCulture))
                 {
                     string[] idArray = teDeId.Split('&');

@@ -358,7 +358,7 @@ namespace com.draderio.lib.util.collections {
 				
 				// Unwraps tail past the array end so the loop can run from position across the
 				// wrap point.
-				int end = (mFront < mTail) ? mTail : mTail + mData.Length;
+				int end = (mFront < mTail || position % mData.Length <= mTail) ? mTail : mTail + mData.Length;
 				int sub = 0;
 				
 				position = position % mData.Length;

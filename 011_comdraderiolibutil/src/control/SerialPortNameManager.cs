@@ -246,9 +246,29 @@ namespace com.draderio.lib.util.control {
 			
 			// WinForms controls may only be changed on their owning thread, so the call is
 			// marshalled back with Invoke.
+			if(combo.IsDisposed) {
+				
+				return;
+				
+			}
+			
 			if(combo.InvokeRequired) {
 				
-				combo.Invoke(new AysncEndFillSerialInvokeHandler(AsyncEndFillSerialProc), ports, combo);
+				try {
+					
+					combo.Invoke(new AysncEndFillSerialInvokeHandler(AsyncEndFillSerialProc), ports, combo);
+					
+				}
+				catch(ObjectDisposedException) {
+					
+					ATLog.i(TAG, LEVEL, "INFO. AsyncEndFillSerialProc() - Combo box closed");
+					
+				}
+				catch(InvalidOperationException) {
+					
+					ATLog.i(TAG, LEVEL, "INFO. AsyncEndFillSerialProc() - Combo box handle unavailable");
+					
+				}
 				
 				return;
 				

@@ -226,7 +226,14 @@ namespace com.draderio.lib.util.wifi
                 {
                     string strMsg = Encoding.UTF8.GetString( bytes ); 
                     ATLog.i( TAG, ATLog.L2, "RECV. {0}\r\n{1}", endPoint, strMsg );           
-                    this.Receive( this, new ReceiveEventArgs( strMsg, endPoint ) );
+                    try
+                    {
+                        this.Receive( this, new ReceiveEventArgs( strMsg, endPoint ) );
+                    }
+                    catch ( Exception ex )
+                    {
+                        ATLog.e( TAG, ex, "ERROR. EndReceive() - Receive handler failed" );
+                    }
                 }
 
             } 

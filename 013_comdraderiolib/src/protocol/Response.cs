@@ -65,7 +65,7 @@ namespace com.draderio.lib.protocol
         public sealed override string ToString()
         {
             // The X4 format prints the enum's numeric value as four hex digits, for example 5003.
-            return string.Format("{0:X4}, [{1}]", mCode, util.diagnotics.Dump.dump(mData));
+            return string.Format("{0:X4}, [{1}]", (int)mCode, util.diagnotics.Dump.dump(mData));
         }
 
         public static types.ResultCode getResultCode(byte[] data)

@@ -62,20 +62,20 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
             // The bank is decimal while the offset and length are hex. For example bank 3, offset
             // 16, length 4 is sent as "3,10,4".
-            byte[] parameter = BitConvert.toBytes(string.Format("{0},{1:x},{2:x}", (object)bank, (object)offset, (object)length));
+            byte[] parameter = BitConvert.toBytes(string.Format("{0},{1:x},{2:x}", bank, offset, length));
             Response response = getProtocol().send(97, 114, parameter, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. readMemory({0}, {1}, {2}) - Failed to send action [{3}]", new object[4]
                 {
-                    (object) bank,
-                    (object) offset,
-                    (object) length,
-                    (object) response.getCode().toString()
+                    bank,
+                    offset,
+                    length,
+                    response.getCode().toString()
                 });
                 return response.getCode();
             }
-            ATLog.i(TAG, LEVEL, "INFO. readMemory({0}, {1}, {2})", (object)bank, (object)offset, (object)length);
+            ATLog.i(TAG, LEVEL, "INFO. readMemory({0}, {1}, {2})", bank, offset, length);
             return 0;
         }
 
@@ -87,10 +87,10 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             {
                 ATLog.e(TAG, "ERROR. writeMemory({0}, {1}, [{2}]) - Failed to invalid parameter [{3}]", new object[4]
                 {
-                    (object) bank,
-                    (object) offset,
-                    (object) value,
-                    (object) ResultCode.InvalidParameter.toString()
+                    bank,
+                    offset,
+                    value,
+                    ResultCode.InvalidParameter.toString()
                 });
                 return ResultCode.InvalidParameter;
             }
@@ -99,8 +99,8 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             int num1 = (int)Math.Ceiling((double)value.Replace(" ", "").Length / (double)NIBBLE_UNIT);
             // The command parameter is the bank in decimal followed by the offset and word count
             // in hex. Example: bank 1, offset 2, 2 words gives "1,2,2".
-            string str = string.Format("{0},{1:x},{2:x}", (object)bank, (object)offset, (object)num1);
-            value = string.Format("{0:d" + string.Format("{0}", (object)(num1 * NIBBLE_UNIT)) + "}", (object)value).Replace(" ", "");
+            string str = string.Format("{0},{1:x},{2:x}", bank, offset, num1);
+            value = string.Format("{0:d" + string.Format("{0}", num1 * NIBBLE_UNIT) + "}", value).Replace(" ", "");
             // Left-pads with '0' to a whole number of words, so the padding goes on the most
             // significant end. Example: "ABCDE" becomes "000ABCDE" and is sent as ",000A,BCDE".
             int num2 = value.Length % NIBBLE_UNIT;
@@ -116,14 +116,14 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             {
                 ATLog.e(TAG, "ERROR. writeMemory({0}, {1}, [{2}]) - Failed to send action [{3}]", new object[4]
                 {
-                    (object) bank,
-                    (object) offset,
-                    (object) value,
-                    (object) response.getCode().toString()
+                    bank,
+                    offset,
+                    value,
+                    response.getCode().toString()
                 });
                 return response.getCode();
             }
-            ATLog.i(TAG, LEVEL, "INFO. writeMemory({0}, {1}, [{2}])", (object)bank, (object)offset, (object)value);
+            ATLog.i(TAG, LEVEL, "INFO. writeMemory({0}, {1}, [{2}])", bank, offset, value);
             return 0;
         }
 
@@ -131,37 +131,37 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
             // Both values are written as at least two lower-case hex digits. Example: action 3,
             // mask 192 gives "03,c0".
-            byte[] parameter = BitConvert.toBytes(string.Format("{0:x2},{1:x2}", (object)action, (object)mask));
+            byte[] parameter = BitConvert.toBytes(string.Format("{0:x2},{1:x2}", action, mask));
             Response response = getProtocol().send(97, 108, parameter, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. lock({0:x2}, {1:x2}) - Failed to send action [{2}]", new object[3]
                 {
-                    (object) action,
-                    (object) mask,
-                    (object) response.getCode().toString()
+                    action,
+                    mask,
+                    response.getCode().toString()
                 });
                 return response.getCode();
             }
-            ATLog.i(TAG, LEVEL, "INFO. lock({0:x2}, {1:x2})", (object)action, (object)mask);
+            ATLog.i(TAG, LEVEL, "INFO. lock({0:x2}, {1:x2})", action, mask);
             return 0;
         }
 
         public new ResultCode permaLock(int action, int mask)
         {
-            byte[] parameter = BitConvert.toBytes(string.Format("{0:x2},{1:x2}", (object)action, (object)mask));
+            byte[] parameter = BitConvert.toBytes(string.Format("{0:x2},{1:x2}", action, mask));
             Response response = getProtocol().send(97, 112, parameter, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. permaLock({0:x2}, {1:x2}) - Failed to send action [{2}]", new object[3]
                 {
-                    (object) action,
-                    (object) mask,
-                    (object) response.getCode().toString()
+                    action,
+                    mask,
+                    response.getCode().toString()
                 });
                 return response.getCode();
             }
-            ATLog.i(TAG, LEVEL, "INFO. permaLock({0:x2}, {1:x2})", (object)action, (object)mask);
+            ATLog.i(TAG, LEVEL, "INFO. permaLock({0:x2}, {1:x2})", action, mask);
             return 0;
         }
 
@@ -171,18 +171,18 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             {
                 ATLog.e(TAG, "ERROR. blockWrite({0}, {1}, [{2}]) - Failed to invalid parameter [{3}]", new object[4]
                 {
-                    (object) bank,
-                    (object) offset,
-                    (object) value,
-                    (object) ResultCode.InvalidParameter.toString()
+                    bank,
+                    offset,
+                    value,
+                    ResultCode.InvalidParameter.toString()
                 });
                 return ResultCode.InvalidParameter;
             }
             // The same word packing as writeMemory is used. Example: "1234ABCD" at bank 3, offset
             // 0 becomes "3,0,2,1234,ABCD". Only the command differs.
             int num1 = (int)Math.Ceiling((double)value.Replace(" ", "").Length / (double)NIBBLE_UNIT);
-            string str = string.Format("{0},{1:x},{2:x}", (object)bank, (object)offset, (object)num1);
-            value = string.Format("{0:d" + string.Format("{0}", (object)(num1 * NIBBLE_UNIT)) + "}", (object)value).Replace(" ", "");
+            string str = string.Format("{0},{1:x},{2:x}", bank, offset, num1);
+            value = string.Format("{0:d" + string.Format("{0}", num1 * NIBBLE_UNIT) + "}", value).Replace(" ", "");
             int num2 = value.Length % NIBBLE_UNIT;
             if (num2 != 0)
                 value = StringUtil.padLeft(value, value.Length + (NIBBLE_UNIT - num2), '0');
@@ -194,14 +194,14 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             {
                 ATLog.e(TAG, "ERROR. blockWrite({0}, {1}, [{2}]) - Failed to send action [{3}]", new object[4]
                 {
-                    (object) bank,
-                    (object) offset,
-                    (object) value,
-                    (object) response.getCode().toString()
+                    bank,
+                    offset,
+                    value,
+                    response.getCode().toString()
                 });
                 return response.getCode();
             }
-            ATLog.i(TAG, LEVEL, "INFO. blockWrite({0}, {1}, [{2}])", (object)bank, (object)offset, (object)value);
+            ATLog.i(TAG, LEVEL, "INFO. blockWrite({0}, {1}, [{2}])", bank, offset, value);
             return 0;
         }
 
@@ -209,20 +209,20 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
             // This uses the same bank, offset and length text as readMemory, so offset and length
             // are in word units written in hex.
-            byte[] parameter = BitConvert.toBytes(string.Format("{0},{1:x},{2:x}", (object)bank, (object)offset, (object)length));
+            byte[] parameter = BitConvert.toBytes(string.Format("{0},{1:x},{2:x}", bank, offset, length));
             Response response = getProtocol().send(97, 69, parameter, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. blockErase({0}, {1}, {2}) - Failed to send action [{3}]", new object[4]
                 {
-                    (object) bank,
-                    (object) offset,
-                    (object) length,
-                    (object) response.getCode().toString()
+                    bank,
+                    offset,
+                    length,
+                    response.getCode().toString()
                 });
                 return response.getCode();
             }
-            ATLog.i(TAG, LEVEL, "INFO. blockErase({0}, {1}, {2})", (object)bank, (object)offset, (object)length);
+            ATLog.i(TAG, LEVEL, "INFO. blockErase({0}, {1}, {2})", bank, offset, length);
             return 0;
         }
 
@@ -234,8 +234,8 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             {
                 ATLog.e(TAG, "ERROR. kill([{0}]) - Failed to invalid parameter [{1}]", new object[2]
                 {
-                    (object) password,
-                    (object) ResultCode.InvalidParameter.toString()
+                    password,
+                    ResultCode.InvalidParameter.toString()
                 });
                 return ResultCode.InvalidParameter;
             }
@@ -247,7 +247,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             {
                 ATLog.e(TAG, "ERROR. kill() - Failed to send action [{0}]", new object[1]
                 {
-                    (object) response.getCode().toString()
+                    response.getCode().toString()
                 });
                 return response.getCode();
             }
@@ -260,7 +260,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             ResultCode code = 0;
             // post does not wait for a response, unlike send. A zero code here only means the stop
             // command was sent. It does not confirm that the running action has ended.
-            if ((code = getProtocol().post(97, 115, (byte[])null)) != 0)
+            if ((code = getProtocol().post(97, 115, null)) != 0)
             {
                 ATLog.e(TAG, "ERROR. stopAction() - Failed to send action [{0}]", new object[1]
                 {

@@ -45,7 +45,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             // Action commands report failure as a returned ResultCode instead of throwing, and
             // they use a fixed one-second wait. A zero result only means the module accepted the
             // command. Results arrive later through PumpEvent.
-            Response response = getProtocol().send(97, 102, null, 1000);
+            Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_INVENTORY, null, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. inventory() - Failed to send action [{0}]", new object[1]
@@ -63,7 +63,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             // The bank is decimal while the offset and length are hex. For example bank 3, offset
             // 16, length 4 is sent as "3,10,4".
             byte[] parameter = BitConvert.toBytes(string.Format("{0},{1:x},{2:x}", bank, offset, length));
-            Response response = getProtocol().send(97, 114, parameter, 1000);
+            Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_READ_MEMORY, parameter, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. readMemory({0}, {1}, {2}) - Failed to send action [{3}]", new object[4]
@@ -111,7 +111,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             for (int index = 0; index < num1; ++index)
                 str = str + "," + value.Substring(index * NIBBLE_UNIT, NIBBLE_UNIT);
             byte[] parameter = BitConvert.toBytes(str);
-            Response response = getProtocol().send(97, 119, parameter, 1000);
+            Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_WRITE_MEMORY, parameter, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. writeMemory({0}, {1}, [{2}]) - Failed to send action [{3}]", new object[4]
@@ -132,7 +132,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             // Both values are written as at least two lower-case hex digits. Example: action 3,
             // mask 192 gives "03,c0".
             byte[] parameter = BitConvert.toBytes(string.Format("{0:x2},{1:x2}", action, mask));
-            Response response = getProtocol().send(97, 108, parameter, 1000);
+            Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_LOCK, parameter, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. lock({0:x2}, {1:x2}) - Failed to send action [{2}]", new object[3]
@@ -150,7 +150,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         public new ResultCode permaLock(int action, int mask)
         {
             byte[] parameter = BitConvert.toBytes(string.Format("{0:x2},{1:x2}", action, mask));
-            Response response = getProtocol().send(97, 112, parameter, 1000);
+            Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_PERMA_LOCK, parameter, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. permaLock({0:x2}, {1:x2}) - Failed to send action [{2}]", new object[3]
@@ -189,7 +189,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             for (int index = 0; index < num1; ++index)
                 str = str + "," + value.Substring(index * NIBBLE_UNIT, NIBBLE_UNIT);
             byte[] parameter = BitConvert.toBytes(str);
-            Response response = getProtocol().send(97, 87, parameter, 1000);
+            Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_BLOCK_WRITE, parameter, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. blockWrite({0}, {1}, [{2}]) - Failed to send action [{3}]", new object[4]
@@ -210,7 +210,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             // This uses the same bank, offset and length text as readMemory, so offset and length
             // are in word units written in hex.
             byte[] parameter = BitConvert.toBytes(string.Format("{0},{1:x},{2:x}", bank, offset, length));
-            Response response = getProtocol().send(97, 69, parameter, 1000);
+            Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_BLOCK_ERASE, parameter, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. blockErase({0}, {1}, {2}) - Failed to send action [{3}]", new object[4]
@@ -242,7 +242,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             // The password text is sent as given, with no length or hex check. It is not written
             // to the logs.
             byte[] parameter = BitConvert.toBytes(password);
-            Response response = getProtocol().send(97, 107, parameter, 1000);
+            Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_KILL, parameter, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. kill() - Failed to send action [{0}]", new object[1]
@@ -260,7 +260,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             ResultCode code = 0;
             // post does not wait for a response, unlike send. A zero code here only means the stop
             // command was sent. It does not confirm that the running action has ended.
-            if ((code = getProtocol().post(97, 115, null)) != 0)
+            if ((code = getProtocol().post(Constant.CMD_ACTION, Constant.ACT_STOP_OPERATION, null)) != 0)
             {
                 ATLog.e(TAG, "ERROR. stopAction() - Failed to send action [{0}]", new object[1]
                 {
@@ -284,7 +284,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             string value = "";
-            Response response = getProtocol().send(114, 86, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_RFID_VERSION, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getRfidVersion() - Failed to response [{0}]", response.getCode());
@@ -299,7 +299,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 99, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_CONTINUOUS_MODE, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setContinuousMode() - Failed to response [{0}]", response.getCode());
@@ -316,7 +316,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             // Integer settings are handed to BitConvert.toBytes. The request and reply share the
             // same command letter, with one prefix for reads and another for writes.
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 99, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_CONTINUOUS_MODE, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setContinuousMode({0}) - Failed to response [{1}]", value, response.getCode());
@@ -329,7 +329,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 108, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_LIMIT_TAG_COUNT, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getLimitTagCount() - Failed to response [{0}]", response.getCode());
@@ -344,7 +344,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 108, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_LIMIT_TAG_COUNT, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setLimitTagCount({0}) - Failed to response [{1}]", value, response.getCode());
@@ -357,7 +357,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 112, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_POWER_GAIN, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getPowerGain() - Failed to response [{0}]", response.getCode());
@@ -372,7 +372,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 112, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_POWER_GAIN, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setPowerGain({0}) - Failed to response [{1}]", value, response.getCode());
@@ -384,7 +384,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         public new KeyValuePair<int, int> getPowerGainRange()
         {
 
-            Response response = getProtocol().send(114, 97, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_POWER_GAIN_RANGE, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getPowerGainRange() - Failed to response [{0}]", response.getCode());
@@ -415,7 +415,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 105, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_OPERATION_TIME, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getOperationTime() - Failed to response [{0}]", response.getCode());
@@ -431,7 +431,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 105, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_OPERATION_TIME, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setOperationTime({0}) - Failed to response [{1}]", value, response.getCode());
@@ -444,7 +444,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 50, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_INVENTORY_TIME, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getInventoryTime() - Failed to response [{0}]", response.getCode());
@@ -460,7 +460,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 50, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_INVENTORY_TIME, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setInventoryTime({0}) - Failed to response [{1}]", value, response.getCode());
@@ -473,7 +473,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 48, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_IDLE_TIME, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getIdleTime() - Failed to response [{0}]", response.getCode());
@@ -489,7 +489,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 48, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_IDLE_TIME, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setIdleTime({0}) - Failed to response [{1}]", value, response.getCode());
@@ -516,7 +516,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             string value = "";
-            Response response = getProtocol().send(114, 119, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_ACCESS_PASSWORD, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getAccessPassword() - Failed to response [{0}]", response.getCode());
@@ -532,7 +532,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 119, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_ACCESS_PASSWORD, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setAccessPassword() - Failed to response [{0}]", response.getCode());
@@ -545,7 +545,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 103, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_REGION, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getRegion() - Failed to response [{0}]", response.getCode());
@@ -561,7 +561,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 103, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_REGION, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setRegion({0}) - Failed to response [{1}]", value, response.getCode());
@@ -574,7 +574,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 115, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_INVENTORY_SESSION, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getSessionType() - Failed to response [{0}]", response.getCode());
@@ -590,7 +590,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 115, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_INVENTORY_SESSION, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setSessionType({0}) - Failed to response [{1}]", value, response.getCode());
@@ -603,7 +603,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 102, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_SESSION_FLAG, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getSessionFalg() - Failed to response [{0}]", response.getCode());
@@ -619,7 +619,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 102, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_SESSION_FLAG, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setSessionFlag({0}) - Failed to response [{1}]", value, response.getCode());
@@ -637,7 +637,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
 
             byte[] _params = BitConvert.toBytes(index);
             int value = 0;
-            Response response = getProtocol().send(114, 84, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_MASK_TARGET, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getMask6cTarget({0}) - Failed to response [{1}]", index, response.getCode());
@@ -671,7 +671,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
 
             // Indexed mask settings are sent as "index,value" in decimal.
             byte[] _params = BitConvert.toBytes(string.Format("{0},{1}", index, value));
-            Response response = getProtocol().send(119, 84, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_MASK_TARGET, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setMask6cTarget({0}, {1}) - Failed to response [{2}]", index, value, response.getCode());
@@ -685,7 +685,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
 
             byte[] _params = BitConvert.toBytes(index);
             int value = 0;
-            Response response = getProtocol().send(114, 65, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_MASK_ACTION, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getMask6cAction({0}) - Failed to response [{1}]", index, response.getCode());
@@ -715,7 +715,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(string.Format("{0},{1}", index, value));
-            Response response = getProtocol().send(119, 65, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_MASK_ACTION, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setMask6cAction({0}, {1}) - Failed to response [{2}]", index, value, response.getCode());
@@ -729,7 +729,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
 
             byte[] _params = BitConvert.toBytes(index);
             int value = 0;
-            Response response = getProtocol().send(114, 66, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_MASK_BANK, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getMask6cBank({0}) - Failed to response [{1}]", index, response.getCode());
@@ -760,7 +760,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(string.Format("{0},{1}", index, value));
-            Response response = getProtocol().send(119, 66, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_MASK_BANK, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setMask6cBank({0}, {1}) - Failed to response [{2}]", index, value, response.getCode());
@@ -774,7 +774,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
 
             byte[] _params = BitConvert.toBytes(index);
             int value = 0;
-            Response response = getProtocol().send(114, 79, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_MASK_OFFSET, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getMask6cOffset({0}) - Failed to response [{1}]", index, response.getCode());
@@ -804,7 +804,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(string.Format("{0},{1}", index, value));
-            Response response = getProtocol().send(119, 79, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_MASK_OFFSET, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setMask6cOffset({0}, {1}) - Failed to response [{2}]", index, value, response.getCode());
@@ -818,7 +818,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
 
             byte[] _params = BitConvert.toBytes(index);
             KeyValuePair<string, int> value;
-            Response response = getProtocol().send(114, 77, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_MASK, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getMask6cPattern({0}) - Failed to response [{1}]", index, response.getCode());
@@ -854,7 +854,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             // The pattern is inserted into the comma-separated text as it is. A pattern that
             // contains a comma would change the number of fields the module sees.
             byte[] _params = BitConvert.toBytes(string.Format("{0},{1},{2}", index, pattern, length));
-            Response response = getProtocol().send(119, 77, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_MASK, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setMask6cPattern({0}, [{1}], {2}) - Failed to response [{3}]", index, pattern, length, response.getCode());
@@ -868,7 +868,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
 
             byte[] _params = BitConvert.toBytes(index);
             int value = 0;
-            Response response = getProtocol().send(114, 69, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_MASK_USERD, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getMask6cUsed({0}) - Failed to response [{1}]", index, response.getCode());
@@ -898,7 +898,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(string.Format("{0},{1}", index, value));
-            Response response = getProtocol().send(119, 69, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_MASK_USERD, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setMask6cUsed({0}, {1}) - Failed to response [{2}]", index, value, response.getCode());
@@ -911,7 +911,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 85, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_SELECTION_FLAG, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getSelectFalg() - Failed to response [{0}]", response.getCode());
@@ -926,7 +926,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 85, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_SELECTION_FLAG, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setSelectFlag({0}) - Failed to response [{1}]", value, response.getCode());
@@ -938,7 +938,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         public new int getReportMode()
         {
 
-            Response response = getProtocol().send(114, 109, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_REPORT_MODE, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getReportMode() - Failed to response [{0}]", response.getCode());
@@ -952,7 +952,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 109, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_REPORT_MODE, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setReportMode({0}) - Failed to response [{1}]", value, response.getCode());
@@ -965,7 +965,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 71, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_ALGORITHM, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getAlgorithm() - Failed to response [{0}]", response.getCode());
@@ -981,7 +981,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 71, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_ALGORITHM, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setAlgorithm({0}) - Failed to response [{1}]", value, response.getCode());
@@ -994,7 +994,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 81, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_START_Q, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getStartQ() - Failed to response [{0}]", response.getCode());
@@ -1010,7 +1010,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 81, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_START_Q, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setStartQ({0}) - Failed to response [{1}]", value, response.getCode());
@@ -1023,7 +1023,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 78, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_MIN_Q, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getMinQ() - Failed to response [{0}]", response.getCode());
@@ -1039,7 +1039,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 78, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_MIN_Q, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setMinQ({0}) - Failed to response [{1}]", value, response.getCode());
@@ -1052,7 +1052,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 88, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_MAX_Q, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getMaxQ() - Failed to response [{0}]", response.getCode());
@@ -1068,7 +1068,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 88, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_MAX_Q, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setMaxQ({0}) - Failed to response [{1}]", value, response.getCode());
@@ -1083,7 +1083,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             // Clear and save use the same setting with a boolean argument: false clears and true
             // saves.
             byte[] _params = BitConvert.toBytes(false);
-            Response response = getProtocol().send(119, 100, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_EPC_MASK, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. clearEpcMask() - Failed to response [{0}]", response.getCode());
@@ -1096,7 +1096,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(true);
-            Response response = getProtocol().send(119, 100, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_EPC_MASK, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. saveEpcMask() - Failed to response [{0}]", response.getCode());
@@ -1109,7 +1109,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 68, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_EPC_MASK_DATA, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getEpcMaskCount() - Failed to response [{0}]", response.getCode());
@@ -1124,7 +1124,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 117, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_EPC_MASK_MODE, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getEpcMaskMatchMode() - Failed to response [{0}]", response.getCode());
@@ -1139,7 +1139,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 117, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_EPC_MASK_MODE, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setEpcMaskMatchMode({0}) - Failed to response [{1}]", value, response.getCode());
@@ -1166,7 +1166,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             // The pattern is inserted as it is, with no length or hex check against the length
             // argument.
             byte[] _params = BitConvert.toBytes(string.Format("{0},{1},{2}", offset, length, pattern));
-            Response response = getProtocol().send(119, 68, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_EPC_MASK_DATA, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. addEpcMask({0}, {1}, [{2}]) - Failed to response [{3}]", offset, length, pattern, response.getCode());
@@ -1180,7 +1180,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
 
             byte[] _params = BitConvert.toBytes(index);
             List<Object> value = null;
-            Response response = getProtocol().send(114, 100, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_EPC_MASK, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getEpcMask({0}) - Failed to response [{1}]", index, response.getCode());
@@ -1221,7 +1221,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 56, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_REPORT_RSSI, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getReportRssi() - Failed to response [{0}]", response.getCode());
@@ -1240,7 +1240,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(value);
-            Response response = getProtocol().send(119, 56, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_REPORT_RSSI, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setReportRssi({0}) - Failed to response [{1}]", value, response.getCode());
@@ -1257,7 +1257,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             long value = 0L;
-            Response response = getProtocol().send(114, 76, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_LBT, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getFreqTable() - Failed to response [{0}]", response.getCode());
@@ -1276,7 +1276,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             // This is written as at least 13 upper-case hex digits. For example 0x1F becomes
             // "000000000001F". Values above 13 digits produce longer text.
             byte[] _params = BitConvert.toBytes(string.Format("{0:X13}", value));
-            Response response = getProtocol().send(119, 76, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_LBT, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setFreqTable({0:X13}) - Failed to response [{1}]", value, response.getCode());
@@ -1289,7 +1289,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             long value = 0L;
-            Response response = getProtocol().send(114, 57, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_LBT_MASK, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getFreqTableMask() - Failed to response [{0}]", response.getCode());
@@ -1306,7 +1306,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             byte[] _params = BitConvert.toBytes(index);
             int value = 0;
 
-            Response response = getProtocol().send(114, 70, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_LBT_FREQUENCY, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getFreqValue({0}) - Failed to response [{1}]", index, response.getCode());
@@ -1335,7 +1335,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 52, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_CURRENT_PROFILE, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getCurrentLinkProfile() - Failed to response [{0}]", response.getCode());
@@ -1350,7 +1350,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(index);
-            Response response = getProtocol().send(119, 52, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_CURRENT_PROFILE, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setCurrentLinkProfile({0}) - Failed to response [{1}]", index, response.getCode());
@@ -1363,7 +1363,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 53, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_DEFAULT_PROFILE, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getDefaultLinkProfile() - Failed to response [{0}]", response.getCode());
@@ -1378,7 +1378,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(index);
-            Response response = getProtocol().send(119, 53, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_DEFAULT_PROFILE, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setDefaultLinkProfile({0}) - Failed to response [{1}]", index, response.getCode());
@@ -1391,7 +1391,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             int value = 0;
-            Response response = getProtocol().send(114, 54, null, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_CW_DELAY, null, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. getCwDelay() - Failed to response [{0}]", response.getCode());
@@ -1406,7 +1406,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
         {
 
             byte[] _params = BitConvert.toBytes(time);
-            Response response = getProtocol().send(119, 54, _params, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_CW_DELAY, _params, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setCwDelay({0}) - Failed to response [{1}]", time, response.getCode());

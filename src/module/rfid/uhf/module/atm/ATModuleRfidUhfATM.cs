@@ -96,19 +96,19 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             }
             // The word count rounds up. For example 5 hex characters need 2 words, and 8
             // characters need 2 words. The count is sent in hex, so 16 words appear as "10".
-            int num1 = (int)Math.Ceiling((double)value.Replace(" ", "").Length / (double)NIBBLE_UNIT);
+            int words = (int)Math.Ceiling((double)value.Replace(" ", "").Length / (double)NIBBLE_UNIT);
             // The command parameter is the bank in decimal followed by the offset and word count
             // in hex. Example: bank 1, offset 2, 2 words gives "1,2,2".
-            string str = string.Format("{0},{1:x},{2:x}", bank, offset, num1);
-            value = string.Format("{0:d" + string.Format("{0}", num1 * NIBBLE_UNIT) + "}", value).Replace(" ", "");
+            string str = string.Format("{0},{1:x},{2:x}", bank, offset, words);
+            value = string.Format("{0:d" + string.Format("{0}", words * NIBBLE_UNIT) + "}", value).Replace(" ", "");
             // Left-pads with '0' to a whole number of words, so the padding goes on the most
             // significant end. Example: "ABCDE" becomes "000ABCDE" and is sent as ",000A,BCDE".
-            int num2 = value.Length % NIBBLE_UNIT;
-            if (num2 != 0)
-                value = StringUtil.padLeft(value, value.Length + (NIBBLE_UNIT - num2), '0');
+            int remainder = value.Length % NIBBLE_UNIT;
+            if (remainder != 0)
+                value = StringUtil.padLeft(value, value.Length + (NIBBLE_UNIT - remainder), '0');
             // One comma-separated four-character chunk is appended per word. This needs the value
-            // length to be exactly num1 times four, which the padding above ensures.
-            for (int index = 0; index < num1; ++index)
+            // length to be exactly words times four, which the padding above ensures.
+            for (int index = 0; index < words; ++index)
                 str = str + "," + value.Substring(index * NIBBLE_UNIT, NIBBLE_UNIT);
             byte[] parameter = BitConvert.toBytes(str);
             Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_WRITE_MEMORY, parameter, 1000);
@@ -180,13 +180,13 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
             }
             // The same word packing as writeMemory is used. Example: "1234ABCD" at bank 3, offset
             // 0 becomes "3,0,2,1234,ABCD". Only the command differs.
-            int num1 = (int)Math.Ceiling((double)value.Replace(" ", "").Length / (double)NIBBLE_UNIT);
-            string str = string.Format("{0},{1:x},{2:x}", bank, offset, num1);
-            value = string.Format("{0:d" + string.Format("{0}", num1 * NIBBLE_UNIT) + "}", value).Replace(" ", "");
-            int num2 = value.Length % NIBBLE_UNIT;
-            if (num2 != 0)
-                value = StringUtil.padLeft(value, value.Length + (NIBBLE_UNIT - num2), '0');
-            for (int index = 0; index < num1; ++index)
+            int words = (int)Math.Ceiling((double)value.Replace(" ", "").Length / (double)NIBBLE_UNIT);
+            string str = string.Format("{0},{1:x},{2:x}", bank, offset, words);
+            value = string.Format("{0:d" + string.Format("{0}", words * NIBBLE_UNIT) + "}", value).Replace(" ", "");
+            int remainder = value.Length % NIBBLE_UNIT;
+            if (remainder != 0)
+                value = StringUtil.padLeft(value, value.Length + (NIBBLE_UNIT - remainder), '0');
+            for (int index = 0; index < words; ++index)
                 str = str + "," + value.Substring(index * NIBBLE_UNIT, NIBBLE_UNIT);
             byte[] parameter = BitConvert.toBytes(str);
             Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_BLOCK_WRITE, parameter, 1000);
@@ -835,8 +835,8 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
                     ATLog.e(TAG, "ERROR. getMask6cPattern({0}) - Failed to Invalid response Index [{1}]", index, ResultCode.InvalidResponseIndex.toString());
                     throw new ATException(ResultCode.InvalidResponseIndex);
                 }
-                int toInt = Convert.ToInt32(values[2].Trim());
-                value = new KeyValuePair<string, int>(values[1].Trim(), toInt);
+                int length = Convert.ToInt32(values[2].Trim());
+                value = new KeyValuePair<string, int>(values[1].Trim(), length);
             }
             catch (Exception ex)
             {
@@ -1189,22 +1189,22 @@ namespace com.draderio.lib.module.rfid.uhf.module.atm
 
             try
             {
-                String value3 = BitConvert.toString(response.getData());
+                String text = BitConvert.toString(response.getData());
                 // A leading comma in the response is removed before splitting. An empty response
-                // makes value3[0] throw, which surfaces as an invalid-response-parameter
+                // makes text[0] throw, which surfaces as an invalid-response-parameter
                 // exception.
-                if (value3[0] == ',')
+                if (text[0] == ',')
                 {
-                    value3 = value3.Substring(1);
+                    text = text.Substring(1);
                 }
                 // The response is "offset,length,pattern". The list returns two ints followed by
                 // the trimmed pattern string, in that order.
-                String[] values = value3.Split(",".ToCharArray());
-                int num = Convert.ToInt32(values[0].Trim());
-                int num2 = Convert.ToInt32(values[1].Trim());
+                String[] values = text.Split(",".ToCharArray());
+                int offset = Convert.ToInt32(values[0].Trim());
+                int length = Convert.ToInt32(values[1].Trim());
                 value = new List<Object>();
-                value.Add(num);
-                value.Add(num2);
+                value.Add(offset);
+                value.Add(length);
                 value.Add(values[2].Trim());
             }
             catch (Exception ex)

@@ -230,16 +230,16 @@ namespace com.draderio.lib.module.rfid.uhf.atm
         }
 
         /// <summary>
-        /// The mask sent to the module is the lock bits only, and the action is the lock bits OR
-        /// the unlock bits. For example, lock bits 0x0C with unlock bits 0x03 give mask 0x0C and
-        /// action 0x0F.
+        /// The action sent to the module is the lock bits only, and the mask is the lock bits OR
+        /// the unlock bits. For example, lock bits 0x0C with unlock bits 0x03 give action 0x0C and
+        /// mask 0x0F.
         /// </summary>
         sealed public override ResultCode lock6c(Lock6cParam param, string password)
         {
-            int mask = param.getLock();
-            int action = param.getUnlock();
+            int action = param.getLock();
+            int unlock = param.getUnlock();
             // The OR means a bit present in both getLock and getUnlock ends up in both arguments.
-            int maskAction = mask | action;
+            int mask = action | unlock;
             try
             {
                 assertAction();
@@ -260,9 +260,9 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                     ATLog.e(TAG, e, "ERROR. lock6c([{0}], [{1}]) - Failed to set action", param, "****");
                     return mReader.getLastError();
                 }
-                // The arguments are in the order (mask, maskAction), using the values computed
+                // The arguments are in the order (action, mask), using the values computed
                 // above.
-                mReader.setLastError(((ATModuleRfidUhfATM)mModule).Lock(mask, maskAction));
+                mReader.setLastError(((ATModuleRfidUhfATM)mModule).Lock(action, mask));
                 if (mReader.getLastError() != ResultCode.NoError)
                 {
                     ATLog.e(TAG, "ERROR. lock6c([{0}], [{1}]) - Fialed to start lock", param, "****");

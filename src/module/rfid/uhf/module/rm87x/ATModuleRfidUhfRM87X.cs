@@ -53,8 +53,8 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
             // Region 0 is Korea. The select mask offset is 16, as ATRfidUhfRM87X.getSelectMask6c
             // reports it.
             mValues = new Dictionary<byte, int>();
-            mValues[0x70] = MAX_POWER_GAIN;
-            mValues[0x4F] = 16;
+            mValues[Constant.PARAM_POWER_GAIN] = MAX_POWER_GAIN;
+            mValues[Constant.PARAM_MASK_OFFSET] = 16;
             mAccessPassword = "";
             mEpcMasks = new List<List<Object>>();
             mInventoryTagType = 0;
@@ -64,7 +64,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
 
         public ResultCode inventory()
         {
-            Response response = getProtocol().send(97, 102, null, 1000);
+            Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_INVENTORY, null, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. inventory() - Failed to send action [{0}]", response.getCode().toString());
@@ -81,7 +81,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
         public ResultCode readMemory(int bank, int offset, int length, String password)
         {
             byte[] parameter = BitConvert.toBytes(string.Format("{0},{1:x},{2:x2},{3}", bank, offset, length, password));
-            Response response = getProtocol().send(97, 114, parameter, 1000);
+            Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_READ_MEMORY, parameter, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. readMemory({0}, {1}, {2}) - Failed to send action [{3}]", bank, offset, length, response.getCode().toString());
@@ -105,7 +105,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
             int words = (int)Math.Ceiling((double)value.Length / (double)NIBBLE_UNIT);
             value = value.PadLeft(words * NIBBLE_UNIT, '0');
             byte[] parameter = BitConvert.toBytes(string.Format("{0},{1:x},{2:x2},{3},{4}", bank, offset, words, password, value));
-            Response response = getProtocol().send(97, 119, parameter, 1000);
+            Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_WRITE_MEMORY, parameter, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. writeMemory({0}, {1}, [{2}]) - Failed to send action [{3}]", bank, offset, value, response.getCode().toString());
@@ -123,7 +123,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
         public ResultCode Lock(int action, int mask, String password)
         {
             byte[] parameter = BitConvert.toBytes(string.Format("{0:x2},{1:x2},{2}", action, mask, password));
-            Response response = getProtocol().send(97, 108, parameter, 1000);
+            Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_LOCK, parameter, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. lock({0:x2}, {1:x2}) - Failed to send action [{2}]", action, mask, response.getCode().toString());
@@ -136,7 +136,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
         public ResultCode permaLock(int action, int mask, String password)
         {
             byte[] parameter = BitConvert.toBytes(string.Format("{0:x2},{1:x2},{2}", action, mask, password));
-            Response response = getProtocol().send(97, 112, parameter, 1000);
+            Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_PERMA_LOCK, parameter, 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. permaLock({0:x2}, {1:x2}) - Failed to send action [{2}]", action, mask, response.getCode().toString());
@@ -157,7 +157,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
                 ATLog.e(TAG, "ERROR. kill() - Failed to invalid parameter [{0}]", ResultCode.InvalidParameter.toString());
                 return ResultCode.InvalidParameter;
             }
-            Response response = getProtocol().send(97, 107, Util.ConvertHexStringToByteArray(password), 1000);
+            Response response = getProtocol().send(Constant.CMD_ACTION, Constant.ACT_KILL, Util.ConvertHexStringToByteArray(password), 1000);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. kill() - Failed to send action [{0}]", response.getCode().toString());
@@ -170,7 +170,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
         public ResultCode stopAction()
         {
             ResultCode code = 0;
-            if ((code = getProtocol().post(97, 115, null)) != 0)
+            if ((code = getProtocol().post(Constant.CMD_ACTION, Constant.ACT_STOP_OPERATION, null)) != 0)
             {
                 ATLog.e(TAG, "ERROR. stopAction() - Failed to send action [{0}]", code.toString());
                 return code;
@@ -203,24 +203,24 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
             return new KeyValuePair<int, int>(MIN_POWER_GAIN, MAX_POWER_GAIN);
         }
 
-        public int getPowerGain() { return getValue(0x70); }
+        public int getPowerGain() { return getValue(Constant.PARAM_POWER_GAIN); }
 
-        public void setPowerGain(int value) { setValue(0x70, BitConvert.toBytes(value), value); }
+        public void setPowerGain(int value) { setValue(Constant.PARAM_POWER_GAIN, BitConvert.toBytes(value), value); }
 
-        public int getContinuousMode() { return readValue(0x63, null); }
+        public int getContinuousMode() { return readValue(Constant.PARAM_CONTINUOUS_MODE, null); }
 
-        public void setContinuousMode(int value) { setValue(0x63, BitConvert.toBytes(value), value); }
+        public void setContinuousMode(int value) { setValue(Constant.PARAM_CONTINUOUS_MODE, BitConvert.toBytes(value), value); }
 
         public GlobalBandType getRegion()
         {
-            return (GlobalBandType)EnumExtension.valueOf(typeof(GlobalBandType), getValue(0x67));
+            return (GlobalBandType)EnumExtension.valueOf(typeof(GlobalBandType), getValue(Constant.PARAM_REGION));
         }
 
-        public void setRegion(int value) { setValue(0x67, BitConvert.toBytes(value), value); }
+        public void setRegion(int value) { setValue(Constant.PARAM_REGION, BitConvert.toBytes(value), value); }
 
         public int getReportRssi()
         {
-            int value = readValue(0x38, null);
+            int value = readValue(Constant.PARAM_REPORT_RSSI, null);
             // As in ATModuleRfidUhfATM, this flag decides whether PumpEvent reads the RSSI.
             mIsReportRssi = value > 0;
             return value;
@@ -228,37 +228,37 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
 
         public void setReportRssi(int value)
         {
-            setValue(0x38, BitConvert.toBytes(value), value);
+            setValue(Constant.PARAM_REPORT_RSSI, BitConvert.toBytes(value), value);
             mIsReportRssi = value > 0;
         }
 
-        public int getOperationTime() { return getValue(0x69); }
+        public int getOperationTime() { return getValue(Constant.PARAM_OPERATION_TIME); }
 
-        public void setOperationTime(int value) { setValue(0x69, BitConvert.toBytes(value), value); }
+        public void setOperationTime(int value) { setValue(Constant.PARAM_OPERATION_TIME, BitConvert.toBytes(value), value); }
 
-        public int getInventoryTime() { return getValue(0x32); }
+        public int getInventoryTime() { return getValue(Constant.PARAM_INVENTORY_TIME); }
 
-        public void setInventoryTime(int value) { setValue(0x32, BitConvert.toBytes(value), value); }
+        public void setInventoryTime(int value) { setValue(Constant.PARAM_INVENTORY_TIME, BitConvert.toBytes(value), value); }
 
-        public int getIdleTime() { return getValue(0x30); }
+        public int getIdleTime() { return getValue(Constant.PARAM_IDLE_TIME); }
 
-        public void setIdleTime(int value) { setValue(0x30, BitConvert.toBytes(value), value); }
+        public void setIdleTime(int value) { setValue(Constant.PARAM_IDLE_TIME, BitConvert.toBytes(value), value); }
 
-        public int getReportMode() { return getValue(0x6D); }
+        public int getReportMode() { return getValue(Constant.PARAM_REPORT_MODE); }
 
-        public void setReportMode(int value) { setValue(0x6D, BitConvert.toBytes(value), value); }
+        public void setReportMode(int value) { setValue(Constant.PARAM_REPORT_MODE, BitConvert.toBytes(value), value); }
 
-        public int getStartQ() { return getValue(0x51); }
+        public int getStartQ() { return getValue(Constant.PARAM_START_Q); }
 
-        public void setStartQ(int value) { setValue(0x51, BitConvert.toBytes(value), value); }
+        public void setStartQ(int value) { setValue(Constant.PARAM_START_Q, BitConvert.toBytes(value), value); }
 
-        public int getMinQ() { return getValue(0x4E); }
+        public int getMinQ() { return getValue(Constant.PARAM_MIN_Q); }
 
-        public void setMinQ(int value) { setValue(0x4E, BitConvert.toBytes(value), value); }
+        public void setMinQ(int value) { setValue(Constant.PARAM_MIN_Q, BitConvert.toBytes(value), value); }
 
-        public int getMaxQ() { return getValue(0x58); }
+        public int getMaxQ() { return getValue(Constant.PARAM_MAX_Q); }
 
-        public void setMaxQ(int value) { setValue(0x58, BitConvert.toBytes(value), value); }
+        public void setMaxQ(int value) { setValue(Constant.PARAM_MAX_Q, BitConvert.toBytes(value), value); }
 
         public String getAccessPassword()
         {
@@ -267,24 +267,24 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
 
         public void setAccessPassword(String value)
         {
-            setValue(0x77, BitConvert.toBytes(value), 0);
+            setValue(Constant.PARAM_ACCESS_PASSWORD, BitConvert.toBytes(value), 0);
             mAccessPassword = value;
         }
 
         /// <summary>
         /// The protocol keeps one flag for tag filtering: any value but 0 reads back as 1.
         /// </summary>
-        public int getSelectFalg() { return readValue(0x55, null); }
+        public int getSelectFalg() { return readValue(Constant.PARAM_SELECTION_FLAG, null); }
 
-        public void setSelectFlag(int value) { setValue(0x55, BitConvert.toBytes(value), value); }
+        public void setSelectFlag(int value) { setValue(Constant.PARAM_SELECTION_FLAG, BitConvert.toBytes(value), value); }
 
-        public int getSessionTarget() { return getValue(0x73); }
+        public int getSessionTarget() { return getValue(Constant.PARAM_INVENTORY_SESSION); }
 
-        public void setSessionTarget(int value) { setValue(0x73, BitConvert.toBytes(value), value); }
+        public void setSessionTarget(int value) { setValue(Constant.PARAM_INVENTORY_SESSION, BitConvert.toBytes(value), value); }
 
-        public int getSessionFalg() { return getValue(0x66); }
+        public int getSessionFalg() { return getValue(Constant.PARAM_SESSION_FLAG); }
 
-        public void setSessionFlag(int value) { setValue(0x66, BitConvert.toBytes(value), value); }
+        public void setSessionFlag(int value) { setValue(Constant.PARAM_SESSION_FLAG, BitConvert.toBytes(value), value); }
 
         public void setSession(int target, int flag)
         {
@@ -296,32 +296,32 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
         /// The protocol holds one select mask (used, bank and pattern) and sends it with the
         /// module's fixed target, action and offset, so the index is sent but not used.
         /// </summary>
-        public int getMask6cUsed(int index) { return readValue(0x45, BitConvert.toBytes(index)); }
+        public int getMask6cUsed(int index) { return readValue(Constant.PARAM_MASK_USERD, BitConvert.toBytes(index)); }
 
-        public void setMask6cUsed(int index, int value) { setValue(0x45, BitConvert.toBytes(string.Format("{0},{1}", index, value)), value); }
+        public void setMask6cUsed(int index, int value) { setValue(Constant.PARAM_MASK_USERD, BitConvert.toBytes(string.Format("{0},{1}", index, value)), value); }
 
-        public int getMask6cBank(int index) { return readValue(0x42, BitConvert.toBytes(index)); }
+        public int getMask6cBank(int index) { return readValue(Constant.PARAM_MASK_BANK, BitConvert.toBytes(index)); }
 
-        public void setMask6cBank(int index, int value) { setValue(0x42, BitConvert.toBytes(string.Format("{0},{1}", index, value)), value); }
+        public void setMask6cBank(int index, int value) { setValue(Constant.PARAM_MASK_BANK, BitConvert.toBytes(string.Format("{0},{1}", index, value)), value); }
 
-        public int getMask6cTarget(int index) { return getValue(0x54); }
+        public int getMask6cTarget(int index) { return getValue(Constant.PARAM_MASK_TARGET); }
 
-        public void setMask6cTarget(int index, int value) { setValue(0x54, BitConvert.toBytes(string.Format("{0},{1}", index, value)), value); }
+        public void setMask6cTarget(int index, int value) { setValue(Constant.PARAM_MASK_TARGET, BitConvert.toBytes(string.Format("{0},{1}", index, value)), value); }
 
-        public int getMask6cAction(int index) { return getValue(0x41); }
+        public int getMask6cAction(int index) { return getValue(Constant.PARAM_MASK_ACTION); }
 
-        public void setMask6cAction(int index, int value) { setValue(0x41, BitConvert.toBytes(string.Format("{0},{1}", index, value)), value); }
+        public void setMask6cAction(int index, int value) { setValue(Constant.PARAM_MASK_ACTION, BitConvert.toBytes(string.Format("{0},{1}", index, value)), value); }
 
-        public int getMask6cOffset(int index) { return getValue(0x4F); }
+        public int getMask6cOffset(int index) { return getValue(Constant.PARAM_MASK_OFFSET); }
 
-        public void setMask6cOffset(int index, int value) { setValue(0x4F, BitConvert.toBytes(string.Format("{0},{1}", index, value)), value); }
+        public void setMask6cOffset(int index, int value) { setValue(Constant.PARAM_MASK_OFFSET, BitConvert.toBytes(string.Format("{0},{1}", index, value)), value); }
 
         /// <summary>
         /// The reply is ",pattern,length"; the protocol reports the length as 8 per hex character.
         /// </summary>
         public KeyValuePair<string, int> getMask6cPattern(int index)
         {
-            String[] values = read(0x4D, BitConvert.toBytes(index));
+            String[] values = read(Constant.PARAM_MASK, BitConvert.toBytes(index));
             try
             {
                 return new KeyValuePair<string, int>(values[1].Trim(), Convert.ToInt32(values[2].Trim()));
@@ -335,7 +335,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
 
         public void setMask6cPattern(int index, String pattern, int length)
         {
-            setValue(0x4D, BitConvert.toBytes(string.Format("{0},{1},{2}", index, pattern, length)), length);
+            setValue(Constant.PARAM_MASK, BitConvert.toBytes(string.Format("{0},{1},{2}", index, pattern, length)), length);
         }
 
         public int getEpcMaskCount()
@@ -343,19 +343,19 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
             return mEpcMasks.Count;
         }
 
-        public int getEpcMaskMatchMode() { return getValue(0x75); }
+        public int getEpcMaskMatchMode() { return getValue(Constant.PARAM_EPC_MASK_MODE); }
 
-        public void setEpcMaskMatchMode(int value) { setValue(0x75, BitConvert.toBytes(value), value); }
+        public void setEpcMaskMatchMode(int value) { setValue(Constant.PARAM_EPC_MASK_MODE, BitConvert.toBytes(value), value); }
 
         public void clearEpcMask()
         {
-            setValue(0x64, BitConvert.toBytes(0), 0);
+            setValue(Constant.PARAM_EPC_MASK, BitConvert.toBytes(0), 0);
             mEpcMasks.Clear();
         }
 
         public void addEpcMask(int offset, int length, String pattern)
         {
-            setValue(0x44, BitConvert.toBytes(string.Format("{0},{1},{2}", offset, length, pattern)), length);
+            setValue(Constant.PARAM_EPC_MASK_DATA, BitConvert.toBytes(string.Format("{0},{1},{2}", offset, length, pattern)), length);
             mEpcMasks.Add(new List<Object> { offset, length, pattern });
         }
 
@@ -372,11 +372,11 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
             return mEpcMasks[index];
         }
 
-        public int getCurrentLinkProfile() { return getValue(0x34); }
+        public int getCurrentLinkProfile() { return getValue(Constant.PARAM_CURRENT_PROFILE); }
 
-        public void setCurrentLinkProfile(int index) { setValue(0x34, BitConvert.toBytes(index), index); }
+        public void setCurrentLinkProfile(int index) { setValue(Constant.PARAM_CURRENT_PROFILE, BitConvert.toBytes(index), index); }
 
-        public int getDefaultLinkProfile() { return getValue(0x35); }
+        public int getDefaultLinkProfile() { return getValue(Constant.PARAM_DEFAULT_PROFILE); }
 
         /// <summary>
         /// The tag type set by setInventoryTagtype (0, 1, 2) in the module's code (0, 2, 4), which
@@ -398,7 +398,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
         /// </summary>
         private void setValue(byte sub, byte[] data, int value)
         {
-            Response response = getProtocol().send(119, sub, data, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_SET_PARAM, sub, data, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. setValue([{0}], {1}) - Failed to response [{2}]", Convert.ToChar(sub), value, response.getCode());
@@ -424,7 +424,7 @@ namespace com.draderio.lib.module.rfid.uhf.module.rm87x
         /// </summary>
         private String[] read(byte sub, byte[] data)
         {
-            Response response = getProtocol().send(114, sub, data, mTimeout);
+            Response response = getProtocol().send(Constant.CMD_GET_PARAM, sub, data, mTimeout);
             if (response.getCode() != 0)
             {
                 ATLog.e(TAG, "ERROR. read([{0}]) - Failed to response [{1}]", Convert.ToChar(sub), response.getCode());

@@ -30,11 +30,11 @@ namespace com.draderio.lib.module.rfid.uhf.parameters
             {
                 string freqName = "";
                 if (mFreq > 1000000000)
-                    freqName = string.Format("{0:F2} GHz", (double)mFreq / (double)1000000000.0);
+                    freqName = string.Format("{0:F2} GHz", (double)mFreq / 1000000000.0);
                 else if (mFreq > 1000000)
-                    freqName = string.Format("{0:F2} MHz", (double)mFreq / (double)1000000.0);
+                    freqName = string.Format("{0:F2} MHz", (double)mFreq / 1000000.0);
                 else if (mFreq > 1000)
-                    freqName = string.Format("{0:F2} KHz", (double)mFreq / (double)1000.0);
+                    freqName = string.Format("{0:F2} KHz", (double)mFreq / 1000.0);
                 else freqName = string.Format("{0:F2} Hz", mFreq);
 
                 return freqName;

@@ -257,7 +257,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
             // The second argument to Lock is the union of the lock and unlock bits, and the first
             // is the lock bits alone. For example, lock = 0x0C and unlock = 0x03 give 0x0F and
             // 0x0C.
-            int memory = lockValue | unlock;
+            int mask = lockValue | unlock;
 
             try
             {
@@ -285,7 +285,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
 
                 // setAction has already switched continuous mode off. On failure the action is
                 // cleared first and then checkError restores the mode.
-                mReader.setLastError(((ATModuleRfidUhfRM87X)mModule).Lock(lockValue, memory, password));
+                mReader.setLastError(((ATModuleRfidUhfRM87X)mModule).Lock(lockValue, mask, password));
 
                 if (mReader.getLastError() != ResultCode.NoError)
                 {
@@ -307,7 +307,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
          */
         public override ResultCode permaLock6c(PermaLock6cParam param, string password)
         {
-            int memory = param.getPermalock();
+            int permalock = param.getPermalock();
 
             try
             {
@@ -333,8 +333,8 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
                 }
 
 
-                // The same permalock bits are passed in both mask positions.
-                mReader.setLastError(((ATModuleRfidUhfRM87X)mModule).permaLock(memory, memory, password));
+                // The same permalock bits are passed as both the action and the mask.
+                mReader.setLastError(((ATModuleRfidUhfRM87X)mModule).permaLock(permalock, permalock, password));
 
                 if (mReader.getLastError() != ResultCode.NoError)
                 {

@@ -2472,7 +2472,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
         public override EpcMaskParam getEpcMask(int index)
         {
             // Does not call assertAction, so it runs even while an operation is in progress.
-            List<object> obj = null;
+            List<object> values = null;
             EpcMaskParam mask;
 
             lock (mModule)
@@ -2480,7 +2480,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
 
                 try
                 {
-                    obj = ((ATModuleRfidUhfRM87X)mModule).getEpcMask(index);
+                    values = ((ATModuleRfidUhfRM87X)mModule).getEpcMask(index);
                 }
                 catch (ATException e)
                 {
@@ -2494,7 +2494,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
 
             // The module's list is read by position as offset, length and pattern, and the casts
             // require exactly those types.
-            mask = new EpcMaskParam((int)obj[0], (int)obj[1], (String) obj[2]);
+            mask = new EpcMaskParam((int)values[0], (int)values[1], (String) values[2]);
             ATLog.i(TAG, LEVEL, "INFO. getEpcMask({0}) - [{1}]", index, mask);
             return mask;
         }

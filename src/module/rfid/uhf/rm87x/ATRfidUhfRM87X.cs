@@ -1561,8 +1561,7 @@ namespace com.draderio.lib.module.rfid.uhf.rm87x
                 // The band comes from the static globalBand field. That field is refreshed by
                 // getGlobalBand and setGlobalBand; this method does not query the module. Any band
                 // without a case leaves channels null and both masks 0.
-                GlobalBandType band = globalBand;
-                switch (band) {
+                switch (globalBand) {
                     case GlobalBandType.NorthAmerica:
                         // totalMask has one bit set for each channel in the chosen table, and
                         // every channel starts out enabled. For example, EU has 4 entries, so 2^4

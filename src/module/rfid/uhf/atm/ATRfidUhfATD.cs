@@ -464,8 +464,8 @@ namespace com.draderio.lib.module.rfid.uhf.atm
                 {
                     try
                     {
-                        var size = ((ATModuleRfidUhfATM)mModule).getPowerGainRange();
-                        mPowerRange = new PowerRange(size.Key, size.Value);
+                        var range = ((ATModuleRfidUhfATM)mModule).getPowerGainRange();
+                        mPowerRange = new PowerRange(range.Key, range.Value);
                     }
                     catch (ATException e)
                     {
@@ -1317,7 +1317,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
         {
             // Read before assertAction, so a null table throws NullReferenceException rather than
             // an ATException.
-            long mask = table.getTable();
+            long tableWord = table.getTable();
 
             assertAction();
 
@@ -1325,7 +1325,7 @@ namespace com.draderio.lib.module.rfid.uhf.atm
             {
                 try
                 {
-                    ((ATModuleRfidUhfATM)mModule).setFreqTable(mask);
+                    ((ATModuleRfidUhfATM)mModule).setFreqTable(tableWord);
                 }
                 catch (ATException e)
                 {

@@ -59,7 +59,7 @@ namespace com.draderio.lib.atx88
                     // The raw notify term from the device is mapped to NotifyTimeType through
                     // EnumExtension.valueOf; a value with no matching member depends on how
                     // valueOf handles it.
-                    result = (NotifyTimeType)(object)EnumExtension.valueOf(typeof(NotifyTimeType), ((ATDeviceATx88)mDevice).getNotifyTerm());
+                    result = (NotifyTimeType)EnumExtension.valueOf(typeof(NotifyTimeType), ((ATDeviceATx88)mDevice).getNotifyTerm());
                 }
                 catch (ATException e)
                 {
@@ -195,7 +195,7 @@ namespace com.draderio.lib.atx88
                     // pass through unchanged.
                     if (getDeviceType() == DeviceType.ATX556)
                     {
-                        result.setMethods((int)NotifyMethod.BEEP, false);
+                        result.setMethods(NotifyMethod.BEEP, false);
                     }
                 }
                 catch (ATException e)

@@ -1109,10 +1109,10 @@ namespace com.draderio.lib.atx88 {
                                 mBatteryState = state;
                                 onBatteryState(mBatteryState, null);
                             }
-                        } catch (ATException exception01) {
-                            mLastError = exception01.getCode();
+                        } catch (ATException e) {
+                            mLastError = e.getCode();
                             checkError();
-                            ATLog.e(TAG, exception01, "ERROR. mBackground.run() - Failed to get battery state [{0}]",
+                            ATLog.e(TAG, e, "ERROR. mBackground.run() - Failed to get battery state [{0}]",
                                 EnumExtension.toString(mLastError));
                             // Only a lost connection or a command timeout ends the session; any
                             // other battery read error is logged and the loop keeps running.

@@ -13,6 +13,7 @@ namespace com.draderio.lib.atx88
     using com.draderio.lib.module.rfid.hf;
     using com.draderio.lib.module.rfid.uhf;
     using com.draderio.lib.module.rfid.uhf.atm;
+    using com.draderio.lib.protocol;
     using com.draderio.lib.reader;
     using com.draderio.lib.reader.events;
     using com.draderio.lib.reader.parameters;
@@ -668,15 +669,15 @@ namespace com.draderio.lib.atx88
         {
             switch (sub)
             {
-                case 0x41:
-                case 0x46:
-                case 0x54:
-                case 0x70:
+                case Constant.EVENT_ACCESS_RESULT:
+                case Constant.EVENT_STORED_TAG_VALUE:
+                case Constant.EVENT_TAG_VALUE:
+                case Constant.EVENT_POWER_GAIN_CHANGED:
                     if (mRfidUhf != null)
                         mRfidUhf.PumpEvent(sub, data);
                     break;
 
-                case 0x43:
+                case Constant.EVENT_BARCODE_VALUE:
                     if (mBarcode != null)
                         mBarcode.PumpEvent(sub, data);
                     break;

@@ -973,7 +973,7 @@ namespace com.draderio.lib.atx88
         {
             // True until the first battery report from this thread. It is reset on each new thread
             // because each connect starts a new BackgroundProc.
-            bool fwChange = true;
+            bool isFirstSend = true;
 
             ATLog.i(TAG, LEVEL, "+++ INFO. BackgroundProc");
 
@@ -999,12 +999,12 @@ namespace com.draderio.lib.atx88
                                 batteryState = device.getBatteryRemains();
                             }
 
-                            // fwChange forces one report on the first successful read after
+                            // isFirstSend forces one report on the first successful read after
                             // connect, so listeners get a battery level even when it equals the
                             // value read in initReader.
-                            if (batteryState != mBatteryState || fwChange)
+                            if (batteryState != mBatteryState || isFirstSend)
                             {
-                                fwChange = false;
+                                isFirstSend = false;
                                 mBatteryState = batteryState;
                                 onBatteryState(mBatteryState, null);
                             }

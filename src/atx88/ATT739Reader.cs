@@ -139,7 +139,7 @@ namespace com.draderio.lib.atx88
 		
 		public bool conn()
 		{
-			((ATransport)m_Transport).setState(ConnectState.Connecting, null);
+			m_Transport.setState(ConnectState.Connecting, null);
 			return true;
 		}
 
@@ -754,7 +754,7 @@ namespace com.draderio.lib.atx88
 					alert = ((ATDeviceATT739)mDevice).getAlertNotify();
 					method = new NotifyMethod(alert);					
 					// Buzzer volume is always reported as off, whatever the device returns.
-					method.setMethods((int) NotifyMethod.BEEP, false);
+					method.setMethods(NotifyMethod.BEEP, false);
 				}
 				catch (ATException e)
 				{

@@ -813,7 +813,7 @@ namespace com.draderio.lib.atx88.device
 					{
 						if (mListener != null)
 						{
-							byte keyCocd = 0;
+							byte keyCode = 0;
 							byte keyState = 0;
 
 							// On ATD200 and ATD205 devices with firmware at ATS_V_4_1_0_9 or
@@ -831,7 +831,7 @@ namespace com.draderio.lib.atx88.device
 									return;
 								}
 
-								keyCocd = data[0];
+								keyCode = data[0];
 								keyState = data[2];
 							}
 							else
@@ -842,14 +842,14 @@ namespace com.draderio.lib.atx88.device
 									return;
 								}
 
-								keyCocd = data[4];
+								keyCode = data[4];
 								keyState = data[6];
 							}
 
 							// Only the ASCII key code '0' with the ASCII state '0' or '1' is
 							// forwarded, for example the 3-byte payload '0',x,'1'. Any other value
 							// is logged and dropped.
-							if (keyCocd != '0' || (keyState != '0' && keyState != '1'))
+							if (keyCode != '0' || (keyState != '0' && keyState != '1'))
 							{
 								ATLog.e(TAG, "invalid data - [{0}]", Dump.dump(data));
 								return;
@@ -857,7 +857,7 @@ namespace com.draderio.lib.atx88.device
 
 							// The raw ASCII bytes are passed on as they are, so listeners receive
 							// 0x30 or 0x31 rather than 0 or 1.
-							mListener.onKeyEvent(keyCocd, keyState);
+							mListener.onKeyEvent(keyCode, keyState);
 						}
 						break;
 					}

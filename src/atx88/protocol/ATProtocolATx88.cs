@@ -409,7 +409,7 @@ namespace com.draderio.lib.atx88.protocol
                 return next + ATProtocolATx88.PACK_SUFFIX.Length;
             }
 
-            if ((packet = findPacket(0x61, sub)) != null)
+            if ((packet = findPacket(Constant.CMD_ACTION, sub)) != null)
             {
                 packet.setResponse(data_target);
             }
@@ -491,7 +491,7 @@ namespace com.draderio.lib.atx88.protocol
             }
 
             // Debug replies are matched to requests sent with command 'd'.
-            int target = 0x64;
+            int target = Constant.CMD_DEBUG;
             if ((packet = findPacket(target, sub)) == null)
             {
                 ATLog.e(TAG, "ERROR. parseDebug({0}, [{1}]) - Failed to find sub command", pos, Convert.ToChar(sub));

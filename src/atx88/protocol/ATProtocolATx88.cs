@@ -415,7 +415,7 @@ namespace com.draderio.lib.atx88.protocol
             }
             if (mListener != null)
             {
-                mListener.onEvent((int)ProtocolEvents.PROTOCOL_ACTION_STOPPED, sub, data_target);
+                mListener.onEvent(ProtocolEvents.PROTOCOL_ACTION_STOPPED, sub, data_target);
             }
 
             ATLog.i(TAG, ATProtocol.LEVEL_L4, "INFO. parseAction({0}, [{1}]) - [{2}]", pos, Convert.ToChar(sub), next + ATProtocolATx88.PACK_SUFFIX.Length);
@@ -467,7 +467,7 @@ namespace com.draderio.lib.atx88.protocol
 
             if (mListener != null)
             {
-                mListener.onEvent((int)ProtocolEvents.PROTOCOL_EVENTS, sub, data_target);
+                mListener.onEvent(ProtocolEvents.PROTOCOL_EVENTS, sub, data_target);
             }
 
             return next + ATProtocolATx88.PACK_SUFFIX.Length;

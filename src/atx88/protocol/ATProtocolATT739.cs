@@ -1111,7 +1111,7 @@ namespace com.draderio.lib.atx88.protocol
         private int parseParam(int pos, int cmd, int sub)
         {
             int subCmd = 0;
-            int prefix = -1;                // suffix에 대한 위치
+            int suffix = -1;                // suffix에 대한 위치
             int pos2 = 0;
             byte[] res = null;
             Packet pk = null;
@@ -1129,7 +1129,7 @@ namespace com.draderio.lib.atx88.protocol
                 pos2 = pos;
             }
 
-            if ((prefix = mRecvData.findPattern(pos2, PACK_SUFFIX)) < 0)
+            if ((suffix = mRecvData.findPattern(pos2, PACK_SUFFIX)) < 0)
             {
                 ATLog.e(TAG, "ERROR. parseParam({0}, [{1}], [{2}]) - Failed to find suffix",
                     pos, Convert.ToChar(cmd), Convert.ToChar(sub));
@@ -1140,7 +1140,7 @@ namespace com.draderio.lib.atx88.protocol
 
             // A reply shorter than the four-character result code is treated as incomplete. It is
             // left in the queue instead of being consumed.
-            if (mRecvData.getSize(pos, prefix) < RES_CODE_LENGTH)
+            if (mRecvData.getSize(pos, suffix) < RES_CODE_LENGTH)
             {
                 ATLog.e(TAG, "ERROR. parseParam({0}, [{1}], [{2}]) - Not enough receive packet length",
                     pos, Convert.ToChar(cmd), Convert.ToChar(sub));
@@ -1159,30 +1159,30 @@ namespace com.draderio.lib.atx88.protocol
 
                 // No request is waiting for this reply, so the packet is consumed and dropped
                 // rather than left blocking the queue.
-                return prefix + PACK_SUFFIX.Length;
+                return suffix + PACK_SUFFIX.Length;
             }
-            if ((res = mRecvData.peek(pos, prefix)) == null)
+            if ((res = mRecvData.peek(pos, suffix)) == null)
             {
                 ATLog.e(TAG, "ERROR. parseParam({0}, [{1}], [{2}]) - Failed to find suffix",
                     pos, Convert.ToChar(cmd), Convert.ToChar(sub));
 
-                return prefix + PACK_SUFFIX.Length;
+                return suffix + PACK_SUFFIX.Length;
             }
 
             pk.setResponse(res);
 
-            ATLog.i(TAG, LEVEL_L4, "INFO. parseParam({0}, [{1}], [{2}]) - [{3}]", pos, Convert.ToChar(cmd), Convert.ToChar(sub), prefix + PACK_SUFFIX.Length);
+            ATLog.i(TAG, LEVEL_L4, "INFO. parseParam({0}, [{1}], [{2}]) - [{3}]", pos, Convert.ToChar(cmd), Convert.ToChar(sub), suffix + PACK_SUFFIX.Length);
 
-            return prefix + PACK_SUFFIX.Length;
+            return suffix + PACK_SUFFIX.Length;
         }
 
         private int parseAction(int pos, int sub)
         {
-            int prefix = -1;                // suffix에 대한 위치
+            int suffix = -1;                // suffix에 대한 위치
             byte[] response = null;
             Packet pk = null;
 
-            if ((prefix = mRecvData.findPattern(pos, PACK_SUFFIX)) < 0)
+            if ((suffix = mRecvData.findPattern(pos, PACK_SUFFIX)) < 0)
             {
                 ATLog.i(TAG, LEVEL_L4, "ERROR. parseAction({0}, [{1}]) - Failed to find suffix",
                     pos, Convert.ToChar(sub));
@@ -1190,7 +1190,7 @@ namespace com.draderio.lib.atx88.protocol
                 return 0;
             }
 
-            if (mRecvData.getSize(pos, prefix) < RES_CODE_LENGTH)
+            if (mRecvData.getSize(pos, suffix) < RES_CODE_LENGTH)
             {
                 ATLog.i(TAG, LEVEL_L4, "ERROR. parseAction({0}, [{1}]) - Not enough receive packet length",
                     pos, Convert.ToChar(sub));
@@ -1198,12 +1198,12 @@ namespace com.draderio.lib.atx88.protocol
                 return 0;
             }
 
-            if ((response = mRecvData.peek(pos, prefix)) == null)
+            if ((response = mRecvData.peek(pos, suffix)) == null)
             {
                 ATLog.i(TAG, LEVEL_L4, "ERROR. parseAction({0}, [{1}]) - Failed to find suffix",
                     pos, Convert.ToChar(sub));
 
-                return prefix + PACK_SUFFIX.Length;
+                return suffix + PACK_SUFFIX.Length;
             }
 
             // An action reply is stored on the matching pending request, if there is one. It is
@@ -1220,15 +1220,15 @@ namespace com.draderio.lib.atx88.protocol
 
 
             ATLog.i(TAG, LEVEL_L4, "INFO. parseAction({0}, [{1}]) - [{2}]",
-                pos, Convert.ToChar(sub), prefix + PACK_SUFFIX.Length);
-            return prefix + PACK_SUFFIX.Length;
+                pos, Convert.ToChar(sub), suffix + PACK_SUFFIX.Length);
+            return suffix + PACK_SUFFIX.Length;
         }
 
         //00 = tag Enum : gValue = 0x54 (T)
         //01 = barcode Enum : gValue = 0x43 (C) 
         private int parseEvent(int pos, int sub)
         {
-            int prefix = -1;                // suffix에 대한 위치
+            int suffix = -1;                // suffix에 대한 위치
             byte[] response = null;
 
             // A barcode event ('C') is not ended by CR LF alone, because barcode data may itself
@@ -1236,35 +1236,35 @@ namespace com.draderio.lib.atx88.protocol
             // response starts. The search tries those three in that order.
             if (sub == 0x43)
             {
-                prefix = mRecvData.findPattern(pos, PACK_PREFIX_FOR_BARCODE);
+                suffix = mRecvData.findPattern(pos, PACK_PREFIX_FOR_BARCODE);
 
                 //바코드 분석
 
-                if (prefix < 0)
+                if (suffix < 0)
                 {
-                    prefix = mRecvData.findPattern(pos, PACK_PREFIX_FOR_TAG);
+                    suffix = mRecvData.findPattern(pos, PACK_PREFIX_FOR_TAG);
 
-                    if (prefix < 0)
+                    if (suffix < 0)
                     {
-                        prefix = mRecvData.findPattern(pos, PACK_STOP_RESPONSE);
+                        suffix = mRecvData.findPattern(pos, PACK_STOP_RESPONSE);
                     }
                 }
             }
             else
             {
-                prefix = mRecvData.findPattern(pos, PACK_SUFFIX);
+                suffix = mRecvData.findPattern(pos, PACK_SUFFIX);
             }
 
-            if (prefix < 0)
+            if (suffix < 0)
             {
                 return 0;
             }
-            if ((response = mRecvData.peek(pos, prefix)) == null)
+            if ((response = mRecvData.peek(pos, suffix)) == null)
             {
                 ATLog.e(TAG, "ERROR. parseEvent({0}, [{1}]) - Failed to peek data(return:{2})",
-                    pos, Convert.ToChar(sub), prefix + PACK_SUFFIX.Length);
+                    pos, Convert.ToChar(sub), suffix + PACK_SUFFIX.Length);
 
-                return prefix + PACK_SUFFIX.Length;
+                return suffix + PACK_SUFFIX.Length;
             }
 
             if (mListener != null)
@@ -1272,19 +1272,19 @@ namespace com.draderio.lib.atx88.protocol
                 mListener.onEvent(0x65, sub, response);
             }
 
-            // For barcode events, prefix points at the next packet's leading CR LF, so skipping
+            // For barcode events, suffix points at the next packet's leading CR LF, so skipping
             // PACK_SUFFIX.Length lands on that packet's '~'.
-            return prefix + PACK_SUFFIX.Length;
+            return suffix + PACK_SUFFIX.Length;
         }
 
         private int parseDebug(int pos, int sub)
         {
             int subCmd = 0;
-            int prefix = -1;                // suffix에 대한 위치
+            int suffix = -1;                // suffix에 대한 위치
             byte[] res = null;
             Packet pk = null;
 
-            if ((prefix = mRecvData.findPattern(pos, PACK_SUFFIX)) < 0)
+            if ((suffix = mRecvData.findPattern(pos, PACK_SUFFIX)) < 0)
             {
                 ATLog.e(TAG, "ERROR. parseDebug({0}, [{1}]) - Failed to find suffix",
                     pos, Convert.ToChar(sub));
@@ -1292,7 +1292,7 @@ namespace com.draderio.lib.atx88.protocol
                 return 0;
             }
 
-            if (mRecvData.getSize(pos, prefix) < RES_CODE_LENGTH)
+            if (mRecvData.getSize(pos, suffix) < RES_CODE_LENGTH)
             {
                 ATLog.e(TAG, "ERROR. parseDebug({0}, [{1}]) - Not enough receive packet length",
                     pos, Convert.ToChar(sub));
@@ -1307,33 +1307,33 @@ namespace com.draderio.lib.atx88.protocol
                 ATLog.e(TAG, "ERROR. parseDebug({0}, [{1}]) - Failed to find sub command",
                     pos, Convert.ToChar(sub));
 
-                return prefix + PACK_SUFFIX.Length;
+                return suffix + PACK_SUFFIX.Length;
             }
 
-            if ((res = mRecvData.peek(pos, prefix)) == null)
+            if ((res = mRecvData.peek(pos, suffix)) == null)
             {
                 ATLog.e(TAG, "ERROR. parseDebug({0}, [{1}]) - Failed to find suffix",
                     pos, Convert.ToChar(sub));
 
-                return prefix + PACK_SUFFIX.Length;
+                return suffix + PACK_SUFFIX.Length;
             }
 
             pk.setResponse(res);
 
             ATLog.i(TAG, LEVEL_L4, "INFO. parseDebug({0}, [{1}]) - [{2}]",
-                pos, Convert.ToChar(sub), prefix + PACK_SUFFIX.Length);
+                pos, Convert.ToChar(sub), suffix + PACK_SUFFIX.Length);
 
-            return prefix + PACK_SUFFIX.Length;
+            return suffix + PACK_SUFFIX.Length;
         }
 
         private int parseError(int pos, int sub)
         {
-            int prefix = -1;                // suffix에 대한 위치
+            int suffix = -1;                // suffix에 대한 위치
             byte[] response = null;
 
             string str = "";
 
-            if ((prefix = mRecvData.findPattern(pos, PACK_SUFFIX)) < 0)
+            if ((suffix = mRecvData.findPattern(pos, PACK_SUFFIX)) < 0)
             {
                 ATLog.e(TAG, "ERROR. parseError({0}, [{1}]) - Failed to find suffix",
                     pos, Convert.ToChar(sub));
@@ -1341,12 +1341,12 @@ namespace com.draderio.lib.atx88.protocol
                 return 0;
             }
 
-            if ((response = mRecvData.peek(pos, prefix)) == null)
+            if ((response = mRecvData.peek(pos, suffix)) == null)
             {
                 ATLog.e(TAG, "ERROR. parseError({0}, [{1}]) - Failed to find suffix",
                     pos, Convert.ToChar(sub));
 
-                return prefix + PACK_SUFFIX.Length;
+                return suffix + PACK_SUFFIX.Length;
             }
 
             str = Encoding.ASCII.GetString(response);
@@ -1354,7 +1354,7 @@ namespace com.draderio.lib.atx88.protocol
             ATLog.e(TAG, "INFO. parseError({0}, [{1}]) - [{2}]",
                 pos, Convert.ToChar(sub), str);
 
-            return prefix + PACK_SUFFIX.Length;
+            return suffix + PACK_SUFFIX.Length;
         }
 
         private void sendXOn()

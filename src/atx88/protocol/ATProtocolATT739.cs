@@ -1110,9 +1110,9 @@ namespace com.draderio.lib.atx88.protocol
          */
         private int parseParam(int pos, int cmd, int sub)
         {
-            int subCmd = 0;
+            int requestCmd = 0;
             int suffix = -1;                // suffix에 대한 위치
-            int pos2 = 0;
+            int searchPos = 0;
             byte[] res = null;
             Packet pk = null;
 
@@ -1122,14 +1122,14 @@ namespace com.draderio.lib.atx88.protocol
                 // The byte RES_CODE_LENGTH (4) past pos gives the body length. With that byte
                 // equal to 10, the search starts at pos+15, so CR LF bytes inside the body are not
                 // taken as the terminator.
-                pos2 = mRecvData.getPos(pos + mRecvData.peek(pos + RES_CODE_LENGTH) + RES_CODE_LENGTH + 1);
+                searchPos = mRecvData.getPos(pos + mRecvData.peek(pos + RES_CODE_LENGTH) + RES_CODE_LENGTH + 1);
             }
             else
             {
-                pos2 = pos;
+                searchPos = pos;
             }
 
-            if ((suffix = mRecvData.findPattern(pos2, PACK_SUFFIX)) < 0)
+            if ((suffix = mRecvData.findPattern(searchPos, PACK_SUFFIX)) < 0)
             {
                 ATLog.e(TAG, "ERROR. parseParam({0}, [{1}], [{2}]) - Failed to find suffix",
                     pos, Convert.ToChar(cmd), Convert.ToChar(sub));
@@ -1151,8 +1151,8 @@ namespace com.draderio.lib.atx88.protocol
             // Responses use the uppercase letter and requests the lowercase one. Adding 0x20 maps
             // 'R' (0x52) to 'r' (0x72) and 'W' (0x57) to 'w' (0x77), which lets the pending
             // request be found.
-            subCmd = (cmd + 0x20);
-            if ((pk = findPacket(subCmd, sub)) == null)
+            requestCmd = (cmd + 0x20);
+            if ((pk = findPacket(requestCmd, sub)) == null)
             {
                 ATLog.e(TAG, "ERROR. parseParam({0}, [{1}], [{2}]) - Failed to find sub command",
                     pos, Convert.ToChar(cmd), Convert.ToChar(sub));
@@ -1279,7 +1279,7 @@ namespace com.draderio.lib.atx88.protocol
 
         private int parseDebug(int pos, int sub)
         {
-            int subCmd = 0;
+            int requestCmd = 0;
             int suffix = -1;                // suffix에 대한 위치
             byte[] res = null;
             Packet pk = null;
@@ -1301,8 +1301,8 @@ namespace com.draderio.lib.atx88.protocol
             }
 
             // Debug replies always pair with requests sent under cmd 'd' (0x64).
-            subCmd = (0x64);
-            if ((pk = findPacket(subCmd, sub)) == null)
+            requestCmd = (0x64);
+            if ((pk = findPacket(requestCmd, sub)) == null)
             {
                 ATLog.e(TAG, "ERROR. parseDebug({0}, [{1}]) - Failed to find sub command",
                     pos, Convert.ToChar(sub));

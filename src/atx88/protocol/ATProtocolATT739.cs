@@ -865,26 +865,26 @@ namespace com.draderio.lib.atx88.protocol
 
             bool bResult = false;
 
-            int[] mBank = new int[5];
+            int[] banks = new int[5];
 
             byte Ant = 0x80; Ant++;
             if (lockState == 0) // 0 = unlock
             {
                 OP = 0x01; //unlock
-                mBank = getMemoryBankList((int)Offset);
+                banks = getMemoryBankList((int)Offset);
             }
             else  // 1 = lock 
             {
                 OP = 0x00; // lock
-                mBank = getMemoryBankList((int)lockState);
+                banks = getMemoryBankList((int)lockState);
             }
             // One lock message is sent per selected bank, 10 ms apart. The result counts as
             // success if any single bank succeeded.
-            for (int i = 0; i < mBank.Length; i++)
+            for (int i = 0; i < banks.Length; i++)
             {
-                if (mBank[i] != 0)
+                if (banks[i] != 0)
                 {
-                    byte Target = getTargetBank((int)mBank[i]);
+                    byte Target = getTargetBank((int)banks[i]);
                     msg = new LockMemoryBank_6C(Ant, PassWord, OP, Target);
                     if (ATModuleRfidUhfRM87X.m_RM87XIRP1Reader.Send(msg))
                     {
@@ -941,26 +941,26 @@ namespace com.draderio.lib.atx88.protocol
 
             bool bResult = false;
 
-            int[] mBank = new int[5];
+            int[] banks = new int[5];
 
             byte Ant = 0x80; Ant++;
             if (lockState == 0) // 0 = unlock
             {
                 OP = 0x03; //unlock
-                mBank = getMemoryBankList((int)Offset);
+                banks = getMemoryBankList((int)Offset);
             }
             else  // 1 = lock 
             {
                 OP = 0x02; //lock
-                mBank = getMemoryBankList((int)lockState);
+                banks = getMemoryBankList((int)lockState);
             }
 
 
-            for (int i = 0; i < mBank.Length; i++)
+            for (int i = 0; i < banks.Length; i++)
             {
-                if (mBank[i] != 0)
+                if (banks[i] != 0)
                 {
-                    byte Target = getTargetBank((int)mBank[i]);
+                    byte Target = getTargetBank((int)banks[i]);
                     msg = new LockMemoryBank_6C(Ant, PassWord, OP, Target);
                     if (ATModuleRfidUhfRM87X.m_RM87XIRP1Reader.Send(msg))
                     {
@@ -1373,13 +1373,13 @@ namespace com.draderio.lib.atx88.protocol
 
         private void RecvThreadProc()
         {
-            byte[] mRecvBuffer = new byte[MAX_BUFFER];
+            byte[] recvBuffer = new byte[MAX_BUFFER];
 
             int recved = 0;                 // 수신된 크기
             int prefix = 0;                 // 접두어 검색 위치 
             int cmd = 0, sub = 0;           // 명령어 및 서브 명령어
             int available = 0;              // 수신된 데이터 크기
-            Boolean misPaused = false;      // 전송 중단 여부
+            Boolean isPaused = false;       // 전송 중단 여부
 
             ATLog.i(TAG, LEVEL_L4, "+++ INFO. $RecvThreadProc");
 
@@ -1388,7 +1388,7 @@ namespace com.draderio.lib.atx88.protocol
             while (mIsAliveRecvThread)
             {
 
-                recved = mTransport.read(mRecvBuffer);
+                recved = mTransport.read(recvBuffer);
 
                 if (recved <= 0)
                 {
@@ -1404,18 +1404,18 @@ namespace com.draderio.lib.atx88.protocol
                 // read.
                 if (available > MAX_BUFFER)
                 {
-                    if (!misPaused)
+                    if (!isPaused)
                     {
                         sendXOff();
-                        misPaused = true;
+                        isPaused = true;
                     }
                 }
                 else if (available < MIN_BUFFER)
                 {
-                    if (misPaused)
+                    if (isPaused)
                     {
                         sendXOn();
-                        misPaused = false;
+                        isPaused = false;
                     }
                 }
 
@@ -1423,7 +1423,7 @@ namespace com.draderio.lib.atx88.protocol
                 {
                     // If enqueue throws, this chunk is discarded and parsing is skipped for this
                     // round.
-                    mRecvData.enqueue(mRecvBuffer, recved);
+                    mRecvData.enqueue(recvBuffer, recved);
 
                     queueSizeCurrent = mRecvData.getQueueSize();
                     if (queueSizeLast != queueSizeCurrent)
@@ -1440,8 +1440,8 @@ namespace com.draderio.lib.atx88.protocol
 
                 // 마지막 2개의 문자가 수신되어야지만, 파싱을 시작한다. 
                 if (recved >= PACK_SUFFIX.Length &&
-                    mRecvBuffer[recved - 2] != PACK_SUFFIX1 &&
-                    mRecvBuffer[recved - 1] != PACK_SUFFIX2)
+                    recvBuffer[recved - 2] != PACK_SUFFIX1 &&
+                    recvBuffer[recved - 1] != PACK_SUFFIX2)
                 {
                     SysUtil.sleep(0);
                     continue;

@@ -153,13 +153,13 @@ namespace com.draderio.lib.atx88.protocol
             SysQuery_800 sq = new SysQuery_800((byte)39);
             if (ATModuleRfidUhfRM87X.m_RM87XIRP1Reader.Send(sq))
             {
-                String test = Encoding.ASCII.GetString(sq.ReceivedMessage.QueryData);
-                if (test.Length > 18)
+                String serial = Encoding.ASCII.GetString(sq.ReceivedMessage.QueryData);
+                if (serial.Length > 18)
                 {
-                    test = test.Substring(0, 18);
+                    serial = serial.Substring(0, 18);
                 }
 
-                temp = test;
+                temp = serial;
             }
             else
             {

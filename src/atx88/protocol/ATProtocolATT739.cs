@@ -285,7 +285,7 @@ namespace com.draderio.lib.atx88.protocol
                     strRSSI = "0";
                 }
                 byte[] response = BitConvert.toBytes(String.Format("{0},{1},0,0", EPCString, strRSSI));
-                mListener.onEvent(0x65, 0x54, response);
+                mListener.onEvent(Constant.CMD_EVENT, Constant.EVENT_TAG_VALUE, response);
             }
         }
 
@@ -335,13 +335,13 @@ namespace com.draderio.lib.atx88.protocol
         {
             byte[] packet = null;
 
-            String strSubCmd = (cmd == 0x61) ? ActSubCmdToString(sub) : SubCmdToString(sub);
+            String strSubCmd = (cmd == Constant.CMD_ACTION) ? ActSubCmdToString(sub) : SubCmdToString(sub);
             ATLog.i(TAG, LEVEL_L4, string.Format("INFO. [{0}][{1}][{2}]",
                 CmdToString(cmd), strSubCmd, Dump.dump(data)));
 
             // Stop ('a','s') never goes onto the serial link. It is sent to the module reader as a
             // power-off, and the stop event is raised locally.
-            if (cmd == 0x61 && sub == 0x73)
+            if (cmd == Constant.CMD_ACTION && sub == Constant.ACT_STOP_OPERATION)
             {
                 stopScan();
                 return ResultCode.NoError;
@@ -384,10 +384,10 @@ namespace com.draderio.lib.atx88.protocol
             switch (cmd)
             {
                 // Action
-                case 0x61:
+                case Constant.CMD_ACTION:
                     switch (sub)
                     {
-                        case 0x66: // Inventory
+                        case Constant.ACT_INVENTORY: // Inventory
                             if (mIsContinuous)
                             {
                                 startScan();
@@ -397,20 +397,20 @@ namespace com.draderio.lib.atx88.protocol
                                 scanTagOnce();
                             }
                             break;
-                        case 0x72: // Read Memory
+                        case Constant.ACT_READ_MEMORY: // Read Memory
                             startRead(data);
 
                             break;
-                        case 0x77: // Write Memory
+                        case Constant.ACT_WRITE_MEMORY: // Write Memory
                             startWrite(data);
                             break;
-                        case 0x6C: // Lock
+                        case Constant.ACT_LOCK: // Lock
                             setLock(data);
                             break;
-                        case 0x70: // Permalock
+                        case Constant.ACT_PERMA_LOCK: // Permalock
                             setPermaLock(data);
                             break;
-                        case 0x6B: // Kill
+                        case Constant.ACT_KILL: // Kill
                             killTag(data);
                             break;
                     }
@@ -421,10 +421,10 @@ namespace com.draderio.lib.atx88.protocol
                     break;
 
                 // Set Parameter
-                case 0x77:
+                case Constant.CMD_SET_PARAM:
                     switch (sub)
                     {
-                        case 0x63:      // Continuous 연속
+                        case Constant.PARAM_CONTINUOUS_MODE:      // Continuous 연속
                             if (data[0] == 0x31)
                             {
                                 mIsContinuous = true;
@@ -434,7 +434,7 @@ namespace com.draderio.lib.atx88.protocol
                                 mIsContinuous = false;
                             }
                             break;
-                        case 0x38:      // Report RSSI
+                        case Constant.PARAM_REPORT_RSSI:      // Report RSSI
                             if (data[0] == 0x31)
                             {
                                 mIsRSSIEnable = true;
@@ -444,13 +444,13 @@ namespace com.draderio.lib.atx88.protocol
                                 mIsRSSIEnable = false;
                             }
                             break;
-                        case 0x4D:      // MASK
+                        case Constant.PARAM_MASK:      // MASK
                             // The payload is comma separated, and the second field is the hex
                             // mask. For "0,3000" the mask becomes "3000". A payload with no comma
                             // throws IndexOutOfRange.
                             mMaskFilter = UTF8Encoding.UTF8.GetString(data).Split(",".ToCharArray())[1];
                             break;
-                        case 0x45:      // MASK 사용
+                        case Constant.PARAM_MASK_USERD:      // MASK 사용
                             // Here the flag is the third byte, not the first as for 'c' and '8',
                             // so data must hold at least three bytes.
                             if (data[2] == 0x31)    // 사용
@@ -466,7 +466,7 @@ namespace com.draderio.lib.atx88.protocol
                             break;
                         // Only '1' (EPC) and '2' (TID) change the bank. Any other value keeps the
                         // previous bank.
-                        case 0x42:     // 태그 옵션-마스크영역 MASK 영역선택
+                        case Constant.PARAM_MASK_BANK:     // 태그 옵션-마스크영역 MASK 영역선택
                             if (data[2] == 0x31)
                             {
                                 mMaskBank = MemoryBank.EPCMEM;
@@ -477,7 +477,7 @@ namespace com.draderio.lib.atx88.protocol
                             }
                             break;
 
-                        case 0x55:      // 특정태그 검색
+                        case Constant.PARAM_SELECTION_FLAG:      // 특정태그 검색
                             if (data[0] == 0x30)
                             {
                                 m_IsFilterTag = false;
@@ -494,10 +494,10 @@ namespace com.draderio.lib.atx88.protocol
                     break;
 
                 // Get Param
-                case 0x72:
+                case Constant.CMD_GET_PARAM:
                     switch (sub)
                     {
-                        case 0x63:
+                        case Constant.PARAM_CONTINUOUS_MODE:
                             byte[] tempContinus = null;
                             if (mIsContinuous)
                             {
@@ -511,7 +511,7 @@ namespace com.draderio.lib.atx88.protocol
                             ret = new Response(tempContinus);
                             break;
 
-                        case 0x38:
+                        case Constant.PARAM_REPORT_RSSI:
                             byte[] tempRssi = null;
                             if (mIsRSSIEnable)
                             {
@@ -525,13 +525,13 @@ namespace com.draderio.lib.atx88.protocol
 
                             break;
                         
-                        case 0x4D:
+                        case Constant.PARAM_MASK:
                             // The reported bit length is the number of hex characters times 8. It
                             // is not the mask's bit length, so "3000" reports 32.
                             ret = new Response(BitConvert.toBytes(String.Format("{0},{1},{2}", "0000", mMaskFilter, mMaskFilter.Length * 8)));
                             break;
                         
-                        case 0x45:
+                        case Constant.PARAM_MASK_USERD:
                             byte[] tempmkuse = null;
                             if (mMaskUsed)
                             {
@@ -545,7 +545,7 @@ namespace com.draderio.lib.atx88.protocol
 
                             break;
                         
-                        case 0x55:
+                        case Constant.PARAM_SELECTION_FLAG:
                             byte[] tempFilter = null;
                             if (m_IsFilterTag)
                             {
@@ -560,7 +560,7 @@ namespace com.draderio.lib.atx88.protocol
                         
                         // For a bank other than EPC or TID, bank42 stays null and the Response
                         // carries null.
-                        case 0x42:
+                        case Constant.PARAM_MASK_BANK:
                             byte[] bank42 = null;
                             if (mMaskBank == MemoryBank.EPCMEM)
                             {
@@ -689,7 +689,7 @@ namespace com.draderio.lib.atx88.protocol
                             }
                             ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Inventory, null);
                             byte[] response1 = BitConvert.toBytes(String.Format("{0},{1},0,0", EPCString, strRSSI));
-                            mListener.onEvent(0x65, 0x54, response1);
+                            mListener.onEvent(Constant.CMD_EVENT, Constant.EVENT_TAG_VALUE, response1);
                             ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
                             return;
                         }
@@ -734,7 +734,7 @@ namespace com.draderio.lib.atx88.protocol
             {
                 // The write reply reports code "0000", action "w" and the empty mask.
                 byte[] response = BitConvert.toBytes(String.Format("{0},{1},{2},{3}", "0000", "w", Util.ConvertByteArrayToHexString(Mask), "").Trim());
-                mListener.onEvent(0x65, 0x41, response);
+                mListener.onEvent(Constant.CMD_EVENT, Constant.EVENT_ACCESS_RESULT, response);
                 ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
             else
@@ -743,7 +743,7 @@ namespace com.draderio.lib.atx88.protocol
                 // unmapped statuses give "FFFF".
                 byte[] err = BitConvert.toBytes(String.Format("{0},{1},{2},{3}",
                         getErrorCode(((IMessageNotification)wt).StatusCode), "w", ((IMessageNotification)wt).StatusCode, "").Trim());
-                mListener.onEvent(0x65, 0x41, err);
+                mListener.onEvent(Constant.CMD_EVENT, Constant.EVENT_ACCESS_RESULT, err);
 
                 ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
@@ -790,14 +790,14 @@ namespace com.draderio.lib.atx88.protocol
                 String str = Util.ConvertByteArrayToHexString(rt.ReceivedMessage.TagData);
                 byte[] response = BitConvert.toBytes(String.Format("{0},{1},{2},{3},0,0", "0000", 'r', Util.ConvertByteArrayToHexString(Mask), str).Trim());
                 ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.ReadMemory, response);
-                mListener.onEvent(0x65, 0x41, response);
+                mListener.onEvent(Constant.CMD_EVENT, Constant.EVENT_ACCESS_RESULT, response);
                 ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
             else
             {
                 byte[] err = BitConvert.toBytes(String.Format("{0},{1},{2},{3}",
                         getErrorCode(rt.StatusCode), 'r', rt.StatusCode, "").Trim());
-                mListener.onEvent(0x65, 0x41, err);
+                mListener.onEvent(Constant.CMD_EVENT, Constant.EVENT_ACCESS_RESULT, err);
 
                 ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
@@ -899,7 +899,7 @@ namespace com.draderio.lib.atx88.protocol
             {
                 ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Lock, null);
                 byte[] response = BitConvert.toBytes(String.Format("{0},{1},{2},{3}", "0000", "l", Util.ConvertByteArrayToHexString(Mask), "").Trim());
-                mListener.onEvent(0x65, 0x41, response);
+                mListener.onEvent(Constant.CMD_EVENT, Constant.EVENT_ACCESS_RESULT, response);
                 ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
             else
@@ -909,7 +909,7 @@ namespace com.draderio.lib.atx88.protocol
                 byte[] err = BitConvert.toBytes(String.Format("{0},{1},{2},{3}",
                         getErrorCode(msg != null ? ((IMessageNotification)msg).StatusCode : -1), "l", "TEMP", "").Trim());
 
-                mListener.onEvent(0x65, 0x41, err);
+                mListener.onEvent(Constant.CMD_EVENT, Constant.EVENT_ACCESS_RESULT, err);
                 ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
             ATLog.e(TAG, "SEND >>>>LOCK Values. [lockState: {0}, OffSet: {1}]", split[0], split[1]);
@@ -975,7 +975,7 @@ namespace com.draderio.lib.atx88.protocol
             {
                 ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.PermaLock, null);
                 byte[] response = BitConvert.toBytes(String.Format("{0},{1},{2},{3}", "0000", "p", Util.ConvertByteArrayToHexString(Mask), "").Trim());
-                mListener.onEvent(0x65, 0x41, response);
+                mListener.onEvent(Constant.CMD_EVENT, Constant.EVENT_ACCESS_RESULT, response);
                 ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
             else
@@ -983,7 +983,7 @@ namespace com.draderio.lib.atx88.protocol
                 byte[] err = BitConvert.toBytes(String.Format("{0},{1},{2},{3}",
                         getErrorCode(msg != null ? ((IMessageNotification)msg).StatusCode : -1), "p", "TEMP", "").Trim());
 
-                mListener.onEvent(0x65, 0x41, err);
+                mListener.onEvent(Constant.CMD_EVENT, Constant.EVENT_ACCESS_RESULT, err);
                 ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
             ATLog.e(TAG, "SEND >>>>LOCK Values. [lockState: {0}, OffSet: {1}]", split[0], split[1]);
@@ -1069,7 +1069,7 @@ namespace com.draderio.lib.atx88.protocol
             {
                 ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Kill, null);
                 byte[] response = BitConvert.toBytes(String.Format("{0},{1},{2},{3}", "0000", "k", Util.ConvertByteArrayToHexString(Mask), "").Trim());
-                mListener.onEvent((byte)0x65, (byte)0x41, response);
+                mListener.onEvent(Constant.CMD_EVENT, Constant.EVENT_ACCESS_RESULT, response);
                 ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
 
             }
@@ -1077,7 +1077,7 @@ namespace com.draderio.lib.atx88.protocol
             {
                 byte[] err = BitConvert.toBytes(String.Format("{0},{1},{2},{3}",
                         getErrorCode(((IMessageNotification)msg).StatusCode), "k", "TEMP", "").Trim());
-                mListener.onEvent((byte)0x65, (byte)0x41, err);
+                mListener.onEvent(Constant.CMD_EVENT, Constant.EVENT_ACCESS_RESULT, err);
                 ATDeviceATT739.mListener.onActionChanged(ResultCode.NoError, ActionType.Stop, null);
             }
 
@@ -1116,7 +1116,7 @@ namespace com.draderio.lib.atx88.protocol
             byte[] res = null;
             Packet pk = null;
 
-            if (cmd == 0x52 && sub == 0x48)
+            if (cmd == Constant.CMD_GET_PARAM_ACK && sub == Constant.PARAM_BARCODE_PARAM)
             {
                 // For cmd 'R' with sub 'H', the suffix search starts after a length-prefixed body.
                 // The byte RES_CODE_LENGTH (4) past pos gives the body length. With that byte
@@ -1208,14 +1208,14 @@ namespace com.draderio.lib.atx88.protocol
 
             // An action reply is stored on the matching pending request, if there is one. It is
             // forwarded to the listener as event 0x41 in either case.
-            if ((pk = findPacket(0x61, sub)) != null)
+            if ((pk = findPacket(Constant.CMD_ACTION, sub)) != null)
             {
                 pk.setResponse(response);
             }
 
             if (mListener != null)
             {
-                mListener.onEvent(0x41, sub, response);
+                mListener.onEvent(Constant.CMD_ACTION_ACK, sub, response);
             }
 
 
@@ -1234,7 +1234,7 @@ namespace com.draderio.lib.atx88.protocol
             // A barcode event ('C') is not ended by CR LF alone, because barcode data may itself
             // contain CR LF. It ends where the next event prefix (barcode or tag) or the stop
             // response starts. The search tries those three in that order.
-            if (sub == 0x43)
+            if (sub == Constant.EVENT_BARCODE_VALUE)
             {
                 suffix = mRecvData.findPattern(pos, PACK_PREFIX_FOR_BARCODE);
 
@@ -1269,7 +1269,7 @@ namespace com.draderio.lib.atx88.protocol
 
             if (mListener != null)
             {
-                mListener.onEvent(0x65, sub, response);
+                mListener.onEvent(Constant.CMD_EVENT, sub, response);
             }
 
             // For barcode events, suffix points at the next packet's leading CR LF, so skipping
@@ -1301,7 +1301,7 @@ namespace com.draderio.lib.atx88.protocol
             }
 
             // Debug replies always pair with requests sent under cmd 'd' (0x64).
-            requestCmd = (0x64);
+            requestCmd = Constant.CMD_DEBUG;
             if ((pk = findPacket(requestCmd, sub)) == null)
             {
                 ATLog.e(TAG, "ERROR. parseDebug({0}, [{1}]) - Failed to find sub command",
@@ -1478,20 +1478,20 @@ namespace com.draderio.lib.atx88.protocol
                     prefix %= mRecvData.getQueueSize();
                     switch (cmd)
                     {
-                        case '\x52'://R
-                        case '\x57':
+                        case Constant.CMD_GET_PARAM_ACK://R
+                        case Constant.CMD_SET_PARAM_ACK:
                             prefix = parseParam(prefix, cmd, sub);
                             break;
-                        case '\x41':
+                        case Constant.CMD_ACTION_ACK:
                             prefix = parseAction(prefix, sub);
                             break;
-                        case '\x65':
+                        case Constant.CMD_EVENT:
                             prefix = parseEvent(prefix, sub);
                             break;
-                        case '\x44':
+                        case Constant.CMD_DEBUG_ACK:
                             prefix = parseDebug(prefix, sub);
                             break;
-                        case '\x45':
+                        case Constant.CMD_ERROR_ACK:
                             prefix = parseError(prefix, sub);
                             break;
                         default:

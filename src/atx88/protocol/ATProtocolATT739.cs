@@ -884,7 +884,7 @@ namespace com.draderio.lib.atx88.protocol
             {
                 if (banks[i] != 0)
                 {
-                    byte Target = getTargetBank((int)banks[i]);
+                    byte Target = getTargetBank(banks[i]);
                     msg = new LockMemoryBank_6C(Ant, PassWord, OP, Target);
                     if (ATModuleRfidUhfRM87X.m_RM87XIRP1Reader.Send(msg))
                     {
@@ -960,7 +960,7 @@ namespace com.draderio.lib.atx88.protocol
             {
                 if (banks[i] != 0)
                 {
-                    byte Target = getTargetBank((int)banks[i]);
+                    byte Target = getTargetBank(banks[i]);
                     msg = new LockMemoryBank_6C(Ant, PassWord, OP, Target);
                     if (ATModuleRfidUhfRM87X.m_RM87XIRP1Reader.Send(msg))
                     {
@@ -1472,9 +1472,9 @@ namespace com.draderio.lib.atx88.protocol
                     // straddles the end of the buffer reads outside it.
                     prefix++;
                     prefix %= mRecvData.getQueueSize();
-                    cmd = (int)(0xFF & mRecvData.peek(prefix++));
+                    cmd = 0xFF & mRecvData.peek(prefix++);
                     prefix %= mRecvData.getQueueSize();
-                    sub = (int)(0xFF & mRecvData.peek(prefix++));
+                    sub = 0xFF & mRecvData.peek(prefix++);
                     prefix %= mRecvData.getQueueSize();
                     switch (cmd)
                     {

@@ -498,17 +498,17 @@ namespace com.draderio.lib.atx88.protocol
                     switch (sub)
                     {
                         case Constant.PARAM_CONTINUOUS_MODE:
-                            byte[] tempContinus = null;
+                            byte[] tempContinuous = null;
                             if (mIsContinuous)
                             {
-                                tempContinus = BitConvert.toBytes(String.Format("{0},{1}", "0000", 1));
+                                tempContinuous = BitConvert.toBytes(String.Format("{0},{1}", "0000", 1));
                             }
                             else
                             {
-                                tempContinus = BitConvert.toBytes(String.Format("{0},{1}", "0000", 0));
+                                tempContinuous = BitConvert.toBytes(String.Format("{0},{1}", "0000", 0));
                             }
 
-                            ret = new Response(tempContinus);
+                            ret = new Response(tempContinuous);
                             break;
 
                         case Constant.PARAM_REPORT_RSSI:
@@ -532,16 +532,16 @@ namespace com.draderio.lib.atx88.protocol
                             break;
                         
                         case Constant.PARAM_MASK_USERD:
-                            byte[] tempmkuse = null;
+                            byte[] tempMaskUsed = null;
                             if (mMaskUsed)
                             {
-                                tempmkuse = BitConvert.toBytes(String.Format("{0},{1}", "0000", 1));
+                                tempMaskUsed = BitConvert.toBytes(String.Format("{0},{1}", "0000", 1));
                              }
                             else
                             {
-                                tempmkuse = BitConvert.toBytes(String.Format("{0},{1}", "0000", 0));
+                                tempMaskUsed = BitConvert.toBytes(String.Format("{0},{1}", "0000", 0));
                             }
-                            ret = new Response(tempmkuse);
+                            ret = new Response(tempMaskUsed);
 
                             break;
                         
@@ -558,19 +558,19 @@ namespace com.draderio.lib.atx88.protocol
                             ret = new Response(tempFilter);
                             break;
                         
-                        // For a bank other than EPC or TID, bank42 stays null and the Response
+                        // For a bank other than EPC or TID, tempBank stays null and the Response
                         // carries null.
                         case Constant.PARAM_MASK_BANK:
-                            byte[] bank42 = null;
+                            byte[] tempBank = null;
                             if (mMaskBank == MemoryBank.EPCMEM)
                             {
-                                bank42 = BitConvert.toBytes(String.Format("{0},{1}", "0000", (byte)1));
+                                tempBank = BitConvert.toBytes(String.Format("{0},{1}", "0000", (byte)1));
                             }
                             else if (mMaskBank == MemoryBank.TIDMEM)
                             {
-                                bank42 = BitConvert.toBytes(String.Format("{0},{1}", "0000", (byte)2));
+                                tempBank = BitConvert.toBytes(String.Format("{0},{1}", "0000", (byte)2));
                             }
-                            ret = new Response(bank42);
+                            ret = new Response(tempBank);
                             break;
                     }
 

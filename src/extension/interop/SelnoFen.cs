@@ -159,11 +159,11 @@ namespace com.draderio.lib.extension.interop
             // type.
             try
             {
-                transport.types.ConnectType new_profile = connectType == types.ConnectType.WiFi ?
+                transport.types.ConnectType transportType = connectType == types.ConnectType.WiFi ?
                     transport.types.ConnectType.Wifi : transport.types.ConnectType.USB;
 
                 // The library result is cast to the interop ResultCode by numeric value.
-                return (types.ResultCode)_readerEx.ConnectReader((com.draderio.lib.types.DeviceType)readerType, new_profile, portName);
+                return (types.ResultCode)_readerEx.ConnectReader((com.draderio.lib.types.DeviceType)readerType, transportType, portName);
             }
             catch (ATException ex)
             {

@@ -713,8 +713,7 @@ namespace com.draderio.lib.extension.interop
 
                 // The library value is read once into an int, and the interop object is built from
                 // that snapshot.
-                int notifyValue = _readerEx.AlertNotify.getValue();
-                value.setValue(notifyValue);
+                value.setValue(_readerEx.AlertNotify.getValue());
 
                 return value;
             }

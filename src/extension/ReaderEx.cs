@@ -319,8 +319,7 @@ namespace com.draderio.lib.extension
             {
                 try
                 {
-                    DateTime dateTime = this._reader.getTime();
-                    return dateTime.ToString("yyyyMMddHHmmss");
+                    return this._reader.getTime().ToString("yyyyMMddHHmmss");
                 }
                 catch (ATException de)
                 {

@@ -80,7 +80,7 @@ namespace com.draderio.lib.module.barcode.module
             ResultCode ret = ResultCode.NoError;
             // post() does not wait for a reply, so SUCCESS only means the action was sent, not
             // that scanning began.
-            if ((ret = this.getProtocol().post((byte)'a', (byte)'d', null)) != ResultCode.NoError)
+            if ((ret = this.getProtocol().post(Constant.CMD_ACTION, Constant.ACT_START_DECODE, null)) != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. startDecode() - Failed to send action [{0}]", ret.toString());
                 return ret;
@@ -91,7 +91,7 @@ namespace com.draderio.lib.module.barcode.module
         public ResultCode stopAction()
         {
             ResultCode ret = ResultCode.NoError;
-            if ((ret = this.getProtocol().post((byte)'a', (byte)'s', null)) != ResultCode.NoError)
+            if ((ret = this.getProtocol().post(Constant.CMD_ACTION, Constant.ACT_STOP_OPERATION, null)) != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. stopAction() - Failed to send action [{0}]", ret.toString());
                 return ret;
@@ -105,7 +105,7 @@ namespace com.draderio.lib.module.barcode.module
             Response response = null;
             // A failed query throws ATException instead of returning an empty string, so callers
             // must catch it.
-            if ((response = this.getProtocol().send((byte)'r', (byte)'K', null, this.mTimeout)).getCode() != ResultCode.NoError)
+            if ((response = this.getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_BARCODE_REVISION, null, this.mTimeout)).getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. getVersion() - Failed to response [{0}]", response.getCode());
                 throw new ATException(response.getCode());
@@ -153,7 +153,7 @@ namespace com.draderio.lib.module.barcode.module
 
             // Only a BUSY reply is retried, up to five sends in total with 10 ms between them; any
             // other error leaves the loop at once.
-            while ((response = this.getProtocol().send((byte)'r', (byte)'H', request, this.mTimeout)).getCode() != ResultCode.NoError)
+            while ((response = this.getProtocol().send(Constant.CMD_GET_PARAM, Constant.PARAM_BARCODE_PARAM, request, this.mTimeout)).getCode() != ResultCode.NoError)
             {
                 if (response.getCode() != ResultCode.BusyDevice)
                 {
@@ -212,7 +212,7 @@ namespace com.draderio.lib.module.barcode.module
             Response response = null;
             // Unlike the read, every error code is retried here, not only BUSY, for up to five
             // sends.
-            while ((response = this.getProtocol().send((byte)'w', (byte)'H', request, this.mTimeout)).getCode() != ResultCode.NoError)
+            while ((response = this.getProtocol().send(Constant.CMD_SET_PARAM, Constant.PARAM_BARCODE_PARAM, request, this.mTimeout)).getCode() != ResultCode.NoError)
             {
                 ATLog.e(TAG, "ERROR. setBarcodeParam([{0}]) - Failed to response [{1}]", Dump.dump(parameters), response.getCode());
 
@@ -250,7 +250,7 @@ namespace com.draderio.lib.module.barcode.module
         public void PumpEvent(int eventId, byte[] data)
         {
             // Only event 'C' (a scan) is handled; every other event id is ignored.
-            if (eventId == 'C')
+            if (eventId == Constant.EVENT_BARCODE_VALUE)
             {
                 string value = mEncoding.GetString(data);
 

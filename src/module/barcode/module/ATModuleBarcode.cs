@@ -171,7 +171,7 @@ namespace com.draderio.lib.module.barcode.module
 
             if (response.getCode() != ResultCode.NoError)
             {
-                ATLog.e(TAG, "ERROR. getBarcodeParam([{0}]) - Failed to response [{1}] !!!", Dump.dump(names), (ResultCode)response.getCode());
+                ATLog.e(TAG, "ERROR. getBarcodeParam([{0}]) - Failed to response [{1}] !!!", Dump.dump(names), response.getCode());
                 throw new ATException(response.getCode());
             }
 

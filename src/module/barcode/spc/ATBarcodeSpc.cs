@@ -294,9 +294,8 @@ namespace com.draderio.lib.module.barcode.spc
         {
             BarcodeType type = getBarcodeType((byte)code);
             string message = string.Format("{0}", Convert.ToChar(code));
-            string rawData = data;
 
-            mListeners.generateBarcodeReadData(this, type, message, rawData, null);
+            mListeners.generateBarcodeReadData(this, type, message, data, null);
 
             ATLog.i(TAG, LEVEL, "INFO. onReadBarcode({0:X2}, [{1}])", code, data);
         }

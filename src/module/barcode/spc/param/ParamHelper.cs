@@ -88,7 +88,7 @@ namespace com.draderio.lib.module.barcode.spc.param
         /// </summary>
         public static ParamValueList GetParamList(byte[] data)
         {
-            ParamValueList mList = new ParamValueList();
+            ParamValueList list = new ParamValueList();
 
             string tag="";
             int value=0;
@@ -158,10 +158,10 @@ namespace com.draderio.lib.module.barcode.spc.param
                     v = new ParamValue(name, value);
                     // The list keys entries by name, so the same name appearing twice in one reply
                     // reaches Add twice for one key.
-                    mList.Add(v);
+                    list.Add(v);
                 }
             }
-            return mList;
+            return list;
         }
 
         /// <summary>

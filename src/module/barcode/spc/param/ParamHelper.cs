@@ -94,7 +94,6 @@ namespace com.draderio.lib.module.barcode.spc.param
             int value=0;
 
             ParamName name;
-            ParamValue v = null;
 
             int spos=0, epos=0, length=0;
 
@@ -155,10 +154,9 @@ namespace com.draderio.lib.module.barcode.spc.param
                         ATLog.e(TAG, e.Message);
                         continue;
                     }
-                    v = new ParamValue(name, value);
                     // The list keys entries by name, so the same name appearing twice in one reply
                     // reaches Add twice for one key.
-                    list.Add(v);
+                    list.Add(new ParamValue(name, value));
                 }
             }
             return list;

@@ -141,21 +141,21 @@ namespace com.draderio.lib.module.barcode.spc.param
         /// </summary>
         internal byte[] GetBytes()
         {
-            ByteQueue mQueue = new ByteQueue();
+            ByteQueue queue = new ByteQueue();
 
             foreach(ParamValue value in m_List)
             {
                 // The separator is added only when something is already queued, so none comes
                 // before the first command.
-                if(mQueue.getSize() > 0)
+                if(queue.getSize() > 0)
                 {
-                    mQueue.enqueue(new byte[] { 0x3b });
+                    queue.enqueue(new byte[] { 0x3b });
                 }
 
-                mQueue.enqueue(ParamHelper.GetBytes(value));
+                queue.enqueue(ParamHelper.GetBytes(value));
             }
             
-            return mQueue.peek(mQueue.getFront(), mQueue.getTail());
+            return queue.peek(queue.getFront(), queue.getTail());
         }
     }
 }

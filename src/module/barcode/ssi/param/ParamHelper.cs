@@ -720,7 +720,7 @@ namespace com.draderio.lib.module.barcode.ssi.param
         public static ParamValueList GetParamList(byte[] data)
         {
 
-            var val = new ParamValueList();
+            var list = new ParamValueList();
 
             // This is left unassigned on purpose. Every path that reaches Add sets it, and every
             // other path leaves through continue, so the compiler's definite-assignment check
@@ -1510,10 +1510,10 @@ namespace com.draderio.lib.module.barcode.ssi.param
                         continue;
                 }
 
-                val.Add(name, value);
+                list.Add(name, value);
             }
 
-            return val;
+            return list;
         }
 
         #endregion

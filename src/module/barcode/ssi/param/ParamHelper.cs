@@ -670,16 +670,16 @@ namespace com.draderio.lib.module.barcode.ssi.param
         /// </summary>
         public static byte[] GetBytes(ParamName[] names)
         {
-            var lstTemp = new List<byte>();
+            var codes = new List<byte>();
             byte[] arrCode = null;
 
             foreach (var item in names)
             {
                 arrCode = GetBytes(item);
-                lstTemp.AddRange(arrCode);
+                codes.AddRange(arrCode);
             }
 
-            return lstTemp.ToArray();
+            return codes.ToArray();
         }
 
         /// <summary>

@@ -671,12 +671,10 @@ namespace com.draderio.lib.module.barcode.ssi.param
         public static byte[] GetBytes(ParamName[] names)
         {
             var codes = new List<byte>();
-            byte[] arrCode = null;
 
             foreach (var item in names)
             {
-                arrCode = GetBytes(item);
-                codes.AddRange(arrCode);
+                codes.AddRange(GetBytes(item));
             }
 
             return codes.ToArray();

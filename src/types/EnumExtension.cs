@@ -63,15 +63,15 @@ namespace com.draderio.lib.types
         /// </summary>
         public static Enum valueOf(Type type, int code)
         {
-            Enum enum2 = null;
+            Enum value = null;
             try
             {
-                enum2 = (Enum)Enum.ToObject(type, code);
+                value = (Enum)Enum.ToObject(type, code);
             }
             catch (Exception)
             {
             }
-            return enum2;
+            return value;
         }
     }
 }

@@ -234,7 +234,7 @@ namespace com.draderio.lib.transport
                 System.Array arrays = (System.Array)p;
 
                 ConnectState state1 = (ConnectState)arrays.GetValue(0);
-                object objs1 = (object)arrays.GetValue(1);
+                object objs1 = arrays.GetValue(1);
 
                 listener.onStateChanged(state1, objs1);
 

@@ -249,13 +249,13 @@ namespace com.draderio.lib.transport
 
 		private void checkBufferSizeProc(object obj)
 		{
-			bool flag = (bool) obj;
+			bool isOverflow = (bool) obj;
 			IBufferControlEventListener listener = mBufferListener;
 
 			if (listener == null)
 				return;
 
-			if (flag)
+			if (isOverflow)
 				listener.onOverflow();
 			else
 				listener.onUnderflow();
@@ -272,20 +272,20 @@ namespace com.draderio.lib.transport
             if (mBufferListener == null)
 				return;
 			
-		    System.Threading.Thread overflow = new System.Threading.Thread(checkBufferSizeProc);
+		    System.Threading.Thread thread = new System.Threading.Thread(checkBufferSizeProc);
 			// As a background thread it does not keep the process alive at exit.
-			overflow.IsBackground = true;
+			thread.IsBackground = true;
 
-		    bool flag = false;
+		    bool isOverflow = false;
 
 			if (size < mBufMin)
-				flag = false;
+				isOverflow = false;
 			else if (size > mBufMax)
-				flag = true;
+				isOverflow = true;
 			else
 				return;
 			
-			overflow.Start(flag);
+			thread.Start(isOverflow);
 		}
 
 		public override string ToString()

@@ -144,13 +144,13 @@ namespace com.draderio.lib.transport
 	    /// </summary>
 	    public override int read(byte[] data, int offset, int length)
 		{
-			int flagSize = 0;
+			int read = 0;
 
 			try
 			{
 			    if (mQueue.getSize() > 0)
 			    {
-			        flagSize = mQueue.dequeue(data, offset + flagSize, length - flagSize);
+			        read = mQueue.dequeue(data, offset + read, length - read);
                 }
 			    else
                 {
@@ -164,7 +164,7 @@ namespace com.draderio.lib.transport
                 return -1;
 			}
 			
-			return flagSize;
+			return read;
 		}
 
         /// <summary>
@@ -175,24 +175,24 @@ namespace com.draderio.lib.transport
         /// </summary>
         public override int read(byte[] data, int offset, int length, int timeout)
         {
-            int flagTotal = 0;
-			int flagBytes = 0;
+            int total = 0;
+			int count = 0;
 
-			int tiOut = Environment.TickCount;
+			int start = Environment.TickCount;
 
-            while (flagTotal < length)
+            while (total < length)
             {
 	            try
 	            {
                     if (mQueue.getSize() > 0)
                     {
-                        flagBytes = mQueue.dequeue(data, offset + flagTotal, length - flagTotal);
+                        count = mQueue.dequeue(data, offset + total, length - total);
                     }
                     else
                     {
-                        flagBytes = 0;
+                        count = 0;
 
-                        if (Environment.TickCount - tiOut > timeout)
+                        if (Environment.TickCount - start > timeout)
                         {
                             ATLog.e(TAG, "ERROR. read({0}) - Failed to timeout", length);
 
@@ -209,10 +209,10 @@ namespace com.draderio.lib.transport
                     return 0;
 	            }
 
-	            flagTotal += flagBytes;
+	            total += count;
 			}
 			
-			return flagTotal;
+			return total;
         }
 
         private void EndConnect(IAsyncResult ar)

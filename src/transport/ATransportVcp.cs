@@ -405,7 +405,7 @@ namespace com.draderio.lib.transport
         {
             // Matches the first COMn in the friendly name. For example, "USB Serial Device (COM7)"
             // yields COM7.
-            Regex teRegPort = new Regex(@"(COM\d+)");
+            Regex portRegex = new Regex(@"(COM\d+)");
             Regex VidRegex = new Regex(@"VID_[0-9a-fA-F]+");
             Regex PidRegex = new Regex(@"PID_[0-9a-fA-F]+");
 
@@ -415,27 +415,27 @@ namespace com.draderio.lib.transport
 
             // ConfigManagerErrorCode = 0 limits the search to devices that Windows reports as
             // working.
-            ManagementObjectSearcher ctsPortSearch = new ManagementObjectSearcher(@"root\CIMV2", "SELECT * FROM Win32_PnPEntity WHERE ConfigManagerErrorCode = 0");
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT * FROM Win32_PnPEntity WHERE ConfigManagerErrorCode = 0");
 
-            foreach (ManagementObject tobM in ctsPortSearch.Get())
+            foreach (ManagementObject entity in searcher.Get())
             {
-                string teStrName = tobM["Name"] as string;
-                string teStrClass = tobM["ClassGuid"] as string;
-                string teDeId = tobM["DeviceID"] as string;
+                string friendlyName = entity["Name"] as string;
+                string classGuid = entity["ClassGuid"] as string;
+                string deviceId = entity["DeviceID"] as string;
 
                 // The GUID is the Windows Ports (COM and LPT) device setup class.
-                if (teStrClass != null && teDeId != null && teStrName != null
-                    && string.Equals(teStrClass, "{4d36e978-e325-11ce-bfc1-08002be10318}", StringComparison.InvariantCulture))
+                if (classGuid != null && deviceId != null && friendlyName != null
+                    && string.Equals(classGuid, "{4d36e978-e325-11ce-bfc1-08002be10318}", StringComparison.InvariantCulture))
                 {
-                    string[] idArray = teDeId.Split('&');
+                    string[] idArray = deviceId.Split('&');
 
                     // USB and FTDI bus devices are listed only when both their VID and PID match
                     // the known adapter IDs. A device with VID_0403 and PID_6015, for example, is
                     // included.
                     if (idArray[0].StartsWith("USB") || idArray[0].StartsWith("FTDIBUS"))
                     {
-                        Match VidMatch = VidRegex.Match(teDeId);
-                        Match PidMatch = PidRegex.Match(teDeId);
+                        Match VidMatch = VidRegex.Match(deviceId);
+                        Match PidMatch = PidRegex.Match(deviceId);
 
                         if (VidMatch.Success && PidMatch.Success)
                         {
@@ -456,7 +456,7 @@ namespace com.draderio.lib.transport
                             // as an Elmo VID with an FTDI PID is also accepted.
                             if ((Vid == ELMO_VENDOR || Vid == FTDI_VENDOR) && (Pid == ELMO_PRODUCT || Pid == FTDI_PRODUCT))
                             {
-                                Match matchPort = teRegPort.Match(teStrName);
+                                Match matchPort = portRegex.Match(friendlyName);
                                 string matchPortStr = "";
                                 if (matchPort.Success)
                                 {
@@ -481,7 +481,7 @@ namespace com.draderio.lib.transport
                         if (idArray.Length > 4)
                         {
                             String[] PortNum = idArray[4].Split('_');
-                            Match matchPort = teRegPort.Match(teStrName);
+                            Match matchPort = portRegex.Match(friendlyName);
 
                             string matchPortStr = "";
                             if (matchPort.Success)

@@ -127,8 +127,7 @@ namespace com.draderio.lib.transport
                 return false;
             }
 
-            String address = getAddress();
-            ATLog.i(TAG, ATransport.LEVEL_DUMP, "INFO. Open Serial Port ({0})", address);
+            ATLog.i(TAG, ATransport.LEVEL_DUMP, "INFO. Open Serial Port ({0})", getAddress());
             setState(ConnectState.Connected);
 
             return true;

@@ -58,7 +58,7 @@ namespace com.draderio.lib.transport
         /// </summary>
         private bool mIsCheckingPort = false;
         private int nQSize;
-        private int n;
+        private int nCurQSize;
 
         public ATransportVcp() : base()
         {
@@ -343,12 +343,12 @@ namespace com.draderio.lib.transport
             try
             {
                 mQueue.enqueue(mRecvBuffer, 0, size);
-                n = mQueue.getQueueSize();
+                nCurQSize = mQueue.getQueueSize();
                 // The queue size is logged only when it changes, to keep the dump log from
                 // repeating the same value on every event.
-                if (nQSize != n)
+                if (nQSize != nCurQSize)
                 {
-                    nQSize = n;
+                    nQSize = nCurQSize;
                     ATLog.i(TAG, ATransport.LEVEL_DUMP, "Transport QueueSize : " + nQSize.ToString());
                 }
             }

@@ -78,8 +78,7 @@ namespace com.draderio.lib.protocol
         /// </summary>
         public override string ToString()
         {
-            object[] args = new object[] { (int)this.mCode, Dump.dump(this.mData) };
-            return string.Format("{0:X4}, [{1}]", args);
+            return string.Format("{0:X4}, [{1}]", new object[] { (int)this.mCode, Dump.dump(this.mData) });
         }
     }
 }

@@ -169,10 +169,10 @@ namespace com.draderio.lib.util
 
         public static void setVersion(string version)
         {
-            string s = "";
-            string[] strArray = null;
-            int num = 0;
-            int num2 = 0;
+            string rest = "";
+            string[] tokens = null;
+            int packed = 0;
+            int value = 0;
             int length = 0;
             // The prefix is updated only when the string contains a dash. Without one, the
             // previous call's prefix is kept.
@@ -185,57 +185,57 @@ namespace com.draderio.lib.util
             if (version.StartsWith(PREFIX_RFBLASTER))
             {
                 mType = DeviceType.RFPrisma;
-                s = version.Replace(PREFIX_RFBLASTER, "");
+                rest = version.Replace(PREFIX_RFBLASTER, "");
             }
             else if (version.StartsWith(PREFIX_AT188))
             {
                 mType = DeviceType.AT188N;
-                s = version.Replace(PREFIX_AT188, "");
+                rest = version.Replace(PREFIX_AT188, "");
             }
             else if (version.StartsWith(PREFIX_AT188NP))
             {
                 mType = DeviceType.AT188NP;
-                s = version.Replace(PREFIX_AT188NP, "");
+                rest = version.Replace(PREFIX_AT188NP, "");
             }
             else if (version.StartsWith(PREFIX_AT388))
             {
                 mType = DeviceType.AT388;
-                s = version.Replace(PREFIX_AT388, "");
+                rest = version.Replace(PREFIX_AT388, "");
             }
             else if (version.StartsWith(PREFIX_AT388_OLD))
             {
                 mType = DeviceType.AT388;
-                s = version.Replace(PREFIX_AT388_OLD, "");
+                rest = version.Replace(PREFIX_AT388_OLD, "");
             }
             else if (version.StartsWith(PREFIX_ATD100))
             {
                 mType = DeviceType.ATD100;
-                s = version.Replace(PREFIX_ATD100, "");
+                rest = version.Replace(PREFIX_ATD100, "");
             }
             else if (version.StartsWith(PREFIX_ATS100))
             {
                 mType = DeviceType.ATS100;
-                s = version.Replace(PREFIX_ATS100, "");
+                rest = version.Replace(PREFIX_ATS100, "");
             }
             else if (version.StartsWith(PREFIX_ATS200))
             {
                 mType = DeviceType.ATS200;
-                s = version.Replace(PREFIX_ATS200, "");
+                rest = version.Replace(PREFIX_ATS200, "");
             }
             else if (version.StartsWith(PREFIX_RP100))
             {
                 mType = DeviceType.RP100;
-                s = version.Replace(PREFIX_RP100, "");
+                rest = version.Replace(PREFIX_RP100, "");
             }
             else if (version.StartsWith(PREFIX_ATD100N))
             {
                 mType = DeviceType.ATD100N;
-                s = version.Replace(PREFIX_ATD100N, "");
+                rest = version.Replace(PREFIX_ATD100N, "");
             }
             else if (version.StartsWith(PREFIX_ATT739) || version.StartsWith(PREFIX_ATT739_v))
             {
                 mType = DeviceType.ATT739;
-                s = version.Substring(PREFIX_ATT739.Length);
+                rest = version.Substring(PREFIX_ATT739.Length);
             }
             else
             {
@@ -245,44 +245,44 @@ namespace com.draderio.lib.util
                 // successful parse unchanged.
                 return;
             }
-            strArray = s.Split(".".ToCharArray());
+            tokens = rest.Split(".".ToCharArray());
             // At most four parts are used, since four bytes fill the int. Fewer parts shift down,
             // so "2.2.1" fills only the low three bytes.
-            length = (strArray.Length > 4) ? 4 : strArray.Length;
+            length = (tokens.Length > 4) ? 4 : tokens.Length;
             for (int i = 0; i < length; i++)
             {
                 try
                 {
                     int index = -1;
-                    for (int j = 0; j < strArray[i].Length; j++)
+                    for (int j = 0; j < tokens[i].Length; j++)
                     {
                         // Records the last non-digit position. The part is then cut before it, so
                         // "28a" parses as 28.
-                        if (!char.IsNumber(strArray[i], j))
+                        if (!char.IsNumber(tokens[i], j))
                         {
                             index = j;
                         }
                     }
                     if (index < 0)
                     {
-                        num2 = int.Parse(strArray[i]);
+                        value = int.Parse(tokens[i]);
                     }
                     else
                     {
-                        num2 = int.Parse(strArray[i].Substring(0, index));
+                        value = int.Parse(tokens[i].Substring(0, index));
                     }
                 }
                 catch (Exception)
                 {
                     // A part that still fails to parse, for example an empty part or one starting
                     // with a letter, contributes 0 instead of aborting the parse.
-                    num2 = 0;
+                    value = 0;
                 }
-                num |= num2 << (((length - (i + 1)) * 8) & 0x1f);
+                packed |= value << (((length - (i + 1)) * 8) & 0x1f);
             }
-            mFullVersion = num;
+            mFullVersion = packed;
             // mVersion drops the first part of a four-part version, leaving the low three bytes.
-            mVersion = num & 0xffffff;
+            mVersion = packed & 0xffffff;
         }
 
         /// <summary>

@@ -132,39 +132,39 @@ namespace com.draderio.lib.util
         /// </summary>
         public static bool isValidDevice(string className)
         {
-            bool flag = false;
+            bool valid = false;
             switch (className)
             {
                 case CLS_AT188READER:
                     if (mPrefix.Equals(PREFIX_AT188) || mPrefix.Equals(PREFIX_AT188NP))
                     {
-                        flag = true;
+                        valid = true;
                     }
                     break;
 
                 case CLS_AT388READER:
                     if (mPrefix.Equals(PREFIX_AT388_OLD) || mPrefix.Equals(PREFIX_AT388) || mPrefix.Equals(PREFIX_ATS100) || mPrefix.Equals(PREFIX_ATS200) || mPrefix.Equals(PREFIX_ASR_R250G) || mPrefix.Equals(PREFIX_RP100))
                     {
-                        flag = true;
+                        valid = true;
                     }
                     break;
 
                 case CLS_ATD100READER:
                     if (mPrefix.Equals(PREFIX_ATD100) || mPrefix.Equals(PREFIX_ATD100N))
                     {
-                        flag = true;
+                        valid = true;
                     }
                     break;
 
                 case CLS_ATT739READER:
-                    flag = true;
+                    valid = true;
                     break;
             }
-            if (!flag)
+            if (!valid)
             {
                 ATLog.e(TAG, "ERROR. Invalid device - [{0}, {1}]", new object[] { className, mPrefix });
             }
-            return flag;
+            return valid;
         }
 
         public static void setVersion(string version)

@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using com.draderio.lib.atx88.protocol;
 using com.draderio.lib.util.control;
 using com.draderio.lib.protocol;
+using com.draderio.lib.reader.protocol;
 using com.draderio.lib.transport;
 using com.draderio.lib.transport.types;
 using com.draderio.lib.types;
@@ -72,6 +75,36 @@ namespace tests
 
             transport.disconnect();
             Assert.True(log.States.WaitFor(ConnectState.Disconnected));
+            peer.Close();
+        }
+
+        class Frames : IProtocolEventListener
+        {
+            public readonly BlockingCollection<string> Lines = new BlockingCollection<string>();
+            public void onEvent(int cmd, int sub, byte[] data) => Lines.Add((char)sub + Encoding.ASCII.GetString(data));
+        }
+
+        // A reply too short for its result code is dropped; a barcode ends at the nearest next frame.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ReaderProtocolsSkipShortRepliesAndCutBarcodesAtTheNextFrame(bool att739)
+        {
+            var (transport, log, peer) = Connect("HTTP/1.1 200 OK\r\nSESSION:A1B2C3D4E5F6\r\n");
+            Assert.True(log.States.WaitFor(ConnectState.Connected));
+            var frames = new Frames();
+            ATProtocol protocol = att739 ? (ATProtocol)new ATProtocolATT739(transport, frames) : new ATProtocolATx88(transport, frames);
+            protocol.start();
+            byte[] text = Encoding.ASCII.GetBytes("~Rv12\r\n~eCabc\r\n~eT3000\r\n~eCdef\r\n~As0000\r\n");
+            byte[] frame = new byte[] { 0xA1, 0xB2, 0xC3, 0xD4, 0xE5, 0xF6, (byte)text.Length, 0 }.Concat(text).ToArray();
+            peer.GetStream().Write(frame, 0, frame.Length);
+            foreach (string expected in new[] { "Cabc", "T3000", "Cdef" })
+            {
+                Assert.True(frames.Lines.TryTake(out string line, 5000), "no event");
+                Assert.Equal(expected, line);
+            }
+            protocol.stop();
+            transport.disconnect();
             peer.Close();
         }
 

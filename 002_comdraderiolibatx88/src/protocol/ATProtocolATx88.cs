@@ -458,7 +458,7 @@ namespace com.draderio.lib.atx88.protocol
                 ATLog.e(TAG, "ERROR. parseParam({0}, [{1}], [{2}]) - Not enough receive packet length",
                     pos, Convert.ToChar(cmd), Convert.ToChar(sub));
 
-                return 0;
+                return front + PACK_SUFFIX.Length;
             }
 
             // (3) Build sub command
@@ -520,7 +520,7 @@ namespace com.draderio.lib.atx88.protocol
                 ATLog.i(TAG, LEVEL_L4, "ERROR. parseAction({0}, [{1}]) - Not enough receive packet length",
                     pos, Convert.ToChar(sub));
 
-                return 0;
+                return front + PACK_SUFFIX.Length;
             }
 
             // (3) Peek reply data
@@ -631,7 +631,7 @@ namespace com.draderio.lib.atx88.protocol
                 ATLog.e(TAG, "ERROR. parseDebug({0}, [{1}]) - Not enough receive packet length",
                     pos, Convert.ToChar(sub));
 
-                return 0;
+                return front + PACK_SUFFIX.Length;
             }
 
             // (3) Build sub command

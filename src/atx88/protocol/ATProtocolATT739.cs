@@ -1138,14 +1138,14 @@ namespace com.draderio.lib.atx88.protocol
             }
 
 
-            // A reply shorter than the four-character result code is treated as incomplete. It is
-            // left in the queue instead of being consumed.
+            // A reply shorter than the four-character result code has its terminator, so it is
+            // consumed and dropped rather than left blocking the queue.
             if (mRecvData.getSize(pos, suffix) < RES_CODE_LENGTH)
             {
                 ATLog.e(TAG, "ERROR. parseParam({0}, [{1}], [{2}]) - Not enough receive packet length",
                     pos, Convert.ToChar(cmd), Convert.ToChar(sub));
 
-                return 0;
+                return suffix + PACK_SUFFIX.Length;
             }
 
             // Responses use the uppercase letter and requests the lowercase one. Adding 0x20 maps
@@ -1195,7 +1195,7 @@ namespace com.draderio.lib.atx88.protocol
                 ATLog.i(TAG, LEVEL_L4, "ERROR. parseAction({0}, [{1}]) - Not enough receive packet length",
                     pos, Convert.ToChar(sub));
 
-                return 0;
+                return suffix + PACK_SUFFIX.Length;
             }
 
             if ((response = mRecvData.peek(pos, suffix)) == null)
@@ -1232,22 +1232,24 @@ namespace com.draderio.lib.atx88.protocol
             byte[] response = null;
 
             // A barcode event ('C') is not ended by CR LF alone, because barcode data may itself
-            // contain CR LF. It ends where the next event prefix (barcode or tag) or the stop
-            // response starts. The search tries those three in that order.
+            // contain CR LF. It ends where the nearest of the next event prefix (barcode or tag)
+            // and the stop response starts.
             if (sub == Constant.EVENT_BARCODE_VALUE)
             {
                 suffix = mRecvData.findPattern(pos, PACK_PREFIX_FOR_BARCODE);
 
                 //바코드 분석
 
-                if (suffix < 0)
+                int other = mRecvData.findPattern(pos, PACK_PREFIX_FOR_TAG);
+                if (other >= 0 && (suffix < 0 || mRecvData.getSize(pos, other) < mRecvData.getSize(pos, suffix)))
                 {
-                    suffix = mRecvData.findPattern(pos, PACK_PREFIX_FOR_TAG);
+                    suffix = other;
+                }
 
-                    if (suffix < 0)
-                    {
-                        suffix = mRecvData.findPattern(pos, PACK_STOP_RESPONSE);
-                    }
+                other = mRecvData.findPattern(pos, PACK_STOP_RESPONSE);
+                if (other >= 0 && (suffix < 0 || mRecvData.getSize(pos, other) < mRecvData.getSize(pos, suffix)))
+                {
+                    suffix = other;
                 }
             }
             else
@@ -1297,7 +1299,7 @@ namespace com.draderio.lib.atx88.protocol
                 ATLog.e(TAG, "ERROR. parseDebug({0}, [{1}]) - Not enough receive packet length",
                     pos, Convert.ToChar(sub));
 
-                return 0;
+                return suffix + PACK_SUFFIX.Length;
             }
 
             // Debug replies always pair with requests sent under cmd 'd' (0x64).

@@ -356,7 +356,7 @@ namespace com.draderio.lib.atx88.protocol
             if (mRecvData.getSize(pos, suffix) < ATProtocolATx88.RES_CODE_LENGTH)
             {
                 ATLog.e(TAG, "ERROR. parseParam({0}, [{1}], [{2}]) - Not enough receive packet length", pos, Convert.ToChar(cmd), Convert.ToChar(sub));
-                return 0;
+                return suffix + ATProtocolATx88.PACK_SUFFIX.Length;
             }
 
             // Replies use the upper-case command letter, while requests were registered in lower
@@ -400,7 +400,7 @@ namespace com.draderio.lib.atx88.protocol
             if (mRecvData.getSize(pos, next) < ATProtocolATx88.RES_CODE_LENGTH)
             {
                 ATLog.i(TAG, ATProtocol.LEVEL_L4, "ERROR. parseAction({0}, [{1}]) - Not enough receive packet length", pos, Convert.ToChar(sub));
-                return 0;
+                return next + ATProtocolATx88.PACK_SUFFIX.Length;
             }
 
             if ((data_target = mRecvData.peek(pos, next)) == null)
@@ -487,7 +487,7 @@ namespace com.draderio.lib.atx88.protocol
             if (mRecvData.getSize(pos, suffix) < ATProtocolATx88.RES_CODE_LENGTH)
             {
                 ATLog.e(TAG, "ERROR. parseDebug({0}, [{1}]) - Not enough receive packet length", pos, Convert.ToChar(sub));
-                return 0;
+                return suffix + ATProtocolATx88.PACK_SUFFIX.Length;
             }
 
             // Debug replies are matched to requests sent with command 'd'.

@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Linq;
 using com.draderio.lib.atx88;
 using com.draderio.lib.module.rfid.uhf;
 using com.draderio.lib.module.rfid.uhf.events;
@@ -132,6 +133,11 @@ namespace tests
             Assert.Equal(300, range.getMax());
             uhf.setPower(250);
             Assert.Equal(250, uhf.getPower());
+            uhf.setGlobalBand(GlobalBandType.NorthAmerica, "GLOBAL_BAND_PASSWORD");
+            FreqTableList table = uhf.getFreqTable();
+            int[] channels = Enumerable.Range(0, table.getCount()).Select(table.getFrequency).ToArray();
+            Assert.Equal(50, channels.Distinct().Count());
+            Assert.Contains(920750, channels);
             Close();
         }
     }

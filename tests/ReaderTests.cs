@@ -205,6 +205,9 @@ namespace tests
         public void StoredDataCountsFollowSaveAndRemove()
         {
             Assert.Equal(0, Reader.getStoredTagCount());
+            // A save that fails to start leaves the reader free for the next command.
+            Assert.Equal(ResultCode.InvalidParameter, Reader.saveStoredData(new StoredDataList()));
+            Assert.Equal(ActionState.Stop, Reader.getAction());
             var list = new StoredDataList { new StoredDataList.StoredData(DataType.Tag, "3000E2001122334455667788") };
             Assert.Equal(ResultCode.NoError, Reader.saveStoredData(list));
             c.WaitStop();

@@ -186,9 +186,10 @@ namespace com.draderio.lib.atx88 {
                 // The action state is set before the command is sent, so assertAction blocks other
                 // commands until onActionChanged reports the end of the transfer.
                 mAction = ActionState.LoadStoredData;
-                // If the command fails to start, mAction stays set to the load state here, so
-                // later commands keep failing until an action event or a disconnect clears it.
+                // If the command fails to start, mAction goes back to Stop, so later commands are
+                // not blocked by a load that never began.
                 if ((mLastError = ((ATDeviceATx88) mDevice).loadStoredTag()) != ResultCode.NoError) {
+                    mAction = ActionState.Stop;
                     checkError();
                     ATLog.e(TAG, "ERROR. loadStoredTags() - Failed to start load stored data");
                     return mLastError;
@@ -215,6 +216,7 @@ namespace com.draderio.lib.atx88 {
                 mAction = ActionState.SaveStoredData;
                 if ((mLastError = ((ATDeviceATx88) mDevice).saveStoredTag(datas)) !=
                     ResultCode.NoError) {
+                    mAction = ActionState.Stop;
                     checkError();
                     ATLog.e(TAG, "ERROR. saveStoredData({0}) - Failed to start save stored data",
                         datas == null ? 0 : datas.Count);
@@ -242,6 +244,7 @@ namespace com.draderio.lib.atx88 {
                 mAction = ActionState.RemoveAllStoredData;
                 if ((mLastError = ((ATDeviceATx88) mDevice).removeAllStoredTag()) !=
                     ResultCode.NoError) {
+                    mAction = ActionState.Stop;
                     checkError();
                     ATLog.e(TAG, "ERROR. removeAllStoreadData() - Failed to start remove all stored data");
                     return mLastError;

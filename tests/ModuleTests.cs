@@ -58,6 +58,7 @@ namespace tests
         {
             readonly BlockingCollection<string> lines = new BlockingCollection<string>();
             public string Next() { Assert.True(lines.TryTake(out string s, 5000), "no event"); return s; }
+            public bool None(int ms) => !lines.TryTake(out string s, ms);
             static string Ext(object p) => string.Format(CultureInfo.InvariantCulture, "{0} {1}",
                 (p as TagExtParam)?.getRssi() ?? (p as TagExtParamEx)?.getRssi(), (p as TagExtParam)?.getPhase() ?? (p as TagExtParamEx)?.getPhase());
             public void onRfidUhfReadTag(ATRfidUhf uhf, string tag, object p) => lines.Add($"tag {tag} {Ext(p)}");
@@ -104,6 +105,17 @@ namespace tests
             uhf.setReportRssi(rssi);
             uhf.PumpEvent(id, Encoding.ASCII.GetBytes(payload));
             Assert.Equal(expected, events.Next());
+        }
+
+        [Fact]
+        public void UhfClearListenerStopsDelivery()
+        {
+            var uhf = new ATRfidUhfATM(ModuleRfidUhfType.I900MA, new Wire());
+            var events = new Events();
+            uhf.addListener(events);
+            uhf.clearListener();
+            uhf.PumpEvent('T', Encoding.ASCII.GetBytes("3000E200"));
+            Assert.True(events.None(500));
         }
 
         [Fact]

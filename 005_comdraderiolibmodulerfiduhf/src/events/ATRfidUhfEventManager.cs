@@ -128,13 +128,14 @@ namespace com.draderio.lib.module.rfid.uhf.events {
 
 		/// <summary>
 		/// Replaces the three handlers instead of adding to them, so only the most recent listener
-		/// receives events. The listener is not stored in mListeners. A null listener throws
-		/// NullReferenceException when the first method is bound.
+		/// receives events. A null listener throws NullReferenceException when the first method is
+		/// bound.
 		/// </summary>
 		public void addListener(IATRfidUhfEventListener listener) {
 			fnReadTag = new ReadTagEventHandler(listener.onRfidUhfReadTag);
 			fnAccessResult = new AccessResultEventHandler(listener.onRfidUhfAccessResult);
 			fnPowerGainChanged = new PowerGainChangedEventHandler(listener.onRfidUhfPowerGainChanged);
+			mListeners.Add(listener);
 		}
 
 		/// <summary>
@@ -149,6 +150,9 @@ namespace com.draderio.lib.module.rfid.uhf.events {
 		}
 
 		public void clear() {
+			fnReadTag = null;
+			fnAccessResult = null;
+			fnPowerGainChanged = null;
 			mListeners.Clear();
 		}
 

@@ -36,8 +36,8 @@ namespace com.draderio.lib.module.rfid.uhf.events
         private AsyncCallback asyncCallbackPowerGainChanged = null;
 
 		/// <summary>
-		/// Receives items only through removeListener and clear. Dispatch never reads it and goes
-		/// through the handler delegates instead.
+		/// Holds each added listener. Dispatch never reads it and goes through the handler
+		/// delegates instead.
 		/// </summary>
 		private List<IATRfidUhfEventListener> mListeners = null;
 
@@ -63,15 +63,15 @@ namespace com.draderio.lib.module.rfid.uhf.events
         }
 
 		/// <summary>
-		/// Replaces any earlier listener's handlers rather than adding to them. The listener is not
-		/// stored in the list. A null listener throws NullReferenceException when the method group
-		/// is read.
+		/// Replaces any earlier listener's handlers rather than adding to them. A null listener
+		/// throws NullReferenceException when the method group is read.
 		/// </summary>
 		public void addListener(IATRfidUhfEventListener listener)
 		{
             fnReadTag = new ReadTagEventHandler(listener.onRfidUhfReadTag);
 			fnAccessResult = new AccessResultEventHandler(listener.onRfidUhfAccessResult);
 			fnPowerGainChanged = new PowerGainChangedEventHandler(listener.onRfidUhfPowerGainChanged);
+			mListeners.Add(listener);
 		}
 
 		/// <summary>
@@ -89,10 +89,13 @@ namespace com.draderio.lib.module.rfid.uhf.events
 		}
 
 		/// <summary>
-		/// Leaves the handlers in place, so delivery continues.
+		/// Clears the handlers as well, so delivery stops.
 		/// </summary>
 		public void clear()
 		{
+			fnReadTag = null;
+			fnAccessResult = null;
+			fnPowerGainChanged = null;
 			mListeners.Clear();
 		}
 

@@ -158,11 +158,13 @@ namespace com.draderio.lib.util.wifi
 
         /// <summary>
         /// The parse thread is started before the socket so it is already draining the queue when
-        /// the first datagram arrives.
+        /// the first datagram arrives. Its flag is raised before the start, so a Destroy that comes
+        /// before the thread first runs still ends it.
         /// </summary>
         public bool Create()
         {
             this.m_ParseThread = new Thread( new ThreadStart( ParseThreadCallback ) );
+            this.m_isAliveParse = true;
             this.m_ParseThread.Start();
 
             this.m_Client = new MultiUdpClient( 3400 );
@@ -256,7 +258,6 @@ namespace com.draderio.lib.util.wifi
         {
             RecvDataItem recvData = null;
                      
-            this.m_isAliveParse = true;
             ATLog.i( TAG, ATLog.L2, "+++ INFO. ParseThreadCallback()");
 
             while ( this.m_isAliveParse ) 

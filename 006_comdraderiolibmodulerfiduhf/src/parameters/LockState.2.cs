@@ -6,14 +6,14 @@ namespace com.draderio.lib.module.rfid.uhf.parameters
     /// </summary>
     public enum LockState
     {
-        [LockStateDescriptionAttribute(name: "No Chaged", bits: 0x00, maxBits: 0x00)]
+        [LockStateDescriptionAttribute(description: "No Chaged", action: 0x00, mask: 0x00)]
         NoChanged,
         /// <summary>
         /// Unlock writes 0 under a set mask, which clears the bit rather than skipping it.
         /// </summary>
-        [LockStateDescriptionAttribute(name: "Unlock", bits: 0x00, maxBits: 0x01)]
+        [LockStateDescriptionAttribute(description: "Unlock", action: 0x00, mask: 0x01)]
         Unlock,
-        [LockStateDescriptionAttribute(name: "Lock", bits: 0x01, maxBits: 0x01)]
+        [LockStateDescriptionAttribute(description: "Lock", action: 0x01, mask: 0x01)]
         Lock,
     }
 }

@@ -5,9 +5,9 @@ namespace com.draderio.lib.module.rfid.uhf.parameters
     /// </summary>
     public enum PermalockState
     {
-        [LockStateDescriptionAttribute(name: "No Chaged", bits: 0x00, maxBits: 0x00)]
+        [LockStateDescriptionAttribute(description: "No Chaged", action: 0x00, mask: 0x00)]
         NoChanged,
-        [LockStateDescriptionAttribute(name: "PermalLock", bits: 0x01, maxBits: 0x01)]
+        [LockStateDescriptionAttribute(description: "PermalLock", action: 0x01, mask: 0x01)]
         PermalLock,
     }
 }
